@@ -1,0 +1,88 @@
+using Microsoft.ApplicationInsights;
+using Microsoft.ApplicationInsights.Channel;
+using Microsoft.ApplicationInsights.Extensibility;
+using System;
+using System.Configuration;
+using System.IO.IsolatedStorage;
+using System.Linq;
+using System.Dynamic;
+using Newtonsoft.Json;
+
+namespace Zensania.SOLVETRA.PCS
+{
+    partial class JSCallbackToCS
+    {
+        /// <summary>
+        /// Parses the page's callback JSON and always reports the outcome to the configuration
+        /// manager, even when parsing fails, so the synchronization never stays unacknowledged.
+        /// </summary>
+        public void notifySynchronizationCompleted(string callbackData, string undoTransactionId, string jsonData)
+        {
+            ApiCallResult callResult = ApiCallResult.Failed;
+            // The string "0" is converted to group ID 0 when the callback carries no transactionId
+            // or cannot be parsed.
+            string groupId = "0";
+            string transactionIdMetrics = null;
+            string metricsGroupId = null;
+            string main_action = null;
+            string action = null;
+            MetricsInformation metricsInformation = null;
+            SynchronizationType synchronizationType = SynchronizationType.Undefined;
+            uint subtype = 0;
+
+            try
+            {
+                dynamic myObject = JsonConvert.DeserializeObject<dynamic>(callbackData);
+
+                if (myObject != null)
+                {
+                    groupId = myObject.transactionId != null ? myObject.transactionId.ToString() : groupId;
+                    transactionIdMetrics = myObject.transactionIdMetrics != null ? myObject.transactionIdMetrics.ToString() : null;
+                    metricsGroupId = myObject.groupId != null ? myObject.groupId.ToString() : null;
+                    main_action = myObject.mainAction != null ? myObject.mainAction.ToString() : null;
+                    action = myObject.action != null ? myObject.action.ToString() : null;
+                    // type and subtype are required: if either is missing, the call throws, the
+                    // catch marks the result Failed, and the fields read before it keep their
+                    // values.
+                    synchronizationType = (SynchronizationType)Convert.ToInt32(myObject.type.ToString());
+                    subtype = Convert.ToUInt32(myObject.subtype.ToString());
+                    // A missing result counts as the string "1"; an explicit result value is used
+                    // as sent.
+                    var result = myObject.result ?? 1.ToString();
+                    callResult = (ApiCallResult)Convert.ToInt32(result.ToString());
+                }
+                else
+                {
+                    _mPCSCtrl.Logger.WriteLine(LogStatus.Error, "The synchronization unique ID cannot be retrieved from callback data!", true);
+                }
+            }
+            catch (Exception ex)
+            {
+                // A parse error overrides any result already read, so a half-read callback is
+                // reported as failed.
+                callResult = ApiCallResult.Failed;
+                _mPCSCtrl.Logger.WriteLine(LogStatus.InternalError, "notifySynchronizationCompleted execution failed : " + ex.Message, true);
+            }
+            finally
+            {
+                try
+                {
+                    // Metrics are attached only when all three identifiers arrived and metrics are
+                    // enabled; groupId is optional.
+                    if (main_action != null && action != null && transactionIdMetrics != null)
+                    {
+                        metricsInformation = _mPCSCtrl.MetricsEnabled ? new MetricsInformation(main_action, action, transactionIdMetrics, metricsGroupId) : null;
+                    }
+                    // A non-numeric groupId throws here, is only logged, and then nothing is
+                    // reported.
+                    _mPCSCtrl.ConfigurationManager.OnJSSynchronizationCompleted(Convert.ToUInt32(groupId), synchronizationType, subtype, jsonData, undoTransactionId, callResult,metricsInformation);
+                }
+                catch (Exception ex)
+                {
+                    _mPCSCtrl.Logger.WriteLine(LogStatus.InternalError, "Error notifying configuration manager - " + ex.Message, true);
+                }
+            }
+           
+        }
+    }
+}

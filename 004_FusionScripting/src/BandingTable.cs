@@ -1,0 +1,97 @@
+using Fusion.Scripting.Effectors;
+using System;
+using System.Collections.Generic;
+using Fusion.Synergy;
+using Fusion.Collections;
+using Fusion;
+using Fusion.Scripting.Tables;
+
+namespace Fusion.Scripting {
+	public unsafe partial class BandingTable : UnitNameTable, ISubscribable, IDisposable {
+		#region Attributes(Private Data)
+
+		/// <summary>
+		/// Hides the UnitNameTable field. This level keeps its own typed pointer and map.
+		/// </summary>
+		private CcgSSTable* fScriptObj;
+		private Dictionary<int, IDisposable> fDependencies;
+		private ISubscribable fSubscriber;
+
+		#endregion
+
+		#region Destructor & Cleanup
+
+		/// <summary>
+		/// The base Dispose runs in finally, so the UnitNameTable cleanup still happens if this
+		/// level's Cleanup throws.
+		/// </summary>
+		protected override void Dispose(bool disposing) {
+			if (disposing) {
+				try {
+					Cleanup();
+				} finally {
+					base.Dispose(true);
+				}
+			} else {
+				try {
+					Cleanup();
+					GC.SuppressFinalize(this);
+				} finally {
+					base.Dispose(false);
+				}
+			}
+		}
+
+		#endregion
+
+		#region Accessors
+
+		internal CcgSSTable* GetScriptObj() {
+			return fScriptObj;
+		}
+
+		#endregion
+
+		#region ISubscribable Members
+
+		/// <summary>
+		/// Declared new, not override. A call made through a UnitNameTable reference reaches that
+		/// class's map.
+		/// </summary>
+		public new virtual void Subscribe(IDisposable dependency, CssObject* scriptObj) {
+			if (fDependencies != null) {
+				Int32 key = (Int32)scriptObj;
+				if (!fDependencies.ContainsKey(key)) {
+					fDependencies.Add(key, dependency);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Removing an unregistered address is a no-op.
+		/// </summary>
+		public new virtual void Unsubscribe(IDisposable dependency, CssObject* scriptObj) {
+			if (fDependencies != null) {
+				Int32 key = (Int32)scriptObj;
+				if (fDependencies.ContainsKey(key)) {
+					fDependencies.Remove(key);
+				}
+			}
+		}
+
+		#endregion
+
+		#region Mutators
+
+		/// <summary>
+		/// The base call also takes a reference, so one set adds two references in total.
+		/// </summary>
+		protected void SetScriptObj(CcgSSTable* scriptObj) {
+			base.SetScriptObj((CssObject*)scriptObj); 
+			scriptObj->Incref();
+			fScriptObj = scriptObj;
+		}
+
+		#endregion
+	}
+}

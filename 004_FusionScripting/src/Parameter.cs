@@ -1,0 +1,116 @@
+using System;
+using System.Collections.Generic;
+using Fusion.Synergy;
+using Fusion.Collections;
+using Fusion;
+using Fusion.Scripting.Tables;
+using Fusion.Scripting.Effectors;
+
+namespace Fusion.Scripting {
+	public unsafe partial class Parameter : SeriesDependent, ISubscribable, IDisposable {
+		public enum EParamCalculation {
+			/// <summary>
+			/// Numbering starts at 1, so a default of 0 matches no named member.
+			/// </summary>
+			First = 1,
+			Second,
+			Third
+		};
+		public enum EOperator {
+			Equals,
+			Plus,
+			Minus,
+			Multiply,
+			Divide,
+			MultiplySin,
+			MultiplyCos,
+			MultiplyTan
+		};
+
+		#region Attributes(Private Data)
+
+		/// <summary>
+		/// Hides the base field. This level keeps its own typed pointer and dependency map.
+		/// </summary>
+		private CcgSSParam* fScriptObj;
+		private Dictionary<int, IDisposable> fDependencies;
+		private ISubscribable fSubscriber;
+
+		#endregion
+
+		#region Destructor & Cleanup
+
+		/// <summary>
+		/// The base Dispose runs in finally, so the base cleanup still happens if this level's
+		/// Cleanup throws.
+		/// </summary>
+		protected override void Dispose(bool disposing) {
+			if (disposing) {
+				try {
+					Cleanup();
+				} finally {
+					base.Dispose(true);
+				}
+			} else {
+				try {
+					Cleanup();
+					GC.SuppressFinalize(this);
+				} finally {
+					base.Dispose(false);
+				}
+			}
+		}
+
+		#endregion
+
+		#region Accessors
+
+		internal CcgSSParam* GetScriptObj() {
+			return fScriptObj;
+		}
+
+		#endregion
+
+		#region ISubscribable Members
+
+		/// <summary>
+		/// Declared new, not override. A call made through a SeriesDependent reference reaches the
+		/// base version.
+		/// </summary>
+		public new virtual void Subscribe(IDisposable dependency, CssObject* scriptObj) {
+			if (fDependencies != null) {
+				Int32 key = (Int32)scriptObj;
+				if (!fDependencies.ContainsKey(key)) {
+					fDependencies.Add(key, dependency);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Removing an unregistered address is a no-op.
+		/// </summary>
+		public new virtual void Unsubscribe(IDisposable dependency, CssObject* scriptObj) {
+			if (fDependencies != null) {
+				Int32 key = (Int32)scriptObj;
+				if (fDependencies.ContainsKey(key)) {
+					fDependencies.Remove(key);
+				}
+			}
+		}
+
+		#endregion
+
+		#region Mutators
+
+		/// <summary>
+		/// Passed to the base as CssObject. Then one reference is taken for this typed pointer.
+		/// </summary>
+		protected void SetScriptObj(CcgSSParam* scriptObj) {
+			base.SetScriptObj((CssObject*)scriptObj); 
+			scriptObj->Incref();
+			fScriptObj = scriptObj;
+		}
+
+		#endregion
+	}
+}

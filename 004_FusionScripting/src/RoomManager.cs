@@ -1,0 +1,47 @@
+using System;
+
+namespace Fusion.Scripting
+{
+    public class RoomManager : Manager
+    {
+        public RoomManager()
+            : base(System.IntPtr.Zero)
+        {
+        }
+
+        public void CloseRoom(Room room)
+        {
+            if (null != room)
+                ((IDisposable)room).Dispose();
+        }
+
+        public unsafe override void Unsubscribe(IDisposable @object, CssObject* scriptObj)
+        {
+            if (null != fDependencies)
+            {
+                int hash = (int)scriptObj;
+                // As in CatalogueManager, the close path runs only when the key is absent from the
+                // table.
+                if (!fDependencies.ContainsKey(hash))
+                {
+                    Room room = @object as Room;
+                    if (null != room)
+                    {
+                        short result = 0;
+
+                        CfnRoom* scriptObject = room.GetScriptObj();
+                        if (null != scriptObject)
+                        {
+                            // The native room pointer is passed through dxa and dxb before
+                            // rmCloseRoom.
+                            result = Module1.rmCloseRoom(Module1.dxb(Module1.dxa(scriptObject)));
+                        }
+                        fLastError = result;
+                    }
+
+                    fDependencies.Remove(hash);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.CodeDom.Compiler;
+
+namespace Fusion.Scripting
+{
+  public partial class RoomObj : ISubscribable, IDisposable
+  {
+    #region Class Attributes
+    private unsafe CfnRoomObj* fScriptObj;
+    /// <summary>
+    /// Null unless built from a subscriber.
+    /// </summary>
+    private Dictionary<int, IDisposable> fDependencies;
+    private ISubscribable fSubscriber;
+    #endregion
+
+    #region Class Methods
+    /// <summary>
+    /// Adds a native reference for a non-null pointer.
+    /// </summary>
+    protected unsafe RoomObj(CfnRoomObj* scriptObj)
+    {
+      fScriptObj = scriptObj;
+      if ((IntPtr)((void*)fScriptObj) != System.IntPtr.Zero)
+      {
+        UnmanagedLibrary.AddReference((CssObject*)fScriptObj);
+      }
+    }
+
+    /// <summary>
+    /// Subscribes before its own table exists, and takes no native reference.
+    /// </summary>
+    internal unsafe RoomObj(ISubscribable subscriber, CfnRoomObj* scriptObj)
+    {
+      fScriptObj = scriptObj;
+      fSubscriber = subscriber;
+      fSubscriber.Subscribe(this, (CssObject*)scriptObj);
+      fDependencies = new Dictionary<int, IDisposable>();
+    }
+
+    private void OnDispose()
+    {
+      this.Cleanup();
+    }
+
+    private void OnFinalize()
+    {
+      this.Cleanup();
+      GC.SuppressFinalize(this);
+    }
+
+    internal unsafe CfnRoomObj* GetScriptObj()
+    {
+      return this.fScriptObj;
+    }
+
+    /// <summary>
+    /// Adds a dependency keyed by its native pointer. Duplicates and calls without a table are
+    /// ignored.
+    /// </summary>
+    public unsafe virtual void Subscribe(IDisposable dependency, CssObject* scriptObj)
+    {
+      if (fDependencies != null)
+      {
+        // Only the low 32 bits of the pointer form the key.
+        int key = (int)scriptObj;
+        if (!fDependencies.ContainsKey(key))
+        {
+          fDependencies.Add(key, dependency);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Removes by pointer key only.
+    /// </summary>
+    public unsafe virtual void Unsubscribe(IDisposable dependency, CssObject* scriptObj)
+    {
+      if (fDependencies != null)
+      {
+        int key = (int)scriptObj;
+        if (fDependencies.ContainsKey(key))
+        {
+          fDependencies.Remove(key);
+        }
+      }
+    }
+
+    /// <summary>
+    /// Swaps the pointer with no reference-count change.
+    /// </summary>
+    protected unsafe void SetScriptObj(CfnRoomObj* scriptObj)
+    {
+      fScriptObj = scriptObj;
+    }
+
+    [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+      if (disposing)
+      {
+        this.OnDispose();
+        return;
+      }
+      this.OnFinalize();
+    }
+
+    public void Dispose()
+    {
+      this.Dispose(true);
+      GC.SuppressFinalize(this);
+    }
+    #endregion
+
+    /// <summary>
+    /// Keep each member's number, because the values are exchanged with native code.
+    /// </summary>
+    public enum EAlertType : int
+    {
+      CataloguePriceMismatch = 2,
+      ColourDifference = 6,
+      DescriptionDifference = 5,
+      NonStandardConverted = 1,
+      OrderDimDifference = 4,
+      SurchargeApplied = 3,
+    };
+  }
+}

@@ -1,0 +1,99 @@
+using Fusion.Scripting.Effectors;
+using System;
+using System.Collections.Generic;
+using Fusion.Synergy;
+using Fusion.Collections;
+using Fusion;
+using Fusion.Scripting.Tables;
+using Fusion.Scripting.Assemblies;
+
+namespace Fusion.Scripting {
+	public unsafe partial class UnitNameTable : Table, ISubscribable, IDisposable {
+		#region Attributes(Private Data)
+
+		/// <summary>
+		/// Hides the Table field. This level keeps its own pointer and map, and derived tables add
+		/// theirs too.
+		/// </summary>
+		private CssObject* fScriptObj;
+		private Dictionary<int, IDisposable> fDependencies;
+		private ISubscribable fSubscriber;
+
+		#endregion
+
+		#region Destructor & Cleanup
+
+		/// <summary>
+		/// The base Dispose runs in finally, so the Table cleanup still happens if this level's
+		/// Cleanup throws.
+		/// </summary>
+		protected override void Dispose(bool disposing) {
+			if (disposing) {
+				try {
+					Cleanup();
+				} finally {
+					base.Dispose(true);
+				}
+			} else {
+				try {
+					Cleanup();
+					GC.SuppressFinalize(this);
+				} finally {
+					base.Dispose(false);
+				}
+			}
+		}
+
+		#endregion
+
+		#region Accessors
+
+		internal CssObject* GetScriptObj() {
+			return fScriptObj;
+		}
+
+		#endregion
+
+		#region ISubscribable Members
+
+		/// <summary>
+		/// Declared new, not override. A call made through a Table reference reaches the Table
+		/// version.
+		/// </summary>
+		public new virtual void Subscribe(IDisposable dependency, CssObject* scriptObj) {
+			if (fDependencies != null) {
+				Int32 key = (Int32)scriptObj;
+				if (!fDependencies.ContainsKey(key)) {
+					fDependencies.Add(key, dependency);
+				}
+			}
+		}
+
+		/// <summary>
+		/// Removing an unregistered address is a no-op.
+		/// </summary>
+		public new virtual void Unsubscribe(IDisposable dependency, CssObject* scriptObj) {
+			if (fDependencies != null) {
+				Int32 key = (Int32)scriptObj;
+				if (fDependencies.ContainsKey(key)) {
+					fDependencies.Remove(key);
+				}
+			}
+		}
+
+		#endregion
+
+		#region Mutators
+
+		/// <summary>
+		/// Each class level that sets the pointer takes its own reference.
+		/// </summary>
+		protected void SetScriptObj(CssObject* scriptObj) {
+			base.SetScriptObj((CssObject*)scriptObj); 
+			scriptObj->Incref();
+			fScriptObj = scriptObj;
+		}
+
+		#endregion
+	}
+}
