@@ -516,7 +516,7 @@ namespace Zensania.SOLVETRA.PCS
             // Check arguments
             if (request == null)
                 throw new ArgumentNullException(nameof(request));
-            if (request.Type == SearchProductType.None)
+            if (request.Type == SearchProductType.Undefined)
                 throw new ArgumentException(nameof(request.Type));
             if (request.Type == SearchProductType.ByType && request.SubType == Convert.ToUInt32(ProductType.Undefined).ToString())
                 throw new ArgumentException(nameof(request.SubType));
@@ -645,7 +645,7 @@ namespace Zensania.SOLVETRA.PCS
             // Check arguments
             if (request == null)
                 throw new ArgumentNullException(nameof(request));
-            if (request.Type == SearchProductType.None)
+            if (request.Type == SearchProductType.Undefined)
                 throw new ArgumentException(nameof(request.Type));
             if (request.Type == SearchProductType.ByType && request.SubType == Convert.ToUInt32(ProductType.Undefined).ToString())
                 throw new ArgumentException(nameof(request.SubType));

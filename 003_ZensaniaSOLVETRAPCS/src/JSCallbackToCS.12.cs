@@ -26,7 +26,7 @@ namespace Zensania.SOLVETRA.PCS
 
                 if (jsonObj != null)
                 {
-                    // Same default as in notifyProductLoaded: a missing "result" becomes the
+                    // A missing "result" becomes the
                     // string "1" before Convert.ToInt32, so the call result comes from the payload
                     // and not from the Failed initial value.
                     callResult = (ApiCallResult)Convert.ToInt32((jsonObj.result ?? 1.ToString()).ToString());
@@ -68,63 +68,6 @@ namespace Zensania.SOLVETRA.PCS
                 }
             }
         }
-
-        public void notifyProductLoaded(string callbackData, string jsonProd, string docUID, string jsonLstInfo)
-        {
-            ApiCallResult callResult = ApiCallResult.Failed;
-            string productConstraintMetricID = null;
-            string loadedUniqueID = null;
-
-            try
-            {
-                dynamic jsonObj = JsonConvert.DeserializeObject(callbackData);
-
-                // If the JSON conversion was successful, the following values are set (otherwise the defaults are used):
-                if (jsonObj != null)
-                {
-                    // When "result" is missing the string "1" is parsed, so the status defaults to
-                    // the value 1 cast to ApiCallResult, not to Failed; a non-numeric value throws
-                    // and the catch resets it to Failed.
-                    callResult = (ApiCallResult)Convert.ToInt32(jsonObj?["result"] ?? 1.ToString());
-
-                    productConstraintMetricID = jsonObj?["transactionIdMetrics"] ?? null;
-                    loadedUniqueID = jsonObj?["loadedUniqueId"] ?? null;
-                }
-
-                // Process the loaded product
-
-                bool processResult = _mPCSCtrl.ProductLibraryManager.ProcessJSProdLoaded(jsonProd, docUID, jsonLstInfo);
-
-                // A failed processing step is logged only; callResult keeps the value read from
-                // callbackData.
-                if (processResult == false)
-                {
-                    _mPCSCtrl.Logger.WriteLine(LogStatus.Error, "Cannot process JSCallbackToCS.notifyProductLoaded!", true);
-                }
-            }
-            catch (System.Exception ex)
-            {
-                callResult = ApiCallResult.Failed;
-
-                _mPCSCtrl.Logger.WriteLine(LogStatus.InternalError, "notifyProductLoaded execution failed : " + ex.Message, true);
-            }
-            finally
-            {
-                // The ConfigurationManager should be notified always, even if the call failed
-
-                try
-                {
-                    // Runs on every path with the raw input strings, so it must accept a Failed
-                    // result and null metric or unique IDs.
-                    _mPCSCtrl.ProductLibraryManager.OnProdLoadedToConfig(callResult, jsonProd, docUID, jsonLstInfo,
-                        productConstraintMetricID, loadedUniqueID);
-                }
-                catch (System.Exception ex)
-                {
-                    _mPCSCtrl.Logger.WriteLine(LogStatus.InternalError, "Error notifying configuration manager's item loaded method - " + ex.Message, true);
-                }
-            }
-        }
         #endregion
 
         #region CommonFoundation
@@ -147,7 +90,7 @@ namespace Zensania.SOLVETRA.PCS
         {
             try
             {
-                _mPCSCtrl.Logger.WriteLine(LogStatus.Info, trace);
+                _mPCSCtrl.Logger.WriteLine(LogStatus.Information, trace);
             }
             catch (Exception exc)
             {
@@ -171,10 +114,9 @@ namespace Zensania.SOLVETRA.PCS
         {
             try
             {
-                // Debug messages from the script are dropped unless the control's Debug flag is
-                // set; the other levels always log.
-                if (_mPCSCtrl.Debug)
-                    _mPCSCtrl.Logger.WriteLine(LogStatus.Debug, trace);
+                // Debug messages from the script go to the log like the other levels; the log
+                // itself drops Debug lines.
+                _mPCSCtrl.Logger.WriteLine(LogStatus.Debug, trace);
             }
             catch (Exception exc)
             {

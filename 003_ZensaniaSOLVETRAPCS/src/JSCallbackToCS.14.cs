@@ -62,7 +62,7 @@ namespace Zensania.SOLVETRA.PCS
                 {
                     for (int i = 0; i < prodres.Count; i++)
                     {
-                        string stuuid = prodres[i].Value.UUID;
+                        string stuuid = (string)prodres[i].UUID;
                         // If an item fails mid-loop, UUIDs already collected are still passed
                         // along, with Failed.
                         uuids.Add(stuuid);

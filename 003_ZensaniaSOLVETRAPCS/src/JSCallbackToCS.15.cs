@@ -7,6 +7,7 @@ namespace Zensania.SOLVETRA.PCS
 	{
 		private sealed partial class be
 		{
+			internal string callbackData, documentState; internal JSCallbackToCS yq;
 			/// <summary>
 			/// Parses the page's undo/redo completion payload and always reports to the
 			/// configuration manager from the finally block, even when parsing fails.

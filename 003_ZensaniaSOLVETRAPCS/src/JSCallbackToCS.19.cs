@@ -64,7 +64,7 @@ namespace Zensania.SOLVETRA.PCS
 
                     _mPCSCtrl.Logger.WriteLine(LogStatus.InternalError,
                         "Error getting user preferences from JSON - " + ex.Message,
-                        writeToPCS20Log: true);
+                        force: true);
                 }
                 finally
                 {
@@ -89,7 +89,7 @@ namespace Zensania.SOLVETRA.PCS
                         // The catch only logs; a failure in the manager never leaves the task.
                         _mPCSCtrl.Logger.WriteLine(LogStatus.InternalError,
                             "Error notifying preferences manager - " + ex.Message,
-                            writeToPCS20Log: true);
+                            force: true);
                     }
                 }
 

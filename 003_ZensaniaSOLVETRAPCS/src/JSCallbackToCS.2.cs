@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Zensania.SOLVETRA;
-using Zensania.SOLVETRA.PCS.WebRTCVideo;
 
 namespace Zensania.SOLVETRA.PCS
 {
@@ -12,7 +11,7 @@ namespace Zensania.SOLVETRA.PCS
         /// <summary>
         /// Used for interconnecting Java Script calls to C# class via CefLib
         /// </summary>
-        public void NotifyJsViewLoaded(string viewName)
+        private void NotifyJsViewLoaded(string viewName)
         {
             // The browser's script call returns as soon as the work is queued; the view is marked
             // loaded on a pool thread, so the page gets no result and any exception in this body
@@ -64,7 +63,7 @@ namespace Zensania.SOLVETRA.PCS
             });
         }
 
-        public void NotifyViewReady(string viewName, bool isReady)
+        private void NotifyViewReady(string viewName, bool isReady)
         {
 
             // The names here must stay in step with NotifyJsViewLoaded, except "viewer", which is
@@ -100,7 +99,7 @@ namespace Zensania.SOLVETRA.PCS
         /// <summary>
         /// Used to notify a user was logged from the login interface (manual login)
         /// </summary>
-        public void UserLoggedIn(string jsonUser)
+        private void UserLoggedIn(string jsonUser)
         {
             Task.Factory.StartNew(() =>
             {
@@ -124,7 +123,7 @@ namespace Zensania.SOLVETRA.PCS
         /// <summary>
         /// Used to notify a user was logged from the login interface (automatic login)
         /// </summary>
-        public void AutomaticUserLoggedIn(string jsonUser)
+        private void AutomaticUserLoggedIn(string jsonUser)
         {
             // Each notice starts its own task, so a login and a logout sent close together may
             // reach the login manager in either order.
@@ -146,7 +145,7 @@ namespace Zensania.SOLVETRA.PCS
         /// <summary>
         /// Used to notify a user was unlogged from the login interface
         /// </summary>
-        public void UserLoggedOut(string jsonUser)
+        private void UserLoggedOut(string jsonUser)
         {
             Task.Factory.StartNew(() =>
             {
@@ -166,7 +165,7 @@ namespace Zensania.SOLVETRA.PCS
         /// <summary>
         /// Used to notify a user was unlogged from the login interface (automatic logout)
         /// </summary>
-        public void AutomaticUserLoggedOut(string jsonUser)
+        private void AutomaticUserLoggedOut(string jsonUser)
         {
             Task.Factory.StartNew(() =>
             {

@@ -7,6 +7,7 @@ namespace Zensania.SOLVETRA.PCS
     {
         private sealed partial class PreferenceUpdateCallback
         {
+            internal string callbackData; internal JSCallbackToCS owner;
             internal void _query()
             {
                 // Failed is the default so an empty or "null" payload, where json is null, reports
@@ -59,7 +60,7 @@ namespace Zensania.SOLVETRA.PCS
                 catch (Exception ex)
                 {
                     apiCallResult = ApiCallResult.Failed;
-                    owner._mPCSCtrl.Logger.WriteLine(LogStatus.InternalError, "Error updating user preference from JSON - " + ex.Message, writeDone: true);
+                    owner._mPCSCtrl.Logger.WriteLine(LogStatus.InternalError, "Error updating user preference from JSON - " + ex.Message, force: true);
                 }
                 finally
                 {
@@ -81,7 +82,7 @@ namespace Zensania.SOLVETRA.PCS
                     }
                     catch (Exception ex2)
                     {
-                        owner._mPCSCtrl.Logger.WriteLine(LogStatus.InternalError, "Error notifying preferences manager - " + ex2.Message, writeDone: true);
+                        owner._mPCSCtrl.Logger.WriteLine(LogStatus.InternalError, "Error notifying preferences manager - " + ex2.Message, force: true);
                     }
                 }
             }

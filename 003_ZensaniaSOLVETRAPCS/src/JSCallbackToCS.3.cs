@@ -1,7 +1,6 @@
 using CefSharp;
 using System;
 using Newtonsoft.Json;
-using Zensania.SOLVETRA.PCSConnector;
 using System.Collections.Generic;
 
 namespace Zensania.SOLVETRA.PCS
@@ -12,7 +11,6 @@ namespace Zensania.SOLVETRA.PCS
         /// Called by the embedded page. Reports the parsed profiles and result to the login manager
         /// exactly once, even when parsing fails.
         /// </summary>
-        [JavascriptInterface("notifyDynamicProfiles")]
         public void notifyDynamicProfiles(string callbackData, string dynamicProfiles)
         {
             var apiResult = ApiCallResult.Failed;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
 using System.Web.UI;
-using ThriftUtils;
 using Microsoft.ApplicationInsights;
 using Microsoft.ApplicationInsights.Extensibility;
 using System.Security.Cryptography.X509Certificates;
@@ -19,7 +18,7 @@ namespace Zensania.SOLVETRA.PCS
         /// from the finally block, even when parsing fails, so the caller always gets a transaction
         /// id and result code.
         /// </summary>
-        internal void notifyGetGraphicalAssets(string jsonProd, string callbackData, string jsonGA)
+        public void notifyGetGraphicalAssets(string jsonProd, string callbackData, string jsonGA)
         {
             ApiCallResult returnCode = ApiCallResult.Failed;
             uint transactionId = 0;

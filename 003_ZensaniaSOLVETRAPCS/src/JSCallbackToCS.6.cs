@@ -18,7 +18,7 @@ namespace Zensania.SOLVETRA.PCS
         /// then always notifies BrowseContentManager, even after a failure, so the page search gets
         /// an answer.
         /// </summary>
-        internal void notifySearchCatalogs()
+        public void notifySearchCatalogs(string callbackData, string jsonArrCatalog)
         {
             string transactionId = "0";
             string transactionIdMetrics = null;
@@ -51,7 +51,7 @@ namespace Zensania.SOLVETRA.PCS
                     subType = objMetricsData.subType.ToString();
                 }
 
-                catalogs = ProductMgr.CreateCatalogsList(this.jsonArrCatalog);
+                catalogs = ProductMgr.CreateCatalogsList(jsonArrCatalog);
 
                 if (catalogs == null)
                 {

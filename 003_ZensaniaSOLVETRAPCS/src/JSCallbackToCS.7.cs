@@ -2,7 +2,6 @@ using CefSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zensania.SOLVETRA.Pc;
 using Newtonsoft.Json;
 using System.Windows.Forms;
 

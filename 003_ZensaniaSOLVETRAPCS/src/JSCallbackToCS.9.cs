@@ -10,7 +10,7 @@ namespace Zensania.SOLVETRA.PCS
         /// Always returns true; the outcome reaches the switch item manager through
         /// OnJSApplyCompleted, not through this return value.
         /// </summary>
-        public bool NotifySwitchItemCompleted(string callbackData, string jsonResultReport)
+        private bool NotifySwitchItemCompleted(string callbackData, string jsonResultReport)
         {
             // Stays Failed unless the callback's result field parses, so any exception before that
             // reports a failure.

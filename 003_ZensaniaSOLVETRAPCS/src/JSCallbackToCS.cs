@@ -18,7 +18,7 @@ namespace Zensania.SOLVETRA.PCS
 	/// <summary>
 	/// Contains all PCS WEB (L1/L2) callbacks that can be called from JS L1/L2 userscript side
 	/// </summary>
-	class JSCallbackToCS
+	partial class JSCallbackToCS
 	{
 		/// <summary>
 		/// The control whose thread receives the marshalled callbacks.
@@ -189,6 +189,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
+				NotifyJsViewLoaded(viewName);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -209,28 +210,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				// mailto links are dropped without opening anything and without an error message.
-				if (!url.StartsWith("mailto:"))
-				{
-					// Only absolute http or https addresses are handed to the launcher. A relative
-					// address, any other scheme, or a launch that returns false all fall through
-					// to the error message.
-					if (!Uri.TryCreate(url, UriKind.Absolute, out Uri linkUri)
-						|| (linkUri.Scheme != Uri.UriSchemeHttp && linkUri.Scheme != Uri.UriSchemeHttps)
-						|| !SOLVETRA.Livechat.WebBrowserLinkLauncher.LaunchLink(linkUri))
-					{
-						// The check is on the raw string and is case-sensitive, so "file.PDF" or a
-						// ".pdf" followed by a query string gets the HTML message.
-						if (url.EndsWith(".pdf"))
-						{
-							_mPCSCtrl.AppUI.ShowErrorOkOnly(I18nLoader.GetLocalizedString("csm_cannotOpenPdf"));
-						}
-						else
-						{
-							_mPCSCtrl.AppUI.ShowErrorOkOnly(I18nLoader.GetLocalizedString("csm_cannotOpenHtml"));
-						}
-					}
-				}
+				_mPCSCtrl.OnJSNotifyExternalLink(url);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -318,7 +298,7 @@ namespace Zensania.SOLVETRA.PCS
 			{
 				// Ready and not-ready notifications both pass through, so the controller must
 				// handle isReady false.
-				_mPCSCtrl.OnJSViewAppReady(viewName, isReady);
+				NotifyViewReady(viewName, isReady);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -429,7 +409,7 @@ namespace Zensania.SOLVETRA.PCS
 			{
 				// Manual and automatic logins share one handler and differ only by the mode
 				// passed.
-				_mPCSCtrl.LoginManager.OnUserLogged(jsonUser, LoginMode.Normal);
+				UserLoggedIn(jsonUser);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -451,7 +431,7 @@ namespace Zensania.SOLVETRA.PCS
 			{
 				// The automatic mode lets the login manager tell this login apart from one made by
 				// the user.
-				_mPCSCtrl.LoginManager.OnUserLogged(jsonUser, LoginMode.Automatic);
+				AutomaticUserLoggedIn(jsonUser);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -473,7 +453,7 @@ namespace Zensania.SOLVETRA.PCS
 			{
 				// Manual and automatic sign-outs share one handler and differ only by the mode
 				// passed.
-				_mPCSCtrl.LoginManager.OnUserUnlogged(jsonUser, LoginMode.Normal);
+				UserLoggedOut(jsonUser);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -494,28 +474,7 @@ namespace Zensania.SOLVETRA.PCS
 
 			void FctAction()
 			{
-				_mPCSCtrl.LoginManager.OnUserUnlogged(jsonUser, LoginMode.Automatic);
-			}
-
-			if (_mOwnerPCSUserControl.InvokeRequired)
-			{
-				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
-			}
-			else
-			{
-				FctAction();
-			}
-		}
-
-		/// <summary>
-		/// Returns the discovered dynamic customer side profiles in an array of JSON strings.
-		/// </summary>
-		public void notifyDynamicProfiles(string dynamicProfiles, string callbackData)
-		{
-
-			void FctAction()
-			{
-				_mPCSCtrl.OnNotifyDynamicProfiles(dynamicProfiles, callbackData);
+				AutomaticUserLoggedOut(jsonUser);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -599,7 +558,7 @@ namespace Zensania.SOLVETRA.PCS
 
             if (_mOwnerPCSUserControl.InvokeRequired)
             {
-                _mPCSCtrl.BrowseContent();
+                _mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
             }
             else
             {
@@ -627,126 +586,7 @@ namespace Zensania.SOLVETRA.PCS
 			}
 		}
 
-		/// <summary>
-		/// Notifies CropNPasteJavascript bridge that a content customer side has been selected
-		/// </summary>
-		/// <param name="jsonObj">The content selected.</param>
-		/// <param name="callbackData">The callback id.</param>
-		public void notifyContentSelection(string jsonObj, string callbackData)
-		{
-			void FctAction()
-			{
-				_mPCSCtrl.OnJSContentSelection(jsonObj, callbackData);
-			}
-
-			if (_mOwnerPCSUserControl.InvokeRequired)
-			{
-				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
-			}
-			else
-			{
-				FctAction();
-			}
-		}
-
-		/// <summary>
-		/// Notify the app if an add product has been selected
-		/// When from content components
-		/// PCS Service reference : Content List
-		/// </summary>
-		/// <param name="jsonObj">Contains the product which is already converted into a Product C# object type (JObject).</param>
-		/// <param name="callbackData">The callback data will contain a call back ID, this id will be used to identify the JS component which has made the request.</param>
-		public void notifyForAddProduct(string jsonObj, string callbackData)
-		{
-			void FctAction()
-			{
-				// The context is fixed to ContentList, so this entry point always reports
-				// additions from the content list.
-				_mPCSCtrl.OnAddProduct(jsonObj, callbackData, ViewRunningContext.ContentList);
-			}
-
-			if (_mOwnerPCSUserControl.InvokeRequired)
-			{
-				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
-			}
-			else
-			{
-				FctAction();
-			}
-		}
-
-		/// <summary>
-		/// Notify the app if a product has be chosen to replace this one.
-		/// When from content components
-		/// PCS Service reference : Content List
-		/// </summary>
-		/// <param name="jsonObj">Contains the product which is already converted into a Product C# object type (JObject).</param>
-		/// <param name="callbackData">The callback data will contain a call back ID, this id will be used to identify the JS component which has made the request.</param>
-		public void notifyForReplaceProduct(string jsonObj, string callbackData)
-		{
-
-			void FctAction()
-			{
-				// The context is fixed to ContentList, like notifyForAddProduct.
-				_mPCSCtrl.OnReplaceProduct(jsonObj, callbackData, ViewRunningContext.ContentList);
-			}
-
-			if (_mOwnerPCSUserControl.InvokeRequired)
-			{
-				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
-			}
-			else
-			{
-				FctAction();
-			}
-		}
-
-		/// <summary>
-		/// Notify the app if a graphical asset has been selected
-		/// PCS Service Reference : product configuration view / product configuration events
-		/// </summary>
-		/// <param name="jsonGA"></param>
-		/// <param name="jsonProd">Contains the product which is already converted into a Product C# object type (JObject).</param>
-		/// <param name="callbackData">The callback data will contain a call back ID, this id will be used to identify the JS component which has made the request.</param>
-		public void notifyGetGraphicalAssets(string jsonGA, string jsonProd, string callbackData)
-		{
-			void FctAction()
-			{
-				_mPCSCtrl.GetGraphicalAssets(jsonGA, jsonProd, callbackData);
-			}
-
-			if (_mOwnerPCSUserControl.InvokeRequired)
-			{
-				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
-			}
-			else
-			{
-				FctAction();
-			}
-		}
-
 		#region Search catalogs and search products
-
-		/// <summary>
-		/// Notify the app to search catalogs
-		/// PCS Service reference : Advanced search > Search catalogs
-		/// </summary>
-		public void notifySearchCatalogs(string jsonArrCatalog, string callbackData)
-		{
-			void FctAction()
-			{
-				_mPCSCtrl.OnSearchCatalogs(jsonArrCatalog, callbackData);
-			}
-
-			if (_mOwnerPCSUserControl.InvokeRequired)
-			{
-				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
-			}
-			else
-			{
-				FctAction();
-			}
-		}
 
 		/// <summary>
 		/// Notify the app to search products
@@ -756,7 +596,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				_mPCSCtrl.OnSearchProduct(jsonArrProd, callbackData);
+				notifyGetProducts(null, null, null, callbackData, jsonArrProd);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -822,7 +662,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				_mPCSCtrl.OnJSSwitchItemReport(jsonReport, callbackData);
+				HandleSwitchItemReport(callbackData, jsonReport);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -844,7 +684,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				_mPCSCtrl.OnJSSwitchItemCompleted(jsonResultReport, callbackData);
+				NotifySwitchItemCompleted(callbackData, jsonResultReport);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -900,69 +740,6 @@ namespace Zensania.SOLVETRA.PCS
 			}
 		}
 
-		/// <summary>
-		/// Notifies CropNPasteJavascript bridge that synchronization with JSONDocument is completed or nothing was done
-		/// </summary>
-		/// <param name="jsonData">The document passed by the configuration service.</param>
-		/// <param name="callbackData">The callback id.</param>
-		/// <param name="undoTransactionId">Optional undo transaction id copied from any complete <see cref="DocumentChangeStateEvent"/></param>
-		public void notifySynchronizationCompleted(string jsonData, string callbackData, string undoTransactionId)
-		{
-			void FctAction()
-			{
-				// Setting the completion event releases any thread waiting for the synchronization
-				// to finish. It is set before the controller handler runs, so waiters are released
-				// even if OnJSSynchronizationCompleted throws. The IsSet test skips a redundant
-				// Set.
-				if (!_mPCSCtrl._mSyncDocumentCompletedEvent.IsSet)
-					_mPCSCtrl._mSyncDocumentCompletedEvent.Set();
-
-				// The cancel flag is cleared once a synchronization completes, so the next
-				// synchronization does not start out looking cancelled.
-				if (_mPCSCtrl._mCancelSyncDocumentEvent.IsSet)
-					_mPCSCtrl._mCancelSyncDocumentEvent.Reset();
-
-                // This runs after both events are updated, so the handler sees the completed
-                // state.
-                _mPCSCtrl.OnJSSynchronizationCompleted(jsonData, callbackData, undoTransactionId);
-			}
-
-			if (_mOwnerPCSUserControl.InvokeRequired)
-			{
-				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
-			}
-			else
-			{
-				FctAction();
-			}
-		}
-
-        /// <summary>
-        /// Notifies CropNPasteJavascript bridge that a product have been modified in the ProductConfiguration.
-        /// </summary>
-        /// <param name="jsonArrProd">	Array of JSON string representing a list of modified product of type Product (CropNPasteJS\external\global\helpers\Product.js)</param>
-        /// <param name="documentState"> "Unstable" or "Stable"</param>
-        /// <param name="changeType"> Undo = 2, new operation = ChangeType.New = 0</param>
-        /// <param name="undoTransactionId"> if changeType is Undo, give the id of the transaction who was canceled</param>
-        /// <param name="documentId"> Id of document associated to approximative configuration</param>
-        /// <param name="callbackData">The callback id.</param>
-        public void notifyProductConfigured(string jsonArrProd, string documentState, int changeType, string undoTransactionId, string documentId, string callbackData)
-		{
-			void FctAction()
-			{
-				_mPCSCtrl.OnJSProductConfigured(jsonArrProd, documentState, changeType, undoTransactionId, documentId, callbackData);
-			}
-
-			if (_mOwnerPCSUserControl.InvokeRequired)
-			{
-				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
-			}
-			else
-			{
-				FctAction();
-			}
-		}
-
         /// <summary>
         /// Notifies CropNPasteJavascript bridge that determinant attributes have been changed in configuration.
         /// </summary>
@@ -974,32 +751,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				_mPCSCtrl.OnJSConfigurationInformation(docUID, jsonProd, jsonLstInfo, callbackData);
-			}
-
-			if (_mOwnerPCSUserControl.InvokeRequired)
-			{
-				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
-			}
-			else
-			{
-				FctAction();
-			}
-		}
-
-		/// <summary>
-		/// Notifies CropNPasteJavascript bridge that a document have been modified.
-		/// </summary>
-		/// <param name="docUID"> Document UID </param>
-		/// <param name="documentState"> "Unstable" or "Stable"</param>
-		/// <param name="changeSource"> Triggered by Transition, Validation or SwichItem</param>
-		/// <param name="undoTransactionId"> if changeType is Undo, give the id of the transaction who was canceled</param>
-		/// <param name="callbackData">The callback id.</param>
-		public void notifyDocumentStateChanged(string docUID, string documentState, int changeSource, string undoTransactionId, string callbackData)
-		{
-			void FctAction()
-			{
-				_mPCSCtrl.OnDocumentStateChanged(docUID, documentState, changeSource, undoTransactionId, callbackData);
+				ProcessConfigurationInformation(docUID, jsonProd, callbackData, jsonLstInfo);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -1021,7 +773,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				_mPCSCtrl.OnJSHighlightProducts(products);
+				highlightProducts(products);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -1043,7 +795,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				_mPCSCtrl.OnJSUndoRedoCompleted(documentState, callbackData);
+				new be { callbackData = callbackData, documentState = documentState, yq = this }.yr();
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -1092,7 +844,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				_mPCSCtrl.OnJSGetReport(docUID, jsonReport, callbackData);
+				ProcessCallback(docUID, jsonReport, callbackData);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -1118,7 +870,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				_mPCSCtrl.OnJSCreatePreference(preferenceId, callbackData);
+				CreatePreferenceJSCallback(preferenceId, callbackData);
 			}
 			
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -1139,7 +891,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				_mPCSCtrl.OnJSDeletePreference(callbackData);
+				DeletePreferences(callbackData);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -1161,7 +913,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				_mPCSCtrl.OnJSPreferencesGotten(jsonValue, callbackData);
+				SOLVETRA_Preferences(jsonValue, callbackData);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -1182,7 +934,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				_mPCSCtrl.OnJSUpdatePreferences(callbackData);
+				new PreferenceUpdateCallback { callbackData = callbackData, owner = this }._query();
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -1207,7 +959,7 @@ namespace Zensania.SOLVETRA.PCS
 			{ 
 				// Message, value and target list are passed unparsed; the controller decides which
 				// components receive the call.
-				_mPCSCtrl.OnJSComponentsJSCall(message, value, targetComponents); 
+				_mPCSCtrl.notifyComponentsJS(message, value, targetComponents); 
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -1313,7 +1065,7 @@ namespace Zensania.SOLVETRA.PCS
 			{
 				// The view name is passed as the string from the page and is not matched against
 				// the known views here.
-				_mPCSCtrl.EditableElementHasFocus(targetView, editableElemHasFocus);
+				((LoginView)_mPCSCtrl.LoginView).HasEditableElementFocus = editableElemHasFocus;
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)

@@ -227,7 +227,7 @@ namespace Zensania.SOLVETRA.PCS
 
         }
 
-        internal void WriteLine(LogStatus status, string msg, bool force)
+        internal void WriteLine(LogStatus status, string msg, bool force = false)
         {
             var tagSt = string.Empty;
             switch (status)

@@ -64,7 +64,7 @@ namespace Zensania.SOLVETRA.PCS {
             try {
                 // Config is reloaded on every call, even when a cached controller is returned
                 // below.
-                Config = ConfigurationManager.OpenMappedExeConfiguration(configFileMap, ConfigurationUserLevel.None);
+                Config = System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(configFileMap, ConfigurationUserLevel.None);
             } catch (ConfigurationErrorsException) {
                 throw new ApplicationException("Configuration file is broken. In attribute values, did you replace '&' by '&amp;'?");
             }

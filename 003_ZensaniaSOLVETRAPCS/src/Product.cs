@@ -3,7 +3,6 @@ using CefSharp.WinForms;
 using Microsoft.ApplicationInsights;
 using Microsoft.ApplicationInsights.Extensibility;
 using Newtonsoft.Json;
-using SmartPart;
 using System;
 using System.Collections.Generic;
 using System.Reflection;

@@ -1,15 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
-using Zensania.SOLVETRA.Engine.Extensions;
-using Microsoft.CSharp.RuntimeBinder;
-using Zensania.SOLVETRA.Engine;
-using Zensania.SOLVETRA.PCS.DAO;
-using Zensania.SOLVETRA.PCS.DataLayer;
-using Zensania.SOLVETRA.PCS.Logic;
-using Zensania.SOLVETRA.PCS.Tools;
-using Zensania.SOLVETRA.PCS.Workflows;
-using Zensania.SOLVETRA.Tools;
 namespace Zensania.SOLVETRA.PCS
 {
     internal partial class ProductMgr

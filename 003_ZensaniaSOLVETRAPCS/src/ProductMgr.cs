@@ -1,5 +1,6 @@
 using System;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Zensania.SOLVETRA.PCS
 {
@@ -9,6 +10,35 @@ namespace Zensania.SOLVETRA.PCS
 		/// Create Catalog Object from encrypted string
 		/// <param name="jsonCatalog" type="string">encrypted string of objects</param>
 		/// <param name="encrypted" type="bool">used to decrypt the json object</param>
+		/// <summary>
+		/// Reads a product from the page's JSON, or from the {"Product":{…}} form that
+		/// Product.ToJSON writes; null when it can't be read.
+		/// </summary>
+		internal static Product CreateProduct(string jsonProduct, Boolean encrypted = false)
+		{
+			try
+			{
+				if (String.IsNullOrEmpty(jsonProduct))
+				{
+					return null;
+				}
+				if (encrypted)
+				{
+					jsonProduct = Encryption.Decrypt(jsonProduct);
+				}
+				JObject oJson = JObject.Parse(jsonProduct);
+				if (oJson.Count == 1 && oJson[typeof(Product).Name] is JObject wrapped)
+				{
+					oJson = wrapped;
+				}
+				return oJson.ToObject<Product>();
+			}
+			catch (Exception)
+			{
+				return null;
+			}
+		}
+
 		private static CatalogVersion CreateCatalog(string jsonCatalog, Boolean encrypted=false)
         {
 

@@ -218,7 +218,7 @@ namespace Zensania.SOLVETRA.PCS
             var log = jsonReport ?? string.Empty;
             Controller.Logger.WriteLine(LogStatus.Debug, $"[API EVENT] GetReport: {log} Result: {result}", true);
 
-            if (result == ApiCallResult.Failure)
+            if (result == ApiCallResult.Failed)
             {
                 var tempVar = docUID ?? string.Empty;
                 Controller.Logger.WriteLine(LogStatus.Error, $"[API EVENT] GetReport failed! RequestId={transactionId} DocumentUID={tempVar}", true);

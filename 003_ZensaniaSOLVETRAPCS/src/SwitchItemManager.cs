@@ -28,14 +28,14 @@ namespace Zensania.SOLVETRA.PCS
         public PCSUserControl SwitchItemView => View;
 
 
-        private DocumentManager DocumentManager { get; }
+        private ConfigurationManager DocumentManager { get; }
 
         public event PCSEvents.SwitchItemHandler SwitchItemCompleted;
         public event PCSEvents.SwitchItemReportHandler SwitchItemReportCompleted;
 
         public event PCSEvents.ViewReadyHandler SwitchItemViewReady;
 
-        internal SwitchItemManager(PCSController controller, PCSSwitchItemView view, DocumentManager docManager)
+        internal SwitchItemManager(PCSController controller, PCSSwitchItemView view, ConfigurationManager docManager)
             : base(controller, view)
         {
             DocumentManager = docManager;
