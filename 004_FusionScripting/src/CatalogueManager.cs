@@ -29,6 +29,17 @@ namespace Fusion.Scripting
 		/// <include file='doc/LibDoc.xml' path='Doc/CatalogueManager/CloseCatalogue/*' />
         /// <include file='doc/LibDoc.xml' path='Doc/CatalogueManager/Shared/*' />
         /// <param name="catalogue"> The Catalogue object to close.</param>
+		/// <summary>
+		/// Opens a catalogue file with the given access; null when the host can't open it, with the
+		/// host's code in LastError.
+		/// </summary>
+		public unsafe FullCatalogue OpenCatalogue(string fileName, FileAccess access)
+		{
+			CcgSSCatalogue* scriptObj;
+			fLastError = Module1.cgOpenCat(fileName, access, out scriptObj);
+			return (0 == fLastError) ? new FullCatalogue(this, scriptObj) : null;
+		}
+
 		public void CloseCatalogue(Catalogue catalogue)
 		{
 			// A null catalogue is ignored; closing is done by disposing it, which unsubscribes it
@@ -48,9 +59,8 @@ namespace Fusion.Scripting
         {
 			if (null != fDependencies)
             {
-                // The native close and the removal only run when the pointer key is absent; for a
-                // key that is present, nothing is removed.
-                if (!fDependencies.ContainsKey((int)scriptObj))
+                // The native close and the removal run only for a catalogue registered here.
+                if (fDependencies.ContainsKey((int)scriptObj))
                 {
                     if (@object is Catalogue)
                     {

@@ -1,10 +1,6 @@
-using Fusion.Scripting.Effectors;
 using System;
 using System.Collections.Generic;
-using Fusion.Synergy;
-using Fusion.Collections;
 using Fusion;
-using Fusion.Scripting.Tables;
 
 namespace Fusion.Scripting {
 	public unsafe partial class FrontSizeTable : Table, ISubscribable, IDisposable {

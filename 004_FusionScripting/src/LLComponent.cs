@@ -1,10 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Fusion.Synergy;
-using Fusion.Collections;
 using Fusion;
-using Fusion.Scripting.Tables;
-using Fusion.Scripting.Effectors;
 
 namespace Fusion.Scripting {
 	public unsafe partial class LLComponent : LinkList, ISubscribable, IDisposable {

@@ -15,9 +15,17 @@ namespace Fusion.Scripting
         /// </summary>
         protected short fLastError;
         /// <summary>
-        /// Stays null unless a derived class creates it, and then subscriptions are ignored.
+        /// The dependants subscribed to this manager, by native pointer; created by the constructor.
         /// </summary>
         protected Dictionary<int, IDisposable> fDependencies = null;
+
+        private IntPtr fMemInfo;
+
+        protected Manager(IntPtr memInfo)
+        {
+            fMemInfo = memInfo;
+            fDependencies = new Dictionary<int, IDisposable>();
+        }
 
         [global::System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)

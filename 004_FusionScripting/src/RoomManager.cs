@@ -20,9 +20,8 @@ namespace Fusion.Scripting
             if (null != fDependencies)
             {
                 int hash = (int)scriptObj;
-                // As in CatalogueManager, the close path runs only when the key is absent from the
-                // table.
-                if (!fDependencies.ContainsKey(hash))
+                // As in CatalogueManager, the close path runs only for a room registered here.
+                if (fDependencies.ContainsKey(hash))
                 {
                     Room room = @object as Room;
                     if (null != room)

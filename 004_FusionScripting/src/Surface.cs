@@ -1,12 +1,6 @@
-using Fusion.Scripting.Effectors;
 using System;
 using System.Collections.Generic;
-using Fusion.Synergy;
-using Fusion.Collections;
 using Fusion;
-using Fusion.Core.Extensions;
-using Fusion.Windows.Geometry;
-using Fusion.Core.Input;
 
 namespace Fusion.Scripting {
 	public unsafe partial class Surface : ISubscribable, IDisposable {

@@ -1,11 +1,6 @@
-using Fusion.Scripting.Effectors;
 using System;
 using System.Collections.Generic;
-using Fusion.Synergy;
-using Fusion.Collections;
 using Fusion;
-using Fusion.Scripting.Tables;
-using Fusion.Scripting.Assemblies;
 
 namespace Fusion.Scripting {
 	public unsafe partial class UnitNameTable : Table, ISubscribable, IDisposable {

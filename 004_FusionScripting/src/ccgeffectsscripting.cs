@@ -20,10 +20,10 @@ namespace Fusion.Scripting
         /// </summary>
         private ISubscribable fSubscriber;
         /// <summary>
-        /// The base is built with 0L before the native object exists. The real pointer is attached
-        /// later through SetScriptObj.
+        /// The base is built with a null pointer before the native object exists. The real pointer
+        /// is attached later through SetScriptObj.
         /// </summary>
-        public BlockClearingSystem() : base(0L)
+        public BlockClearingSystem() : base((CssObject*)null)
         {
             var b_0 = false;
             try
