@@ -96,6 +96,8 @@ namespace Zensania.SOLVETRA.PCS {
       fTaskMessage = RegisterWindowMessage(kTaskExMessageName);
       fLogPath = logDirPath;
       fTempPath = tempDirPath;
+      base.FormBorderStyle = FormBorderStyle.FixedToolWindow;
+      base.ShowInTaskbar = false;
       UserControl[] controls = {
         ((IContentBrowsable)fControl).ContentView,
         ((IItemSwitchable)fControl).SwitchItemView
@@ -109,8 +111,6 @@ namespace Zensania.SOLVETRA.PCS {
     protected override void OnLoad(EventArgs args) {
       base.OnLoad(args);
       this.Visible = false;
-      base.FormBorderStyle = FormBorderStyle.FixedToolWindow;
-      base.ShowInTaskbar = false;
       PostWindowMessage(ermTaskMessage.StartUp, 0, this.Handle);
       PostWindowMessage(ermTaskMessage.ShowBrowser, 0, ((IContentBrowsable)fControl).ContentView.Handle);
       ((IContentBrowsable)fControl).AddProduct += new PCSEvents.ProductHandler(OnAddProduct);

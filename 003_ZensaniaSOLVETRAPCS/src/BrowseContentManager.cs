@@ -124,7 +124,21 @@ namespace Zensania.SOLVETRA.PCS
         /// </summary>
         /// <param name="dragInfo">Drag information.</param>
         /// <returns>Product on success otherwise null.</returns>
-        private Product GetDraggedProduct(string dragInfo)
+        public event PCSEvents.GraphicalAssetsHandler GraphicalAssetsReceived
+        {
+            add { Controller.ConfigurationManager.GraphicalAssetsCompleted += value; }
+            remove { Controller.ConfigurationManager.GraphicalAssetsCompleted -= value; }
+        }
+
+        /// <summary>
+        /// The graphical-assets request of the configuration manager, sent through this view.
+        /// </summary>
+        public uint GetGraphicalAssets(Product product)
+        {
+            return Controller.ConfigurationManager.GetGraphicalAssets(product, new ShapeSettings(), null, View);
+        }
+
+        public Product GetDraggedProduct(string dragInfo)
         {
             // Check leading prefix if any
             if (!string.IsNullOrEmpty(dragInfo) && dragInfo.StartsWith(Controller.DragDropIdentifier))

@@ -197,17 +197,25 @@ namespace Zensania.SOLVETRA.PCS
                 Controller.Logger.WriteLine(LogStatus.Warning, "A GetGraphicalAssets request has been made on configuration view without been ready! No call done.", false);
                 return 0;
             }
+            return GetGraphicalAssets(product, settings, metricsInfo, View);
+        }
+
+        /// <summary>
+        /// Sends the request through the given view's page.
+        /// </summary>
+        internal uint GetGraphicalAssets(Product product, ShapeSettings settings, MetricsInformation metricsInfo, PCSUserControl view)
+        {
             // The id is taken before the view check, so a request skipped for a missing view still
             // consumes an id.
             uint res = ++_mGraphId;
             try
             {
-                if (View != null)
+                if (view != null)
                 {
                     // The name of the callback method is passed as a string so the page can call
                     // back by that name. Deriving it from the delegate keeps it in step if the
                     // method is renamed.
-                    string fn = ((Action<string, string, string>) View.JSObj.notifyGetGraphicalAssets).Method.Name;
+                    string fn = ((Action<string, string, string>) view.JSObj.notifyGetGraphicalAssets).Method.Name;
                     var requestCfg = new JObject { { "transactionId", res}, { "result", 0 } };
                     // Metrics fields are added only when both a transaction id and a main action
                     // are known. The start is recorded here, and the matching end is recorded in
@@ -257,7 +265,7 @@ namespace Zensania.SOLVETRA.PCS
                         Controller.Logger.WriteLine(LogStatus.Benchmark, string.Format("GetGraphicalAssets|Request|{0}|{1}|{2}", res, product.UUID, dateS.Substring(7, dateS.Length - 7)), false);
                     }
 
-                    View.CallJavascript(js);
+                    view.CallJavascript(js);
                 }
                 else
                 {

@@ -142,6 +142,22 @@ namespace Zensania.SOLVETRA.PCS
         void DragProduct(string dragInfo);
 
         /// <summary>
+        /// Reads a dragged product, with or without the drag-and-drop identifier in front.
+        /// </summary>
+        Product GetDraggedProduct(string dragInfo);
+
+        /// <summary>
+        /// Occurs when the graphical assets asked for through the content view are received.
+        /// </summary>
+        event PCSEvents.GraphicalAssetsHandler GraphicalAssetsReceived;
+
+        /// <summary>
+        /// Asks the content view's page for the graphical assets of a product, with the default
+        /// shape settings; the answer raises GraphicalAssetsReceived.
+        /// </summary>
+        uint GetGraphicalAssets(Product product);
+
+        /// <summary>
         /// Gets the product item types. Not in use. Returned value should not be used.
         /// </summary>
         string GetProductItemTypes();

@@ -51,6 +51,14 @@ namespace Zensania.SOLVETRA.PCS
         /// Graphical asset state. It is used to control the status of requests to download missing graphical data.
         /// </summary>
         public GraphicalAssetState State { get; internal set; }
+        /// <summary>
+        /// Where the shape file can be fetched; its file name names the shape.
+        /// </summary>
+        public string ShapeUrl { get; internal set; }
+        /// <summary>
+        /// The shape file itself in Base64, when the page sends it inline.
+        /// </summary>
+        public string Shape64 { get; internal set; }
 
         #endregion Properties
 
@@ -76,6 +84,8 @@ namespace Zensania.SOLVETRA.PCS
             Shape = dynJson.jsonData.ToString() ?? "";
             ShapeType = shapeType;
             ItemType = dynJson.itemType ?? "";
+            ShapeUrl = dynJson.shapeUrl ?? "";
+            Shape64 = dynJson.shape64 ?? "";
             // Valid is the default state; it is changed only by the shape check at the end.
             State = GraphicalAssetState.Valid;
             Orientation = null;

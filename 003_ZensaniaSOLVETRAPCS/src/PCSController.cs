@@ -17,7 +17,7 @@ using Zensania.SOLVETRA.PCS.Properties;
 
 namespace Zensania.SOLVETRA.PCS
 {
-    internal class PCSController : IPCS, IContentBrowsable, ISwitchable, IConfigurable, IGraphical, ILogin, IReport, IUndoable, IDisposable, IMetrics, IPreferences
+    internal class PCSController : IPCS, IContentBrowsable, ISwitchable, IConfigurable, IGraphical, ILogin, IReport, IUndoable, IDisposable, IMetrics, IPreferences, IItemSwitchable
     {
         #region Constructors
 
@@ -806,6 +806,36 @@ namespace Zensania.SOLVETRA.PCS
         public void DragProduct(string dragInfo)
         {
             _mBrowseContentManager.DragProduct(dragInfo);
+        }
+
+        public Product GetDraggedProduct(string dragInfo)
+        {
+            return _mBrowseContentManager.GetDraggedProduct(dragInfo);
+        }
+
+        public event PCSEvents.GraphicalAssetsHandler GraphicalAssetsReceived
+        {
+            add { _mBrowseContentManager.GraphicalAssetsReceived += value; }
+            remove { _mBrowseContentManager.GraphicalAssetsReceived -= value; }
+        }
+
+        uint IContentBrowsable.GetGraphicalAssets(Product product)
+        {
+            return _mBrowseContentManager.GetGraphicalAssets(product);
+        }
+
+        //IItemSwitchable Members
+
+        UserControl IItemSwitchable.SwitchItemView => _mSwitchItemUserControl;
+
+        void IItemSwitchable.SwitchItems(IList<Product> lstProducts, SwitchMode mode)
+        {
+            _mSwitchItemManager.SwitchItems(lstProducts, mode);
+        }
+
+        IDictionary<CatalogVersion, SwitchItemContextInfo<CatalogVersion>> IItemSwitchable.GetSwitchableCatalogVersions(IList<CatalogVersion> sourceList)
+        {
+            return _mSwitchItemManager.GetSwitchableCatalogVersions(sourceList);
         }
 
         public string GetProductItemTypes()

@@ -21,7 +21,8 @@ namespace Zensania.SOLVETRA.PCS
         /// <summary>
         /// Comparison
         /// </summary>
-        Comparison = 2
+        Comparison = 2,
+        Limited = 3
     }
 
     /// <summary>

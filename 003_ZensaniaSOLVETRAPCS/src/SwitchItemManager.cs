@@ -258,6 +258,57 @@ namespace Zensania.SOLVETRA.PCS
             return requestId;
         }
 
+        /// <summary>
+        /// Sends the products to the switch view's page; its answer through
+        /// notifySwitchItemCompleted gives each product's status and replacement products.
+        /// </summary>
+        internal uint SwitchItems(IList<Product> lstProducts, SwitchMode mode)
+        {
+            if (lstProducts == null)
+                throw new ArgumentNullException(nameof(lstProducts));
+
+            uint requestId = ++_mSwitchApplyId;
+            lock (_mDicProducts)
+            {
+                foreach (Product product in lstProducts)
+                    _mDicProducts[product.SessionId] = product;
+            }
+            JObject jsonData = new JObject()
+            {
+                ["transactionId"] = requestId,
+                ["nbItems"] = lstProducts.Count,
+                ["mode"] = (int)mode,
+                ["result"] = 0
+            };
+            string callbackMethodName = ((Action<string, string>)View.JSObj.notifySwitchItemCompleted).Method.Name;
+            string payload = "[" + string.Join(",", lstProducts.Select(p => p.ToJSON())) + "]";
+            View.CallJavascript(PCS.ConfigAppSettings["JsPCS"].Value + ".applySwitchItem('" + callbackMethodName + "', '" + HttpUtility.UrlEncode(jsonData.ToString(formatting: Formatting.None)) + "', '" + HttpUtility.UrlEncode(payload) + "');");
+            Controller.Logger.WriteLine(LogStatus.Debug, "[API] SwitchItems", true);
+            return requestId;
+        }
+
+        /// <summary>
+        /// Asks the switch view's page, and waits for its answer: for each catalog version in
+        /// order, its status and the versions it can be switched to.
+        /// </summary>
+        internal IDictionary<CatalogVersion, SwitchItemContextInfo<CatalogVersion>> GetSwitchableCatalogVersions(IList<CatalogVersion> sourceList)
+        {
+            if (sourceList == null)
+                throw new ArgumentNullException(nameof(sourceList));
+
+            var res = new Dictionary<CatalogVersion, SwitchItemContextInfo<CatalogVersion>>(new RefComparer<CatalogVersion>());
+            string catalogs = "[" + string.Join(",", sourceList.Select(c => c.ToJSON())) + "]";
+            object answer = View.CallSyncJavascript(PCS.ConfigAppSettings["JsPCS"].Value + ".getSwitchableCatalogVersions('" + HttpUtility.UrlEncode(catalogs) + "');");
+            JArray items = (answer != null) ? JArray.Parse(answer.ToString()) : new JArray();
+            for (int i = 0; i < sourceList.Count && i < items.Count; i++)
+            {
+                var status = (SwitchStatus)items[i].Value<uint>("status");
+                IList<CatalogVersion> versions = ProductMgr.CreateCatalogsList(items[i]["versions"]?.ToString(Formatting.None) ?? "") ?? new List<CatalogVersion>();
+                res[sourceList[i]] = new SwitchItemContextInfo<CatalogVersion>(status, versions);
+            }
+            return res;
+        }
+
         internal void OnJSViewReady(bool ready)
         {
             Controller.Logger.WriteLine(LogStatus.Information, "SwitchItemManager registers to load taxonomy");
@@ -362,6 +413,22 @@ namespace Zensania.SOLVETRA.PCS
                         SwitchSubStatus subStatus = (SwitchSubStatus)Convert.ToUInt32(data.remainingIssues.ToString());
 
                         eventArgs.AddItem(sessionId, new SwitchItemResultInfo(p, subStatus, status));
+
+                        // A product sent by SwitchItems is given back with its status and its
+                        // replacement.
+                        Product source;
+                        lock (_mDicProducts)
+                        {
+                            if (_mDicProducts.TryGetValue(sessionId, out source))
+                                _mDicProducts.Remove(sessionId);
+                        }
+                        if (source != null)
+                        {
+                            var info = new SwitchItemContextInfo<Product>((data.status != null) ? (SwitchStatus)Convert.ToUInt32(data.status.ToString()) : SwitchStatus.Undefined);
+                            if (p != null)
+                                info.Items.Add(p);
+                            eventArgs.AddItem(source, info);
+                        }
                     }
                 }
             }
