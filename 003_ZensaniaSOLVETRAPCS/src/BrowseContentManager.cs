@@ -213,7 +213,7 @@ namespace Zensania.SOLVETRA.PCS
             // event carries null.
             MetricsInformation mi = null;
             if (Controller.MetricsEnabled) 
-                mi = Controller.MetricsMgr.GetLastMetricsInformation(transactionId);
+                mi = Controller.MetricsMgr?.GetLastMetricsInformation(transactionId);
 
             // Subscribers are notified before anything is logged. An exception thrown by a handler
             // therefore skips both log lines.
@@ -226,8 +226,8 @@ namespace Zensania.SOLVETRA.PCS
             if (result == ApiCallResult.Failed)
             {
                 var productCode = product != null ? product.Code : string.Empty;
-                var productName = product != null ? product.Code : string.Empty;
-                var productURL = product != null ? product.Code : string.Empty;
+                var productName = product != null ? product.SessionId : string.Empty;
+                var productURL = product != null ? product.UUID : string.Empty;
                 Controller.Logger.WriteLine(LogStatus.Error, "[API EVENT] AddProduct failed! Product=C:" + productCode + " S:" + productName + " U:" + productURL + " T:" + transactionId, true);
             }
         }
@@ -244,7 +244,7 @@ namespace Zensania.SOLVETRA.PCS
             // event carries null.
             MetricsInformation mi = null;
             if (Controller.MetricsEnabled)
-                mi = Controller.MetricsMgr.GetLastMetricsInformation(transactionId);
+                mi = Controller.MetricsMgr?.GetLastMetricsInformation(transactionId);
 
             // Subscribers are notified before anything is logged. An exception thrown by a handler
             // therefore skips both log lines.
@@ -257,8 +257,8 @@ namespace Zensania.SOLVETRA.PCS
             if (result == ApiCallResult.Failed)
             {
                 var productCode = product != null ? product.Code : string.Empty;
-                var productName = product != null ? product.Code : string.Empty;
-                var productURL = product != null ? product.Code : string.Empty;
+                var productName = product != null ? product.SessionId : string.Empty;
+                var productURL = product != null ? product.UUID : string.Empty;
                 Controller.Logger.WriteLine(LogStatus.Error, "[API EVENT] ReplaceProduct failed! Product=C:" + productCode + " S:" + productName + " U:" + productURL + " T:" + transactionId, true);
             }
         }
@@ -281,8 +281,8 @@ namespace Zensania.SOLVETRA.PCS
             if (result == ApiCallResult.Failed)
             {
                 var productCode = product != null ? product.Code : string.Empty;
-                var productName = product != null ? product.Code : string.Empty;
-                var productURL = product != null ? product.Code : string.Empty;
+                var productName = product != null ? product.SessionId : string.Empty;
+                var productURL = product != null ? product.UUID : string.Empty;
                 Controller.Logger.WriteLine(LogStatus.Error, "[API EVENT] ContentSelection failed! Product=C:" + productCode + " S:" + productName + " U:" + productURL, true);
             }
         }
@@ -348,7 +348,7 @@ namespace Zensania.SOLVETRA.PCS
             SearchProductsCompleted?.Invoke(Controller, new SearchProductEventArgs(transactionId, type, subType, products, result));
 
             var nbProducts = products != null ? products.Count : 0;
-            Controller.Logger.WriteLine(LogStatus.Debug, $"[API EVENT] SearchProducts: {type} {subType} - Number of catalogs: {nbProducts} - Result: {result}", true);
+            Controller.Logger.WriteLine(LogStatus.Debug, $"[API EVENT] SearchProducts: {type} {subType} - Number of products: {nbProducts} - Result: {result}", true);
             if (result == ApiCallResult.Failed)
                 Controller.Logger.WriteLine(LogStatus.Error, $"[API EVENT] SearchProducts failed! TransactionId={transactionId} Type={type} SubType={subType}", true);
         }

@@ -350,7 +350,7 @@ namespace Zensania.SOLVETRA.PCS
                 if (View != null)
                 {
                     string fn = ((Action<string, string, string, string>)View.JSObj.notifyConfigurationInformation).Method.Name;
-                    JObject cfg = new JObject { { "transactionId", res }, { "type", (int)ConfigurationInformationType.Product }, { "result", 0 } };
+                    JObject cfg = new JObject { { "transactionId", res }, { "type", (int)ConfigurationInformationType.Document }, { "result", 0 } };
                     if (Controller.MetricsEnabled)
                     {
                         MetricsInformation mi = metricsInfo ?? Controller.MetricsMgr?.GetTopReferringMetricsInformation("GetConfigurationInformation");

@@ -124,7 +124,7 @@ namespace Zensania.SOLVETRA.PCS
                 defaultUri.Query = parameters.ToString();           // Do not forget to assign Query part while Uri is not updated otherwise...
                 View.BrowseURL(defaultUri.ToString(), true);
 
-                Logger.WriteLine(LogStatus.Debug, "[API] BrowseContent", true);
+                Logger.WriteLine(LogStatus.Debug, "[API] BrowseLogin", true);
             }
             catch (Exception ex)
             {
@@ -173,7 +173,7 @@ namespace Zensania.SOLVETRA.PCS
                 defaultUri.Query = parameters.ToString();           // Do not forget to assign Query part while Uri is not updated otherwise...
                 View.BrowseURL(defaultUri.ToString(), true);
 
-                Logger.WriteLine(LogStatus.Debug, "[API] BrowseContent", true);
+                Logger.WriteLine(LogStatus.Debug, "[API] BrowseAccountInformation", true);
             }
             catch (Exception ex)
             {

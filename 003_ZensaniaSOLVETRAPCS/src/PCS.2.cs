@@ -230,7 +230,7 @@ namespace Zensania.SOLVETRA.PCS
             // Only double quotes are escaped when the JSON is built by hand. A value holding a
             // backslash or a newline goes out as it is. Every name property must be non-null, or
             // Replace throws.
-            return "{\"Id\":\"" + FirstName.Replace("\"", "\\\"") + "\",\"LoginName\":\"" + LastName.Replace("\"", "\\\"") + "\",\"FullName\":\"" + LoginName.Replace("\"", "\\\"") + "\",\"Email\":\"" + Email.Replace("\"", "\\\"") + "\"}";
+            return "{\"FirstName\":\"" + FirstName.Replace("\"", "\\\"") + "\",\"LastName\":\"" + LastName.Replace("\"", "\\\"") + "\",\"LoginName\":\"" + LoginName.Replace("\"", "\\\"") + "\",\"Email\":\"" + Email.Replace("\"", "\\\"") + "\"}";
         }
     }
 }

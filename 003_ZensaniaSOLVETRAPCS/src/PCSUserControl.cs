@@ -327,6 +327,7 @@ namespace Zensania.SOLVETRA.PCS
 
                 // The JavaScript object is registered when the handle is created, before the first
                 // page load, so pages can reach it from the start.
+                JSObj = new JSCallbackToCS(this, _mCtrl);
                 _webView.HandleCreated += _webView_OnBrowserHandleCreated;
 
                 if (PCS.ConfigAppSettings["LogJSConsole"] != null && Convert.ToBoolean(PCS.ConfigAppSettings["LogJSConsole"].Value))
@@ -337,6 +338,8 @@ namespace Zensania.SOLVETRA.PCS
                 _webView.IsBrowserInitializedChanged += _webView_IsBrowserInitializedChanged;
 
                 _webView.LoadError += _webView_LoadError;
+
+                _webView.FrameLoadEnd += _webView_FrameLoadEnd;
 
                 this.Disposed += _webView_TabUserControlDisposed;
             }
@@ -349,7 +352,6 @@ namespace Zensania.SOLVETRA.PCS
 
         void _webView_OnBrowserHandleCreated(object sender, EventArgs e)
         {
-            JSObj = new JSCallbackToCS(this, _mCtrl);
             _webView.RegisterJsObject(PCS.ConfigAppSettings["JSCallbackObj"].Value, JSObj);
         }
 
@@ -460,7 +462,6 @@ namespace Zensania.SOLVETRA.PCS
 
         /// <summary>
         /// Unhooks the browser events and disposes the browser when this control is disposed.
-        /// FrameLoadEnd is never subscribed, so it is not unhooked here.
         /// </summary>
         void _webView_TabUserControlDisposed(object sender, EventArgs e)
         {
@@ -470,6 +471,7 @@ namespace Zensania.SOLVETRA.PCS
             _webView.ConsoleMessage -= _webView_ConsoleMessage;
             _webView.IsBrowserInitializedChanged -= _webView_IsBrowserInitializedChanged;
             _webView.LoadError -= _webView_LoadError;
+            _webView.FrameLoadEnd -= _webView_FrameLoadEnd;
             _webView.Dispose();
 		}
         #endregion

@@ -350,7 +350,7 @@ namespace Zensania.SOLVETRA.PCS
                         var itemIdentifiers = new List<string>();
                         bool hasChildIssue = false;
                         if (data.hasChildIssue != null)
-                            hasChildIssue = data.hasChildIssue.ToString() == "true";
+                            hasChildIssue = Convert.ToBoolean(data.hasChildIssue.ToString());
                         foreach (var itemRevision in data.itemIdentifiers)
                         {
                             itemIdentifiers.Add(itemRevision.ToString());

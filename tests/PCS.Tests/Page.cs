@@ -38,17 +38,23 @@ namespace PCS.Tests
             lock (Calls) { return Calls.LastOrDefault(c => c.Item2 == fn)?.Item3; }
         }
 
-        /// <summary>The callback object that the view registered under the configured name.</summary>
-        internal static object JsObject(PCSUserControl view)
-        {
-            var browser = view.Controls.OfType<ChromiumWebBrowser>().Single();
-            return browser.JsObjects[Zensania.SOLVETRA.PCS.PCS.ConfigAppSettings["JSCallbackObj"].Value];
-        }
-
         /// <summary>Calls a callback of the view's registered object by its JS name.</summary>
         internal static object Call(PCSUserControl view, string callback, params object[] args)
         {
-            var obj = JsObject(view);
+            return Call(view.Controls.OfType<ChromiumWebBrowser>().Single(), callback, args);
+        }
+
+        /// <summary>Answers the last call of fn through the callback of the page that got it.</summary>
+        internal object Reply(string fn, string callback, params object[] args)
+        {
+            ChromiumWebBrowser browser;
+            lock (Calls) { browser = Calls.Last(c => c.Item2 == fn).Item1; }
+            return Call(browser, callback, args);
+        }
+
+        private static object Call(ChromiumWebBrowser browser, string callback, object[] args)
+        {
+            var obj = browser.JsObjects[Zensania.SOLVETRA.PCS.PCS.ConfigAppSettings["JSCallbackObj"].Value];
             var method = obj.GetType().GetMethod(callback, BindingFlags.Public | BindingFlags.Instance);
             return method.Invoke(obj, args);
         }

@@ -1,0 +1,67 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+using Zensania.SOLVETRA.PCS;
+
+namespace PCS.Tests
+{
+    public class ContentTests : IClassFixture<PcsFixture>
+    {
+        private readonly PcsFixture f;
+
+        public ContentTests(PcsFixture fixture)
+        {
+            f = fixture;
+        }
+
+        [Fact]
+        public void TheContentPageRaisesProductEvents()
+        {
+            var events = new List<string>();
+            f.Ctrl.AddProduct += (s, e) => events.Add("add " + e.ProductInfo?.Code + " " + e.IsDrag);
+            f.Ctrl.ReplaceProduct += (s, e) => events.Add("replace " + e.ProductInfo.Code);
+            f.Ctrl.ContentSelection += (s, e) => events.Add("select " + e.ProductInfo.Code);
+
+            f.Ctrl.BrowseContent();
+            Assert.StartsWith("http://127.0.0.1:8080/pcs/index.html?view=pos&locale=fr-fr&", f.Ctrl.ContentView.Address);
+            Assert.Contains("postype=Default", f.Ctrl.ContentView.Address);
+
+            Page.Call(f.Ctrl.ContentView, "notifyForAddProduct", "{\"result\":1}", PcsFixture.ProductJson);
+            Page.Call(f.Ctrl.ContentView, "notifyForReplaceProduct", "{\"result\":1}", PcsFixture.ProductJson);
+            Page.Call(f.Ctrl.ContentView, "notifyContentSelection", "{\"result\":1}", PcsFixture.ProductJson);
+            f.Ctrl.DragProduct(f.Ctrl.DragDropIdentifier + Encryption.Encrypt(PcsFixture.ProductJson));
+            f.Ctrl.DragProduct(f.Ctrl.DragDropIdentifier + "not encrypted");
+
+            Assert.Equal(new[] { "add P1 False", "replace P1", "select P1", "add P1 True", "add  True" }, events);
+            Assert.NotNull(f.Page.Last("publishDragDropAnalytics"));
+        }
+
+        [Fact]
+        public void SearchesAreAnsweredThroughTheirEvents()
+        {
+            IList<Product> products = null;
+            IList<CatalogVersion> catalogs = null;
+            f.Ctrl.SearchProductsCompleted += (s, e) => products = e.Products;
+            f.Ctrl.SearchCatalogsCompleted += (s, e) => catalogs = e.Catalogs;
+            var catalog = new CatalogVersion { Code = "CAT", Version = "3", Status = CatalogAvailabilityStatuses.Activated, Company = new CompanyInfo { Code = "CO" } };
+            var request = new SearchRequest(ProductType.Backsplash, new List<CatalogVersion> { catalog });
+
+            f.Ctrl.BrowseContent();
+            Assert.NotEqual(0u, f.Ctrl.SearchProducts(request));
+            var call = f.Page.Last("getProductsByType");
+            Assert.Equal("100", call[3]);
+            Assert.Contains("\"Version\":\"3\"", call[4]);
+            f.Page.Reply("getProductsByType", call[0], "[" + PcsFixture.ProductJson + "]", f.Answered("getProductsByType", 1));
+            Assert.Equal("P1", products.Single().Code);
+
+            f.Ctrl.SearchCatalogs(request);
+            call = f.Page.Last("getCatalogsByProductType");
+            f.Page.Reply("getCatalogsByProductType", call[0], f.Answered("getCatalogsByProductType", 1), call[4]);
+            Assert.Equal(CatalogAvailabilityStatuses.Activated, catalogs.Single().Status);
+
+            f.Page.Answer = (fn, args) => fn == "getNativeProductItemTypes" ? "[\"UNIT\"]" : null;
+            Assert.Equal("[\"UNIT\"]", f.Ctrl.GetProductItemTypes());
+        }
+    }
+}
