@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using CefSharp;
 using Xunit;
 using Zensania.SOLVETRA.PCS;
 
@@ -12,17 +13,43 @@ namespace PCS.Tests
         {
             var logDir = Path.Combine(Path.GetTempPath(), "pcs-start-" + Guid.NewGuid());
             var pcs = Zensania.SOLVETRA.PCS.PCS.GetPCS(POSTypeEnum.Default, new Version(1, 2), "en-US", logDir, "pcs.config");
-            try
-            {
-                Assert.IsAssignableFrom<IContentBrowsable>(pcs);
-                Assert.Same(pcs, Zensania.SOLVETRA.PCS.PCS.GetPCS(POSTypeEnum.Default, new Version(1, 2), "en-US", logDir, "pcs.config"));
-            }
-            finally
-            {
-                pcs.ShutDown();
-                pcs.Dispose();
-            }
-            Assert.Contains("Locale", File.ReadAllText(Path.Combine(logDir, "_pcs.log")));
+            var content = ((IContentBrowsable)pcs).ContentView;
+            Assert.Same(pcs, Zensania.SOLVETRA.PCS.PCS.GetPCS(POSTypeEnum.Default, new Version(1, 2), "en-US", logDir, "pcs.config"));
+            Assert.True(Cef.IsInitialized);
+
+            pcs.ShutDown();
+            Assert.False(Cef.IsInitialized);
+            pcs.Dispose();
+            Assert.True(content.IsDisposed);
+            Assert.Contains("PCS object was loaded successfully", File.ReadAllText(Path.Combine(logDir, "_pcs.log")));
+        }
+
+        [Fact]
+        public void AMissingOrBrokenConfigurationIsRefused()
+        {
+            Assert.Throws<ApplicationException>(() => Zensania.SOLVETRA.PCS.PCS.GetPCS(POSTypeEnum.Default, new Version(1, 2), "en-US", "", "missing.config"));
+            var broken = Path.GetTempFileName();
+            File.WriteAllText(broken, "<configuration><appSettings><add key=\"BaseURL\" value=\"http://127.0.0.1/?a=1&b=2\" /></appSettings></configuration>");
+            Assert.Throws<ApplicationException>(() => Zensania.SOLVETRA.PCS.PCS.GetPCS(POSTypeEnum.Default, new Version(1, 2), "en-US", "", broken));
+        }
+
+        [Fact]
+        public void TheLogBuffersItsLinesAndRotatesABigFile()
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllBytes(path, new byte[1024 * 1024 + 1]);
+            var log = new Log(2, true, false, 1);
+            Assert.True(log.Open(path));
+            Assert.Equal(1024 * 1024 + 1, new FileInfo(path + ".bak").Length);
+
+            log.WriteLine(LogStatus.Warning, "first");
+            Assert.Equal("\n\n", File.ReadAllText(path));
+            log.WriteLine(LogStatus.Debug, "dropped");
+            log.WriteLine(LogStatus.Error, "second");
+            var lines = File.ReadAllLines(path);
+            Assert.Equal(4, lines.Length);
+            Assert.EndsWith("first", lines[2]);
+            Assert.EndsWith("second", lines[3]);
         }
     }
 }
