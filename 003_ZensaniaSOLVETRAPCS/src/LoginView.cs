@@ -15,7 +15,7 @@ namespace Zensania.SOLVETRA.PCS {
         internal LoginView(PCSController pcsCtrl, string browserCachePath) : base(pcsCtrl, browserCachePath) {
 
             this.Mode = LoginViewMode.Undefined;
-            // Starts as true; the code here never changes it.
+            // Starts as true until the page reports where the focus is.
             this.HasEditableElementFocus = true;
             this.Name = "Login";
         }
