@@ -227,6 +227,14 @@ namespace Zensania.SOLVETRA.PCS
 
         }
 
+        /// <summary>
+        /// The tags are formats such as "INFORMATION : {0}"; a tag with no placeholder is a prefix.
+        /// </summary>
+        private static string Tagged(string tag, string text)
+        {
+            return tag.Contains("{0}") ? string.Format(tag, text) : tag + text;
+        }
+
         internal void WriteLine(LogStatus status, string msg, bool force = false)
         {
             var tagSt = string.Empty;
@@ -267,14 +275,14 @@ namespace Zensania.SOLVETRA.PCS
             {
                 // With timestamp
                 var timestamp = DateTime.Now.ToString("MM/dd/yyyy HH:mm:ss:fff");
-                var log_line = string.Format("{0}{1} - {2}", tagSt, timestamp, msg);
+                var log_line = Tagged(tagSt, string.Format("{0} - {1}", timestamp, msg));
                 WriteLine(log_line, force);
                 return;
             }
 
             // No timestamp (but with tag) :
             {
-                var log_line = string.Format("{0}{1}", tagSt, msg);
+                var log_line = Tagged(tagSt, msg);
                 WriteLine(log_line, force);
             }
 

@@ -48,8 +48,8 @@ namespace PCS.Tests
             log.WriteLine(LogStatus.Error, "second");
             var lines = File.ReadAllLines(path);
             Assert.Equal(4, lines.Length);
-            Assert.EndsWith("first", lines[2]);
-            Assert.EndsWith("second", lines[3]);
+            Assert.Equal("WARNING : first", lines[2]);
+            Assert.Equal("ERROR : second", lines[3]);
         }
     }
 }

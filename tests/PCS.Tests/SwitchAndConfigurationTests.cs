@@ -70,6 +70,10 @@ namespace PCS.Tests
             f.Page.Reply("synchronizeProducts", "notifySynchronizationCompleted", f.Answered("synchronizeProducts", 1), "u1",
                 "{\"Update\":{\"Products\":[" + PcsFixture.ProductJson + "]}}");
 
+            f.Ctrl.SynchronizeDocument(SynchronizeDocumentType.Opening, "doc1", new List<Product>(), Encryption.Encrypt("state"));
+            f.Page.Reply("synchronizeDocument", "notifySynchronizationCompleted", f.Answered("synchronizeDocument", 1), "",
+                "{\"Open\":true,\"Products\":[" + PcsFixture.ProductJson + "]}");
+
             f.Ctrl.GetGraphicalAssets(product, new ShapeSettings());
             f.Page.Reply("getGraphicalAssetsAsync", "notifyGetGraphicalAssets", PcsFixture.ProductJson, f.Answered("getGraphicalAssetsAsync", 1),
                 "{\"geometries\":{\"2DTop\":[{\"id\":1,\"jsonData\":\"x\",\"pos\":{\"x\":1,\"y\":2,\"z\":3}}]}}");
@@ -77,7 +81,7 @@ namespace PCS.Tests
             f.Ctrl.Undo("u1");
             f.Page.Reply("undo", "notifyUndoRedoCompleted", "state", f.Answered("undo", 1));
 
-            Assert.Equal(new[] { "info Success", "sync Product P1", "assets 1 P1", "undo state" }, events);
+            Assert.Equal(new[] { "info Success", "sync Product P1", "sync Document P1", "assets 1 P1", "undo state" }, events);
         }
 
         [Fact]
