@@ -407,8 +407,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				// Manual and automatic logins share one handler and differ only by the mode
-				// passed.
+				// Manual and automatic logins each have their own handler.
 				UserLoggedIn(jsonUser);
 			}
 
@@ -451,8 +450,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				// Manual and automatic sign-outs share one handler and differ only by the mode
-				// passed.
+				// Manual and automatic sign-outs each have their own handler.
 				UserLoggedOut(jsonUser);
 			}
 
