@@ -26,6 +26,15 @@ namespace PCS.Tests
             f.Ctrl.BrowseContent();
             Assert.StartsWith("http://127.0.0.1:8080/pcs/index.html?view=pos&locale=fr-fr&", f.Ctrl.ContentView.Address);
             Assert.Contains("postype=Default", f.Ctrl.ContentView.Address);
+            Assert.False(f.Ctrl.ContentView.PanelWait.Visible);
+
+            // The page's browseContent, from the page's thread, shows the loaded page rather than reloading it.
+            Page.Call(f.Ctrl.ContentView, "notifyJSViewLoaded", "pos");
+            Assert.True(Page.WaitFor(() => f.Ctrl.ContentView.Loaded));
+            f.Ctrl.ContentView.PanelWait.Visible = true;
+            System.Threading.Tasks.Task.Run(() => Page.Call(f.Ctrl.ContentView, "browseContent"));
+            Assert.True(Page.WaitFor(() => !f.Ctrl.ContentView.PanelWait.Visible));
+            Assert.True(f.Ctrl.ContentView.Loaded);
 
             Page.Call(f.Ctrl.ContentView, "notifyForAddProduct", "{\"result\":1}", PcsFixture.ProductJson);
             Page.Call(f.Ctrl.ContentView, "notifyForReplaceProduct", "{\"result\":1}", PcsFixture.ProductJson);
