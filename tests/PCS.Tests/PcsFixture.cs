@@ -40,6 +40,9 @@ namespace PCS.Tests
 
         public void Dispose()
         {
+            // A content view that reported ready loads the metrics manager through a timer, which
+            // ends before the views go.
+            Page.WaitFor(() => !Ctrl.ContentView.Ready || Ctrl.MetricsMgr != null);
             Ctrl.ShutDown();
             Ctrl.Dispose();
             Page.Dispose();
