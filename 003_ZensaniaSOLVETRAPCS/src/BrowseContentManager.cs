@@ -119,11 +119,6 @@ namespace Zensania.SOLVETRA.PCS
 
         #region Editor links
 
-        /// <summary>
-        /// Get Product from Drag.
-        /// </summary>
-        /// <param name="dragInfo">Drag information.</param>
-        /// <returns>Product on success otherwise null.</returns>
         public event PCSEvents.GraphicalAssetsHandler GraphicalAssetsReceived
         {
             add { Controller.ConfigurationManager.GraphicalAssetsCompleted += value; }
@@ -138,6 +133,11 @@ namespace Zensania.SOLVETRA.PCS
             return Controller.ConfigurationManager.GetGraphicalAssets(product, new ShapeSettings(), null, View);
         }
 
+        /// <summary>
+        /// Get Product from Drag.
+        /// </summary>
+        /// <param name="dragInfo">Drag information.</param>
+        /// <returns>Product on success otherwise null.</returns>
         public Product GetDraggedProduct(string dragInfo)
         {
             // Check leading prefix if any

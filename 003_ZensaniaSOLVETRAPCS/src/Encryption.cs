@@ -15,13 +15,19 @@ namespace Zensania.SOLVETRA.PCS
 
         internal static string Encrypt(string text)
         {
-            if (text == null) { return null; }
+            if (text == null)
+            {
+                return null;
+            }
             return Convert.ToBase64String(Transform(Encoding.UTF8.GetBytes(text), true));
         }
 
         internal static string Decrypt(string text)
         {
-            if (text == null) { return null; }
+            if (text == null)
+            {
+                return null;
+            }
             return Encoding.UTF8.GetString(Transform(Convert.FromBase64String(text), false));
         }
 

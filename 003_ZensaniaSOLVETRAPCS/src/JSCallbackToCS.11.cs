@@ -16,7 +16,7 @@ namespace Zensania.SOLVETRA.PCS
         /// Parses the page's callback JSON and always reports the outcome to the configuration
         /// manager, even when parsing fails, so the synchronization never stays unacknowledged.
         /// </summary>
-        public void notifySynchronizationCompleted(string callbackData, string undoTransactionId, string jsonData)
+        private void NotifySynchronizationCompleted(string callbackData, string undoTransactionId, string jsonData)
         {
             ApiCallResult callResult = ApiCallResult.Failed;
             // The string "0" is converted to group ID 0 when the callback carries no transactionId

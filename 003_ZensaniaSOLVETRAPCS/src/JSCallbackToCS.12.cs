@@ -9,7 +9,7 @@ namespace Zensania.SOLVETRA.PCS
     {
         #region JSCallToCSharpMethods
 
-        public void notifyProductConfigured(string callbackData, string jsonArrProd, string documentState, int changeType, 
+        private void notifyProductConfigured(string callbackData, string jsonArrProd, string documentState, int changeType, 
             string undoTransactionId, string documentId)
         {
             // These start at their failure defaults so that the finally block always has values to
@@ -26,9 +26,8 @@ namespace Zensania.SOLVETRA.PCS
 
                 if (jsonObj != null)
                 {
-                    // A missing "result" becomes the
-                    // string "1" before Convert.ToInt32, so the call result comes from the payload
-                    // and not from the Failed initial value.
+                    // A missing "result" becomes the string "1" before Convert.ToInt32, so the call
+                    // result comes from the payload and not from the Failed initial value.
                     callResult = (ApiCallResult)Convert.ToInt32((jsonObj.result ?? 1.ToString()).ToString());
                     productConstraintMetricID = jsonObj.transactionIdMetrics ?? null;
                 }

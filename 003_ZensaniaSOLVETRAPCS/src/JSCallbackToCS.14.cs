@@ -12,7 +12,7 @@ namespace Zensania.SOLVETRA.PCS
         /// Called from the embedded page. The configuration manager is notified exactly once per
         /// call, whether parsing succeeds or throws, so it never waits on a lost callback.
         /// </summary>
-        public void notifyDocumentStateChanged(string callbackData, string docUID, string documentState, int changeSource, string undoTransactionId)
+        private void notifyDocumentStateChanged(string callbackData, string docUID, string documentState, int changeSource, string undoTransactionId)
         {
             ApiCallResult result = ApiCallResult.Failed;
             try

@@ -11,7 +11,7 @@ namespace Zensania.SOLVETRA.PCS
         /// Called by the embedded page. Reports the parsed profiles and result to the login manager
         /// exactly once, even when parsing fails.
         /// </summary>
-        public void notifyDynamicProfiles(string callbackData, string dynamicProfiles)
+        private void NotifyDynamicProfiles(string callbackData, string dynamicProfiles)
         {
             var apiResult = ApiCallResult.Failed;
             Dictionary<string, string> profilesDictionary = null;

@@ -21,7 +21,7 @@ namespace Zensania.SOLVETRA.PCS
         /// </summary>
         /// <param name="callbackData"></param>
         /// <param name="jsonObj"></param>
-        public void notifyContentSelection(string callbackData, string jsonObj)
+        private void NotifyContentSelection(string callbackData, string jsonObj)
         {
             // Starts as Failed so that any exception before the code is read still reports failure
             // to the content manager.
@@ -76,7 +76,7 @@ namespace Zensania.SOLVETRA.PCS
         /// </summary>
         /// <param name="callbackData"></param>
         /// <param name="jsonObj"></param>
-        public void notifyForAddProduct(string callbackData, string jsonObj)
+        private void NotifyForAddProduct(string callbackData, string jsonObj)
         {
             // The same pattern as notifyContentSelection: the result defaults to Failed and is
             // always handed to the manager from finally.
@@ -124,7 +124,7 @@ namespace Zensania.SOLVETRA.PCS
         /// </summary>
         /// <param name="callbackData"></param>
         /// <param name="jsonObj"></param>
-        public void notifyForReplaceProduct(string callbackData, string jsonObj)
+        private void NotifyForReplaceProduct(string callbackData, string jsonObj)
         {
             // This mirrors notifyForAddProduct step for step. It differs only in which manager
             // method is notified and in the log text.

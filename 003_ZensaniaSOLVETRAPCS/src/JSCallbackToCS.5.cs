@@ -18,7 +18,7 @@ namespace Zensania.SOLVETRA.PCS
         /// from the finally block, even when parsing fails, so the caller always gets a transaction
         /// id and result code.
         /// </summary>
-        public void notifyGetGraphicalAssets(string jsonProd, string callbackData, string jsonGA)
+        internal void NotifyGetGraphicalAssets(string jsonProd, string callbackData, string jsonGA)
         {
             ApiCallResult returnCode = ApiCallResult.Failed;
             uint transactionId = 0;

@@ -18,7 +18,7 @@ namespace Zensania.SOLVETRA.PCS
         /// then always notifies BrowseContentManager, even after a failure, so the page search gets
         /// an answer.
         /// </summary>
-        public void notifySearchCatalogs(string callbackData, string jsonArrCatalog)
+        internal void NotifySearchCatalogs(string callbackData, string jsonArrCatalog)
         {
             string transactionId = "0";
             string transactionIdMetrics = null;

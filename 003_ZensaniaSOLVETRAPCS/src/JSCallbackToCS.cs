@@ -486,6 +486,27 @@ namespace Zensania.SOLVETRA.PCS
 		}
 
 		/// <summary>
+		/// Returns the discovered dynamic customer side profiles in an array of JSON strings.
+		/// </summary>
+		public void notifyDynamicProfiles(string dynamicProfiles, string callbackData)
+		{
+
+			void FctAction()
+			{
+				NotifyDynamicProfiles(callbackData, dynamicProfiles);
+			}
+
+			if (_mOwnerPCSUserControl.InvokeRequired)
+			{
+				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
+			}
+			else
+			{
+				FctAction();
+			}
+		}
+
+		/// <summary>
 		/// Notify from CropNPasteJavascript native bridge on manual session renewal progress
 		/// </summary>
 		public void notifyManualSessionRenewalRequest() 
@@ -584,7 +605,126 @@ namespace Zensania.SOLVETRA.PCS
 			}
 		}
 
+		/// <summary>
+		/// Notifies CropNPasteJavascript bridge that a content customer side has been selected
+		/// </summary>
+		/// <param name="jsonObj">The content selected.</param>
+		/// <param name="callbackData">The callback id.</param>
+		public void notifyContentSelection(string jsonObj, string callbackData)
+		{
+			void FctAction()
+			{
+				NotifyContentSelection(callbackData, jsonObj);
+			}
+
+			if (_mOwnerPCSUserControl.InvokeRequired)
+			{
+				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
+			}
+			else
+			{
+				FctAction();
+			}
+		}
+
+		/// <summary>
+		/// Notify the app if an add product has been selected
+		/// When from content components
+		/// PCS Service reference : Content List
+		/// </summary>
+		/// <param name="jsonObj">Contains the product which is already converted into a Product C# object type (JObject).</param>
+		/// <param name="callbackData">The callback data will contain a call back ID, this id will be used to identify the JS component which has made the request.</param>
+		public void notifyForAddProduct(string jsonObj, string callbackData)
+		{
+			void FctAction()
+			{
+				// The browse content manager receives it, so this entry point always reports
+				// additions from the content list.
+				NotifyForAddProduct(callbackData, jsonObj);
+			}
+
+			if (_mOwnerPCSUserControl.InvokeRequired)
+			{
+				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
+			}
+			else
+			{
+				FctAction();
+			}
+		}
+
+		/// <summary>
+		/// Notify the app if a product has be chosen to replace this one.
+		/// When from content components
+		/// PCS Service reference : Content List
+		/// </summary>
+		/// <param name="jsonObj">Contains the product which is already converted into a Product C# object type (JObject).</param>
+		/// <param name="callbackData">The callback data will contain a call back ID, this id will be used to identify the JS component which has made the request.</param>
+		public void notifyForReplaceProduct(string jsonObj, string callbackData)
+		{
+
+			void FctAction()
+			{
+				// Reported from the content list, like notifyForAddProduct.
+				NotifyForReplaceProduct(callbackData, jsonObj);
+			}
+
+			if (_mOwnerPCSUserControl.InvokeRequired)
+			{
+				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
+			}
+			else
+			{
+				FctAction();
+			}
+		}
+
+		/// <summary>
+		/// Notify the app if a graphical asset has been selected
+		/// PCS Service Reference : product configuration view / product configuration events
+		/// </summary>
+		/// <param name="jsonGA"></param>
+		/// <param name="jsonProd">Contains the product which is already converted into a Product C# object type (JObject).</param>
+		/// <param name="callbackData">The callback data will contain a call back ID, this id will be used to identify the JS component which has made the request.</param>
+		public void notifyGetGraphicalAssets(string jsonGA, string jsonProd, string callbackData)
+		{
+			void FctAction()
+			{
+				NotifyGetGraphicalAssets(jsonProd, callbackData, jsonGA);
+			}
+
+			if (_mOwnerPCSUserControl.InvokeRequired)
+			{
+				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
+			}
+			else
+			{
+				FctAction();
+			}
+		}
+
 		#region Search catalogs and search products
+
+		/// <summary>
+		/// Notify the app to search catalogs
+		/// PCS Service reference : Advanced search > Search catalogs
+		/// </summary>
+		public void notifySearchCatalogs(string jsonArrCatalog, string callbackData)
+		{
+			void FctAction()
+			{
+				NotifySearchCatalogs(callbackData, jsonArrCatalog);
+			}
+
+			if (_mOwnerPCSUserControl.InvokeRequired)
+			{
+				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
+			}
+			else
+			{
+				FctAction();
+			}
+		}
 
 		/// <summary>
 		/// Notify the app to search products
@@ -738,6 +878,55 @@ namespace Zensania.SOLVETRA.PCS
 			}
 		}
 
+		/// <summary>
+		/// Notifies CropNPasteJavascript bridge that synchronization with JSONDocument is completed or nothing was done
+		/// </summary>
+		/// <param name="jsonData">The document passed by the configuration service.</param>
+		/// <param name="callbackData">The callback id.</param>
+		/// <param name="undoTransactionId">Optional undo transaction id copied from any complete <see cref="DocumentChangeStateEvent"/></param>
+		public void notifySynchronizationCompleted(string jsonData, string callbackData, string undoTransactionId)
+		{
+			void FctAction()
+			{
+                NotifySynchronizationCompleted(callbackData, undoTransactionId, jsonData);
+			}
+
+			if (_mOwnerPCSUserControl.InvokeRequired)
+			{
+				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
+			}
+			else
+			{
+				FctAction();
+			}
+		}
+
+        /// <summary>
+        /// Notifies CropNPasteJavascript bridge that a product have been modified in the ProductConfiguration.
+        /// </summary>
+        /// <param name="jsonArrProd">	Array of JSON string representing a list of modified product of type Product (CropNPasteJS\external\global\helpers\Product.js)</param>
+        /// <param name="documentState"> "Unstable" or "Stable"</param>
+        /// <param name="changeType"> Undo = 2, new operation = ChangeType.New = 0</param>
+        /// <param name="undoTransactionId"> if changeType is Undo, give the id of the transaction who was canceled</param>
+        /// <param name="documentId"> Id of document associated to approximative configuration</param>
+        /// <param name="callbackData">The callback id.</param>
+        public void notifyProductConfigured(string jsonArrProd, string documentState, int changeType, string undoTransactionId, string documentId, string callbackData)
+		{
+			void FctAction()
+			{
+				notifyProductConfigured(callbackData, jsonArrProd, documentState, changeType, undoTransactionId, documentId);
+			}
+
+			if (_mOwnerPCSUserControl.InvokeRequired)
+			{
+				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
+			}
+			else
+			{
+				FctAction();
+			}
+		}
+
         /// <summary>
         /// Notifies CropNPasteJavascript bridge that determinant attributes have been changed in configuration.
         /// </summary>
@@ -750,6 +939,31 @@ namespace Zensania.SOLVETRA.PCS
 			void FctAction()
 			{
 				ProcessConfigurationInformation(docUID, jsonProd, callbackData, jsonLstInfo);
+			}
+
+			if (_mOwnerPCSUserControl.InvokeRequired)
+			{
+				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
+			}
+			else
+			{
+				FctAction();
+			}
+		}
+
+		/// <summary>
+		/// Notifies CropNPasteJavascript bridge that a document have been modified.
+		/// </summary>
+		/// <param name="docUID"> Document UID </param>
+		/// <param name="documentState"> "Unstable" or "Stable"</param>
+		/// <param name="changeSource"> Triggered by Transition, Validation or SwichItem</param>
+		/// <param name="undoTransactionId"> if changeType is Undo, give the id of the transaction who was canceled</param>
+		/// <param name="callbackData">The callback id.</param>
+		public void notifyDocumentStateChanged(string docUID, string documentState, int changeSource, string undoTransactionId, string callbackData)
+		{
+			void FctAction()
+			{
+				notifyDocumentStateChanged(callbackData, docUID, documentState, changeSource, undoTransactionId);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -1063,7 +1277,7 @@ namespace Zensania.SOLVETRA.PCS
 			{
 				// The view name is passed as the string from the page and is not matched against
 				// the known views here.
-				((LoginView)_mPCSCtrl.LoginView).HasEditableElementFocus = editableElemHasFocus;
+				_mPCSCtrl.EditableElementHasFocus(targetView, editableElemHasFocus);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)

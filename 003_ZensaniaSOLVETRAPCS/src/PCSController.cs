@@ -238,6 +238,19 @@ namespace Zensania.SOLVETRA.PCS
             }
         }
 
+        internal void EditableElementHasFocus(string targetView, bool editableElemHasFocus)
+        {
+            switch (targetView.ToLower())
+            {
+                case "login":
+                case "account":
+                    _mLoginViewUserControl.HasEditableElementFocus = editableElemHasFocus;
+                    break;
+                default:
+                    break;
+            }
+        }
+
         private void OnLanConnected(IPCS sender, LanConnectionEventArgs e)
         {
             notifyComponentsJS("InternetIsOffline", e.Connected ? "false" : "true");
@@ -486,7 +499,7 @@ namespace Zensania.SOLVETRA.PCS
                 if (info.Code == -3) { return; }
 
                 LanConnected?.Invoke(this, new LanConnectionEventArgs(false, info));
-                Logger.WriteLine(LogStatus.Error, String.Format(Resources.ConnectionError, $"[{info.Code} - {info.Message} - {info.Url}]"), true);
+                Logger.WriteLine(LogStatus.Error, String.Format(Resources.ConnectionError, info.Url, $"[{info.Code} - {info.Message}]"), true);
             }
             catch (Exception e)
             {
@@ -826,7 +839,7 @@ namespace Zensania.SOLVETRA.PCS
 
         //IItemSwitchable Members
 
-        UserControl IItemSwitchable.SwitchItemView => _mSwitchItemUserControl;
+        UserControl IItemSwitchable.SwitchItemView { get { return _mSwitchItemUserControl; } }
 
         void IItemSwitchable.SwitchItems(IList<Product> lstProducts, SwitchMode mode)
         {

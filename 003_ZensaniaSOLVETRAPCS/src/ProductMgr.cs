@@ -6,10 +6,6 @@ namespace Zensania.SOLVETRA.PCS
 {
     internal partial class ProductMgr
     {
-		/// <sumary>
-		/// Create Catalog Object from encrypted string
-		/// <param name="jsonCatalog" type="string">encrypted string of objects</param>
-		/// <param name="encrypted" type="bool">used to decrypt the json object</param>
 		/// <summary>
 		/// Reads a product from the page's JSON, or from the {"Product":{…}} form that
 		/// Product.ToJSON writes; null when it can't be read.
@@ -39,6 +35,10 @@ namespace Zensania.SOLVETRA.PCS
 			}
 		}
 
+		/// <sumary>
+		/// Create Catalog Object from encrypted string
+		/// <param name="jsonCatalog" type="string">encrypted string of objects</param>
+		/// <param name="encrypted" type="bool">used to decrypt the json object</param>
 		private static CatalogVersion CreateCatalog(string jsonCatalog, Boolean encrypted=false)
         {
 

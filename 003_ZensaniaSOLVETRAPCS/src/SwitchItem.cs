@@ -22,6 +22,10 @@ namespace Zensania.SOLVETRA.PCS
         /// Comparison
         /// </summary>
         Comparison = 2,
+
+        /// <summary>
+        /// Limited to the products given, as the host asks for them
+        /// </summary>
         Limited = 3
     }
 

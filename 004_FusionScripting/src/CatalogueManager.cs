@@ -26,9 +26,6 @@ namespace Fusion.Scripting
 			return OpenCatalogue(fileName, FileAccess.Read);
 		}
 
-		/// <include file='doc/LibDoc.xml' path='Doc/CatalogueManager/CloseCatalogue/*' />
-        /// <include file='doc/LibDoc.xml' path='Doc/CatalogueManager/Shared/*' />
-        /// <param name="catalogue"> The Catalogue object to close.</param>
 		/// <summary>
 		/// Opens a catalogue file with the given access; null when the host can't open it, with the
 		/// host's code in LastError.
@@ -40,6 +37,9 @@ namespace Fusion.Scripting
 			return (0 == fLastError) ? new FullCatalogue(this, scriptObj) : null;
 		}
 
+		/// <include file='doc/LibDoc.xml' path='Doc/CatalogueManager/CloseCatalogue/*' />
+        /// <include file='doc/LibDoc.xml' path='Doc/CatalogueManager/Shared/*' />
+        /// <param name="catalogue"> The Catalogue object to close.</param>
 		public void CloseCatalogue(Catalogue catalogue)
 		{
 			// A null catalogue is ignored; closing is done by disposing it, which unsubscribes it

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 using Zensania.SOLVETRA.PCS;
 
@@ -36,9 +37,9 @@ namespace PCS.Tests
             Assert.True(Page.WaitFor(() => !f.Ctrl.ContentView.PanelWait.Visible));
             Assert.True(f.Ctrl.ContentView.Loaded);
 
-            Page.Call(f.Ctrl.ContentView, "notifyForAddProduct", "{\"result\":1}", PcsFixture.ProductJson);
-            Page.Call(f.Ctrl.ContentView, "notifyForReplaceProduct", "{\"result\":1}", PcsFixture.ProductJson);
-            Page.Call(f.Ctrl.ContentView, "notifyContentSelection", "{\"result\":1}", PcsFixture.ProductJson);
+            Page.Call(f.Ctrl.ContentView, "notifyForAddProduct", PcsFixture.ProductJson, "{\"result\":1}");
+            Page.Call(f.Ctrl.ContentView, "notifyForReplaceProduct", PcsFixture.ProductJson, "{\"result\":1}");
+            Page.Call(f.Ctrl.ContentView, "notifyContentSelection", PcsFixture.ProductJson, "{\"result\":1}");
             f.Ctrl.DragProduct(f.Ctrl.DragDropIdentifier + Encryption.Encrypt(PcsFixture.ProductJson));
             f.Ctrl.DragProduct(f.Ctrl.DragDropIdentifier + "not encrypted");
 
@@ -66,11 +67,45 @@ namespace PCS.Tests
 
             f.Ctrl.SearchCatalogs(request);
             call = f.Page.Last("getCatalogsByProductType");
-            f.Page.Reply("getCatalogsByProductType", call[0], f.Answered("getCatalogsByProductType", 1), call[4]);
+            f.Page.Reply("getCatalogsByProductType", call[0], call[4], f.Answered("getCatalogsByProductType", 1));
             Assert.Equal(CatalogAvailabilityStatuses.Activated, catalogs.Single().Status);
 
             f.Page.Answer = (fn, args) => fn == "getNativeProductItemTypes" ? "[\"UNIT\"]" : null;
             Assert.Equal("[\"UNIT\"]", f.Ctrl.GetProductItemTypes());
+        }
+
+        [Fact]
+        public void CallbacksFromThePagesThreadRaiseTheirEventsOnTheViewsThread()
+        {
+            var onViewThread = new List<bool>();
+            void Seen() { lock (onViewThread) { onViewThread.Add(!f.Ctrl.ContentView.InvokeRequired); } }
+            f.Ctrl.AddProduct += (s, e) => Seen();
+            f.Ctrl.ReplaceProduct += (s, e) => Seen();
+            f.Ctrl.ContentSelection += (s, e) => Seen();
+            f.Ctrl.SearchCatalogsCompleted += (s, e) => Seen();
+            f.Ctrl.GraphicalAssetsCompleted += (s, e) => Seen();
+            f.Ctrl.SynchronizationCompleted += (s, e) => Seen();
+            f.Ctrl.DynamicProfilesReceived += (s, profiles, result) => Seen();
+            f.Ctrl.ConfigurationChanged += (s, e) => Seen();
+            f.Ctrl.DocumentStateChanged += (s, e) => Seen();
+            const string ok = "{\"result\":1}";
+            string copied = "{\"transactionId\":1,\"type\":" + (int)SynchronizationType.Product + ",\"subtype\":" + (int)SynchronizeProductType.Copying + "}";
+
+            Task.Run(() =>
+            {
+                Page.Call(f.Ctrl.ContentView, "notifyForAddProduct", PcsFixture.ProductJson, ok);
+                Page.Call(f.Ctrl.ContentView, "notifyForReplaceProduct", PcsFixture.ProductJson, ok);
+                Page.Call(f.Ctrl.ContentView, "notifyContentSelection", PcsFixture.ProductJson, ok);
+                Page.Call(f.Ctrl.ContentView, "notifySearchCatalogs", "[]", "{\"type\":1,\"subType\":\"1\"}");
+                Page.Call(f.Ctrl.ConfigurationView, "notifyGetGraphicalAssets", "{\"geometries\":{}}", PcsFixture.ProductJson, "{\"transactionId\":1}");
+                Page.Call(f.Ctrl.ConfigurationView, "notifySynchronizationCompleted", "{}", copied, "");
+                Page.Call(f.Ctrl.LoginView, "notifyDynamicProfiles", "{}", ok);
+                Page.Call(f.Ctrl.ConfigurationView, "notifyProductConfigured", "[]", "Stable", 0, "", "doc1", ok);
+                Page.Call(f.Ctrl.ConfigurationView, "notifyDocumentStateChanged", "doc1", "Stable", 0, "", ok);
+            }).Wait();
+
+            Assert.True(Page.WaitFor(() => onViewThread.Count == 9));
+            Assert.DoesNotContain(false, onViewThread);
         }
     }
 }

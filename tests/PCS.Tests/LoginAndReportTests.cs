@@ -43,7 +43,7 @@ namespace PCS.Tests
             Page.Call(f.Ctrl.LoginView, "notifyManualSessionRenewalRequest");
 
             f.Ctrl.GetDynamicProfiles(new Dictionary<string, string> { ["a"] = "b" });
-            f.Page.Reply("getDynamicProfiles", "notifyDynamicProfiles", "{\"result\":1}", "{\"k\":\"v\"}");
+            f.Page.Reply("getDynamicProfiles", "notifyDynamicProfiles", "{\"k\":\"v\"}", "{\"result\":1}");
 
             Page.Call(f.Ctrl.LoginView, "notifyUserUnlogged", UserJson);
             Assert.True(Page.WaitFor(() => !f.Ctrl.IsUserLogged()));
@@ -53,6 +53,17 @@ namespace PCS.Tests
             Assert.Equal(new[] {
                 "logged Manual {\"FirstName\":\"Ann\",\"LastName\":\"Lee\",\"LoginName\":\"ann@example.com\",\"Email\":\"ann@example.com\"}",
                 "token t2", "renewal Manual", "profiles v", "unlogged Manual" }, events);
+        }
+
+        [Fact]
+        public void OnlyTheLoginViewsFocusReportsSetItsFocusFlag()
+        {
+            var login = (LoginView)f.Ctrl.LoginView;
+            Page.Call(f.Ctrl.LoginView, "setEditableElementHasFocus", "Login", false);
+            Page.Call(f.Ctrl.ConfigurationView, "setEditableElementHasFocus", "fno", true);
+            Assert.False(login.HasEditableElementFocus);
+            Page.Call(f.Ctrl.LoginView, "setEditableElementHasFocus", "account", true);
+            Assert.True(login.HasEditableElementFocus);
         }
 
         [Fact]

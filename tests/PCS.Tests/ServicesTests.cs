@@ -57,6 +57,17 @@ namespace PCS.Tests
             Assert.True(Page.WaitFor(() => states.Count == 2));
             Assert.Equal(new[] { true, false }, states);
             Assert.Equal(new[] { "InternetIsOffline", "true", "" }, f.Page.Last("notifyComponents"));
+
+            // The failed load of the error page is logged with its address.
+            string Log()
+            {
+                using (var reader = new StreamReader(new FileStream(Path.Combine(f.LogDir, "_pcs.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    return reader.ReadToEnd();
+                }
+            }
+            string failed = "Unable to connect to URL at " + f.Ctrl.ContentView.Address;
+            Assert.True(Page.WaitFor(() => Log().Split('\n').Any(line => line.StartsWith("ERROR") && line.Contains(failed))));
         }
 
         [Fact]

@@ -67,16 +67,16 @@ namespace PCS.Tests
             Assert.Equal((int)ConfigurationInformationType.Document, (int)JObject.Parse(f.Page.Last("getDocumentConfigurationInformation")[1])["type"]);
 
             f.Ctrl.SynchronizeProducts(SynchronizeProductType.Copying, new List<Product> { product });
-            f.Page.Reply("synchronizeProducts", "notifySynchronizationCompleted", f.Answered("synchronizeProducts", 1), "u1",
-                "{\"Update\":{\"Products\":[" + PcsFixture.ProductJson + "]}}");
+            f.Page.Reply("synchronizeProducts", "notifySynchronizationCompleted",
+                "{\"Update\":{\"Products\":[" + PcsFixture.ProductJson + "]}}", f.Answered("synchronizeProducts", 1), "u1");
 
             f.Ctrl.SynchronizeDocument(SynchronizeDocumentType.Opening, "doc1", new List<Product>(), Encryption.Encrypt("state"));
-            f.Page.Reply("synchronizeDocument", "notifySynchronizationCompleted", f.Answered("synchronizeDocument", 1), "",
-                "{\"Open\":true,\"Products\":[" + PcsFixture.ProductJson + "]}");
+            f.Page.Reply("synchronizeDocument", "notifySynchronizationCompleted",
+                "{\"Open\":true,\"Products\":[" + PcsFixture.ProductJson + "]}", f.Answered("synchronizeDocument", 1), "");
 
             f.Ctrl.GetGraphicalAssets(product, new ShapeSettings());
-            f.Page.Reply("getGraphicalAssetsAsync", "notifyGetGraphicalAssets", PcsFixture.ProductJson, f.Answered("getGraphicalAssetsAsync", 1),
-                "{\"geometries\":{\"2DTop\":[{\"id\":1,\"jsonData\":\"x\",\"pos\":{\"x\":1,\"y\":2,\"z\":3}}]}}");
+            f.Page.Reply("getGraphicalAssetsAsync", "notifyGetGraphicalAssets",
+                "{\"geometries\":{\"2DTop\":[{\"id\":1,\"jsonData\":\"x\",\"pos\":{\"x\":1,\"y\":2,\"z\":3}}]}}", PcsFixture.ProductJson, f.Answered("getGraphicalAssetsAsync", 1));
 
             f.Ctrl.Undo("u1");
             f.Page.Reply("undo", "notifyUndoRedoCompleted", "state", f.Answered("undo", 1));
@@ -94,8 +94,8 @@ namespace PCS.Tests
             f.Ctrl.DocumentStateChanged += (s, e) => state = e;
             f.Ctrl.HighlightProductChanged += (s, e) => highlighted = e;
 
-            Page.Call(f.Ctrl.ConfigurationView, "notifyProductConfigured", "{\"result\":1}", "[" + PcsFixture.ProductJson + "]", "Stable", 0, "", "doc1");
-            Page.Call(f.Ctrl.ConfigurationView, "notifyDocumentStateChanged", "{\"result\":1}", "doc1", "Unstable", 1, "");
+            Page.Call(f.Ctrl.ConfigurationView, "notifyProductConfigured", "[" + PcsFixture.ProductJson + "]", "Stable", 0, "", "doc1", "{\"result\":1}");
+            Page.Call(f.Ctrl.ConfigurationView, "notifyDocumentStateChanged", "doc1", "Unstable", 1, "", "{\"result\":1}");
             Page.Call(f.Ctrl.ConfigurationView, "notifyHighlightProducts", "[{\"UUID\":\"u1\"},{\"UUID\":\"u2\"}]");
 
             Assert.Equal("P1", changed.Products.Single().Code);

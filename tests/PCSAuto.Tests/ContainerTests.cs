@@ -100,8 +100,8 @@ namespace PCSAuto.Tests
         public void AddAndReplaceFromThePageArePosted()
         {
             fHost.Send(BrowseProducts, null);
-            Page.Call(fHost.Pcs.ContentView, "notifyForAddProduct", "{\"result\":1}", "{\"Code\":\"ADDED\"}");
-            Page.Call(fHost.Pcs.ContentView, "notifyForReplaceProduct", "{\"result\":1}", "{\"Code\":\"REPLACING\"}");
+            Page.Call(fHost.Pcs.ContentView, "notifyForAddProduct", "{\"Code\":\"ADDED\"}", "{\"result\":1}");
+            Page.Call(fHost.Pcs.ContentView, "notifyForReplaceProduct", "{\"Code\":\"REPLACING\"}", "{\"result\":1}");
             Assert.Contains(Host.Posted(AddProduct), p => p.Item2.Contains("\"Code\":\"ADDED\""));
             Assert.Contains(Host.Posted(ReplaceProduct), p => p.Item2.Contains("\"Code\":\"REPLACING\""));
         }
@@ -164,11 +164,12 @@ namespace PCSAuto.Tests
                 fHost.Send(GraphicalAssets, "{\"Code\":\"SHAPED\",\"SessionId\":\"g1\"}");
                 var request = fHost.Page.Last("getGraphicalAssetsAsync");
                 string url = "http://127.0.0.1:" + port + "/";
-                Page.Call(fHost.Pcs.ContentView, "notifyGetGraphicalAssets", "{\"Code\":\"SHAPED\",\"SessionId\":\"g1\"}",
-                    "{\"transactionId\":" + Newtonsoft.Json.Linq.JObject.Parse(request[1])["transactionId"] + ",\"result\":1}",
+                Page.Call(fHost.Pcs.ContentView, "notifyGetGraphicalAssets",
                     "{\"geometries\":{\"3D\":[{\"id\":1,\"jsonData\":\"x\",\"itemType\":\"UNIT\",\"shapeUrl\":\"" + url + "shape.dat\"},"
                     + "{\"id\":2,\"jsonData\":\"x\",\"shapeUrl\":\"" + url + "missing.dat\"},"
-                    + "{\"id\":3,\"jsonData\":\"x\",\"shapeUrl\":\"inline.dat\",\"shape64\":\"" + Convert.ToBase64String(new byte[] { 9 }) + "\"}]}}");
+                    + "{\"id\":3,\"jsonData\":\"x\",\"shapeUrl\":\"inline.dat\",\"shape64\":\"" + Convert.ToBase64String(new byte[] { 9 }) + "\"}]}}",
+                    "{\"Code\":\"SHAPED\",\"SessionId\":\"g1\"}",
+                    "{\"transactionId\":" + Newtonsoft.Json.Linq.JObject.Parse(request[1])["transactionId"] + ",\"result\":1}");
                 var posted = Host.WaitPosted(GotGraphicalAsset);
                 Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Host.Dir + "shape.dat"));
                 Assert.Equal(new byte[] { 9 }, File.ReadAllBytes(Host.Dir + "inline.dat"));
