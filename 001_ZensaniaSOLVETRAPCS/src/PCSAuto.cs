@@ -117,7 +117,6 @@ namespace Zensania.SOLVETRA.PCS {
       ((IContentBrowsable)fControl).GraphicalAssetsReceived += (IPCS s, GraphicalAssetsArgs e) => { StreamGraphicalAssets(e.SourceProduct, e.Assets, e.AssetCode); };
       ((IItemSwitchable)fControl).SwitchItemCompleted += (IPCS s, SwitchItemEventArgs<Product> e) => { OnGotProducts(e.SwitchInfo); };
       ((IContentBrowsable)fControl).ReplaceProduct += (IPCS s, ProductEventArgs e) => { OnReplaceProducts(e.ProductInfo); };
-      AppDomain.CurrentDomain.UnhandledException += (object s, UnhandledExceptionEventArgs e) => { PCSAuto.WriteCrashReport(e.ToString()); };
     }
 
     protected override void OnClosed(EventArgs e) {
@@ -357,6 +356,7 @@ internal class PCSAuto {
           PCSAuto.HaveANiceDeath();
         };
         AppDomain.CurrentDomain.UnhandledException += (object s, UnhandledExceptionEventArgs e) => {
+          PCSAuto.WriteCrashReport(e.ExceptionObject.ToString());
           PCSAuto.HaveANiceDeath();
         };
       }

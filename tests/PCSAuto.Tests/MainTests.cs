@@ -27,17 +27,25 @@ namespace PCSAuto.Tests
         }
 
         [Fact]
-        public void AnUnhandledExceptionIsReportedInTheLogFolder()
+        public void AnUnhandledExceptionOnAWorkerThreadIsReportedInTheLogFolder()
         {
             var logDir = Path.Combine(Path.GetTempPath(), "pcsauto-crash-" + Guid.NewGuid()) + "/";
             Directory.CreateDirectory(logDir);
-            RunMain(Process.GetCurrentProcess().Id.ToString("x"), "2", "Default", "en-US", logDir, logDir, "missing.config");
-            typeof(Zensania.SOLVETRA.PCS.Container).Assembly.GetType("Zensania.SOLVETRA.PCS.PCSAuto").GetMethod("WriteCrashReport").Invoke(null, new object[] { "crash" });
-            Assert.Equal("crash", File.ReadAllText(Directory.GetFiles(logDir, "*.err").Single()));
+            // A program that runs PCSAuto's Main while a worker thread of the same process fails.
+            File.WriteAllText(logDir + "CrashingHost.cs", "static class CrashingHost { static int Main(string[] args) {"
+                + " new System.Threading.Thread(() => { System.Threading.Thread.Sleep(3000); throw new System.InvalidOperationException(\"worker failed\"); }).Start();"
+                + " return (int)System.Reflection.Assembly.LoadFrom(\"PCSAuto.exe\").EntryPoint.Invoke(null, new object[] { args }); } }");
+            Process.Start(new ProcessStartInfo("mcs", "-out:CrashingHost.exe " + logDir + "CrashingHost.cs") { UseShellExecute = false }).WaitForExit();
+            File.Copy("PCSAuto.exe.config", "CrashingHost.exe.config", true);
+            var host = Process.Start(new ProcessStartInfo("sleep", "60") { UseShellExecute = false });
+            var program = Process.Start(new ProcessStartInfo("mono", "CrashingHost.exe " + host.Id.ToString("x") + " 1234 Default en-US " + logDir + " " + logDir + " pcs.config") { UseShellExecute = false });
+            Assert.True(program.WaitForExit(60000));
+            host.Kill();
+            Assert.Contains("System.InvalidOperationException: worker failed", File.ReadAllText(Directory.GetFiles(logDir, "*.err").Single()));
         }
 
         [Fact]
-        public void TheProgramStartsHiddenAndEndsWithItsHost()
+        public void TheProgramPostsItsStartUpAndEndsWithItsHost()
         {
             var messages = Path.GetTempFileName();
             var host = Process.Start(new ProcessStartInfo("sleep", "5") { UseShellExecute = false });
