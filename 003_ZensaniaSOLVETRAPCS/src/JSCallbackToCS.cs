@@ -888,7 +888,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-                NotifySynchronizationCompleted(callbackData, undoTransactionId, jsonData);
+				NotifySynchronizationCompleted(callbackData, undoTransactionId, jsonData);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
