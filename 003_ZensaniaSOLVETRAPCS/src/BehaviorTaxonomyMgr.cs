@@ -141,7 +141,7 @@ namespace Zensania.SOLVETRA.PCS
 
                 dynamic cacheObjs = Newtonsoft.Json.JsonConvert.DeserializeObject(jsonTaxonomy);
                 // The version is assigned before the taxa are parsed. If parsing fails later, the
-                // version stays updated while the dictionary ends up empty.
+                // catch puts it back to "0", so the next check fetches the taxonomy again.
                 _currentCachedVersion = cacheObjs.TaxonomyVersion;
                 CurrentCachedTaxaDictionary.Clear();
                 foreach (dynamic item in cacheObjs.Taxa)
@@ -156,6 +156,7 @@ namespace Zensania.SOLVETRA.PCS
             catch (Exception e)
             {
                 CurrentCachedTaxaDictionary.Clear();
+                _currentCachedVersion = "0";
                 // Controller is always set by SynchronizeCache before this runs, so the logger is
                 // available here.
                 Controller.Logger.WriteLine(LogStatus.InternalError, ("LoadCacheFromDisk() error, might have a corrupted cache file: " + e.Message), true);
@@ -199,14 +200,15 @@ namespace Zensania.SOLVETRA.PCS
             using (var complete = new ManualResetEventSlim(false))
             {
                 // Runs on whatever thread raises the event, while the calling thread blocks in
-                // Wait. Every exit must reach Set in the finally, or the caller waits for the full
-                // timeout, which never ends when the timeout is -1.
+                // Wait. Every exit but an ignored reply must reach Set in the finally, or the caller
+                // waits for the full timeout, which never ends when the timeout is -1.
                 PCSEvents.JavascriptJSONStringHandler hCallback = (String jsonTaxon, String _callbackData) =>
                 {
                     String callbackAction = null;
                     String transId = null;
                     String mainAction = null;
                     String action = null;
+                    bool otherRequest = false;
                     try
                     {
                         dynamic response = Newtonsoft.Json.JsonConvert.DeserializeObject(HttpUtility.UrlDecode(_callbackData));
@@ -218,10 +220,8 @@ namespace Zensania.SOLVETRA.PCS
                             action = response.action != null ? response.action.ToString() : null;
                         }
                         // The event is shared by every JS string call, so replies carrying another
-                        // request name are ignored. The finally still calls Set, so an unrelated
-                        // reply ends the wait and the method returns null, and SynchronizeCache
-                        // then reports failure.
-                        if (callbackAction != "GetLatestBTCaching") { return; }
+                        // request name are ignored and the wait goes on for this one.
+                        if (callbackAction != "GetLatestBTCaching") { otherRequest = true; return; }
                         ret = jsonTaxon;
                         if (mainAction != null && action != null && transId != null)
                         {
@@ -234,7 +234,10 @@ namespace Zensania.SOLVETRA.PCS
                     }
                     finally
                     {
-                        complete.Set();
+                        if (!otherRequest)
+                        {
+                            complete.Set();
+                        }
                     }
                 };
 
@@ -325,8 +328,8 @@ namespace Zensania.SOLVETRA.PCS
             using (var complete = new ManualResetEventSlim(false))
             {
                 // Unlike the handler in GetLatestCaching, Set follows the try/catch rather than
-                // sitting in a finally. Any reply, including one for another request or one that
-                // threw while parsing, ends the wait, and isNeeded keeps its default of true.
+                // sitting in a finally. A reply that threw while parsing ends the wait, and
+                // isNeeded keeps its default of true.
                 PCSEvents.JavascriptJSONStringHandler hCallback = (String value, String _callbackData) =>
                 {
                     String callbackAction = null;
@@ -344,8 +347,8 @@ namespace Zensania.SOLVETRA.PCS
                             action = response.action != null ? response.action.ToString() : null;
                         }
 
-                        // When the reply belongs to another request, isNeeded stays true, so the
-                        // caller goes on to fetch the taxonomy.
+                        // A reply that belongs to another request returns before Set, so the wait
+                        // goes on for this one.
                         if (callbackAction != "NeedBTNewVersion") { return; }
 
                         bool res = false;

@@ -79,9 +79,7 @@ namespace Zensania.SOLVETRA.PCS
 
             Id = dynJson.id;
             ParentId = dynJson.parentId;
-            // If jsonData is absent, ToString is called on null and throws before the null
-            // fallback can apply.
-            Shape = dynJson.jsonData.ToString() ?? "";
+            Shape = dynJson.jsonData?.ToString() ?? "";
             ShapeType = shapeType;
             ItemType = dynJson.itemType ?? "";
             ShapeUrl = dynJson.shapeUrl ?? "";

@@ -23,7 +23,8 @@ namespace Zensania.SOLVETRA.PCS
         bool IJsDialogHandler.OnJSBeforeUnload(IBrowser browser, string message, bool isReload, IJsDialogCallback callback)
         {
             //return false for normal unload;
-            //return true if you want to suppress unload popup.
+            //return true if you want to suppress unload popup, after letting the unload go on.
+            callback.Continue(true);
             return true;
         }
 
@@ -94,9 +95,11 @@ namespace Zensania.SOLVETRA.PCS
                     if (tokens.Length >= 2)
                     {
                         // A timer whose name is already known to EventReportManager is not
-                        // restarted, and returning true skips both the log line and the new start.
+                        // restarted, and returning true skips both the log line and the new start;
+                        // the dialog is completed first so the page goes on.
                         if (EventReportManager.HasEvent(tokens[1]))
                         {
+                            callback.Continue(true);
                             return true;
                         }
 
@@ -168,7 +171,7 @@ namespace Zensania.SOLVETRA.PCS
                 }
             }
             // False hands every dialog, including processed ePlus messages, to CefSharp's default
-            // handling; only the duplicate-timer case returns true.
+            // handling; only the duplicate-timer case completes the dialog itself and returns true.
             return false;
         }
 
@@ -360,7 +363,7 @@ namespace Zensania.SOLVETRA.PCS
             }
         }
 
-        public void GetSequentialHandler(int sequential, string name)
+        public void GetSequentialHandler(ref int sequential, string name)
         {
             // Sequentials are looked up by name; an unknown name leaves sequential unchanged.
             if (((MainForm)this._mPCSCtrl.Owner).SessionInfo.Sequentials.ContainsKey(name))

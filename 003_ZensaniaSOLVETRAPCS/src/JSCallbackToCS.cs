@@ -145,6 +145,8 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
+				_mPCSCtrl.OnJSPCSLoaded(appVersion);
+
 				// Initialize dynamic metrics JSON configuration once
 				if (metricsConfig != null && _mPCSCtrl.MetricsJSONRemoteConfig == null)
 				{
@@ -169,11 +171,10 @@ namespace Zensania.SOLVETRA.PCS
 				_mPCSCtrl.BrowseContentManager.OnJSStartBrowsing();
 			}
 
-			// OnJSPCSLoaded runs here on the calling thread, ahead of the queued work, so the
-			// controller sees the version before browsing starts.
+			// OnJSPCSLoaded runs first in FctAction, so the controller sees the version before
+			// browsing starts.
 			if (_mOwnerPCSUserControl.InvokeRequired)
 			{
-				_mPCSCtrl.OnJSPCSLoaded(appVersion);
 				_mOwnerPCSUserControl.BeginInvoke(new Action(FctAction));
 			}
 			else

@@ -24,7 +24,7 @@ namespace Zensania.SOLVETRA.PCS
 
         private string _mFilePath = string.Empty;
         private StringBuilder _mTxtToWrite;
-        private short _mMsgCount;
+        private int _mMsgCount;
         private bool _mIsOpen;
         private bool _mAppendMode;
         private bool _mUseTimestamp;

@@ -142,9 +142,8 @@ namespace Zensania.SOLVETRA.PCS
 						var mainActionsStr = setting.Value.ToString();
 						if (!string.IsNullOrEmpty(mainActionsStr))
 						{
-							// The setting is split on commas without trimming, so "a, b" keeps "
-							// b" with its leading space, which never matches.
-							var mainActionListStr = mainActionsStr.ToLower().Split(',');
+							// Each entry is trimmed, so "a, b" filters on "a" and "b".
+							var mainActionListStr = mainActionsStr.ToLower().Split(',').Select(m => m.Trim());
 							_setMainActionFilters = new HashSet<string>(mainActionListStr);
 						}
 					}
@@ -563,53 +562,52 @@ namespace Zensania.SOLVETRA.PCS
 								if (jsonCatalog != null)
 								{
 									dynamic company = jsonCatalog.company;
-									// These keys are added with Add, so a second entry carrying a
-									// context with a catalog throws. The catch then ends
-									// consolidation with the properties gathered so far.
-									dicProps.Add("companyCode", company != null ? company.ToString() : "");
+									// These keys are set by index, so a later entry carrying a
+									// context with a catalog replaces the earlier values.
+									dicProps["companyCode"] = company != null ? company.ToString() : "";
 
 									dynamic code = jsonCatalog.code;
-									dicProps.Add("catalogCode", code != null ? code.ToString() : "");
+									dicProps["catalogCode"] = code != null ? code.ToString() : "";
 
 									dynamic version = jsonCatalog.version;
-									dicProps.Add("catalogVersion", version != null ? version.ToString() : "");
+									dicProps["catalogVersion"] = version != null ? version.ToString() : "";
 								}
 
 								dynamic jsonProduct = jsonContext.product;
 								if (jsonProduct != null)
 								{
 									dynamic code = jsonProduct.code;
-									dicProps.Add("productCode", code != null ? code.ToString() : "");
+									dicProps["productCode"] = code != null ? code.ToString() : "";
 
 									dynamic orderCode = jsonProduct.orderCode;
-									dicProps.Add("productOrderCode", orderCode != null ? orderCode.ToString() : "");
+									dicProps["productOrderCode"] = orderCode != null ? orderCode.ToString() : "";
 
 									dynamic itemType = jsonProduct.itemType;
-									dicProps.Add("productItemType", itemType != null ? itemType.ToString() : "");
+									dicProps["productItemType"] = itemType != null ? itemType.ToString() : "";
 								}
 
 								dynamic productCount = jsonContext.productsCount;
 								if (productCount != null)
 								{
-									dicProps.Add("productsCount", productCount.ToString());
+									dicProps["productsCount"] = productCount.ToString();
 								}
 
 								dynamic wallCount = jsonContext.wallsCount;
 								if (wallCount != null)
 								{
-									dicProps.Add("wallsCount", wallCount.ToString());
+									dicProps["wallsCount"] = wallCount.ToString();
 								}
 
 								dynamic switchState = jsonContext.switchState;
 								if (switchState != null)
 								{
-									dicProps.Add("switchState", switchState.ToString());
+									dicProps["switchState"] = switchState.ToString();
 								}
 
 								dynamic switchReport = jsonContext.switchReport;
 								if (switchReport != null)
 								{
-									dicProps.Add("switchReport", switchReport.ToString());
+									dicProps["switchReport"] = switchReport.ToString();
 								}
 							}
 							else if (!ExcludeSubActionCounters)
@@ -767,7 +765,7 @@ namespace Zensania.SOLVETRA.PCS
 								sbJSON.Append("\"" + p.Key + "\":" + p.Value + ",");
 								continue;
 						}
-						sbJSON.Append("\"" + p.Key + "\":\"" + p.Value + "\",");
+						sbJSON.Append("\"" + p.Key + "\":" + JsonConvert.ToString(p.Value) + ",");
 					}
 				}
 				sbJSON.Append("\"metrics\":{");
@@ -914,7 +912,10 @@ namespace Zensania.SOLVETRA.PCS
 					Serialize(TransactionId);
 
 					// Let's remove metrics from the dictionaries
-					_dicTransactions.Remove(key);
+					foreach (MetricsInformation m in _dicAllTransactions[TransactionId])
+					{
+						_dicTransactions.Remove(TransactionId + "|" + m.Action.ToLower());
+					}
 					_dicAllTransactions.Remove(TransactionId);
 					_dicTransactionAction.Remove(TransactionId);
 				}

@@ -227,10 +227,9 @@ namespace Zensania.SOLVETRA.PCS
 
         public override string ToString()
         {
-            // Only double quotes are escaped when the JSON is built by hand. A value holding a
-            // backslash or a newline goes out as it is. Every name property must be non-null, or
-            // Replace throws.
-            return "{\"FirstName\":\"" + FirstName.Replace("\"", "\\\"") + "\",\"LastName\":\"" + LastName.Replace("\"", "\\\"") + "\",\"LoginName\":\"" + LoginName.Replace("\"", "\\\"") + "\",\"Email\":\"" + Email.Replace("\"", "\\\"") + "\"}";
+            // Each value is written as an escaped JSON string; a null one, as for a "null" reply,
+            // is written as "".
+            return "{\"FirstName\":" + JsonConvert.ToString(FirstName) + ",\"LastName\":" + JsonConvert.ToString(LastName) + ",\"LoginName\":" + JsonConvert.ToString(LoginName) + ",\"Email\":" + JsonConvert.ToString(Email) + "}";
         }
     }
 }

@@ -42,8 +42,8 @@ namespace Zensania.SOLVETRA.PCS
         }
 
         /// <summary>
-        /// Logout is pushed only to a page that has already loaded; if it has not, nothing is
-        /// queued.
+        /// Logout is pushed only to a page that has already loaded; if it has not, the login push
+        /// still waiting for that page is dropped.
         /// </summary>
         void Controller_UserUnlogged(IPCS sender, UserEventArgs e)
         {
@@ -52,6 +52,10 @@ namespace Zensania.SOLVETRA.PCS
             {
                 // Call javascript init api to update view
                 UpdateLoginState(false, e.UserInfo.AuthToken);
+            }
+            else
+            {
+                Controller.TimerManager.RemoveTimer((this is ViewerManager ? "PlayerManager" : GetType().Name) + "_UpdateLoginState");
             }
         }
 

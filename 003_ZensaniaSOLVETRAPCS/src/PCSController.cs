@@ -223,15 +223,15 @@ namespace Zensania.SOLVETRA.PCS
                 {
                     ContentView?.notifyComponentsJS(message, value, targetComponents);
                 }
-                else if (targetComponents.IndexOf("ProductConfiguration", StringComparison.CurrentCultureIgnoreCase) >= 0)
+                if (targetComponents.IndexOf("ProductConfiguration", StringComparison.CurrentCultureIgnoreCase) >= 0)
                 {
                     ConfigurationView?.notifyComponentsJS(message, value, targetComponents);
                 }
-                else if (targetComponents.IndexOf("SwitchItem", StringComparison.CurrentCultureIgnoreCase) >= 0)
+                if (targetComponents.IndexOf("SwitchItem", StringComparison.CurrentCultureIgnoreCase) >= 0)
                 {
                     SwitchItemView?.notifyComponentsJS(message, value, targetComponents);
                 }
-                else if (targetComponents.IndexOf("Login", StringComparison.CurrentCultureIgnoreCase) >= 0)
+                if (targetComponents.IndexOf("Login", StringComparison.CurrentCultureIgnoreCase) >= 0)
                 {
                     LoginView?.notifyComponentsJS(message, value, targetComponents);
                 }

@@ -5,6 +5,7 @@ using Microsoft.ApplicationInsights.Extensibility;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
@@ -467,9 +468,8 @@ namespace Zensania.SOLVETRA.PCS
                 && string.Equals(MediumImageURL, other.MediumImageURL)
                 && string.Equals(LargeImageURL, other.LargeImageURL))))
             {
-                // The attribute dictionaries are compared only by entry count. Products with
-                // {"a":"1"} and {"b":"2"} compare equal here.
-                return Attributes.Count == other.Attributes.Count;
+                // The attribute dictionaries must hold the same entries, in any order.
+                return Attributes.Count == other.Attributes.Count && !Attributes.Except(other.Attributes).Any();
             }
             return false;
         }
@@ -485,9 +485,10 @@ namespace Zensania.SOLVETRA.PCS
                 hashCode = (hashCode * 397) ^ (Name != null ? Name.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (OrderCode != null ? OrderCode.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ (OrderLineType != null ? OrderLineType.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (Description != null ? Description.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (LongDescription != null ? LongDescription.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (ShortDescription != null ? ShortDescription.GetHashCode() : 0);
+                // An empty text hashes as null does, as Equals treats the two alike.
+                hashCode = (hashCode * 397) ^ (!string.IsNullOrEmpty(Description) ? Description.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (!string.IsNullOrEmpty(LongDescription) ? LongDescription.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (!string.IsNullOrEmpty(ShortDescription) ? ShortDescription.GetHashCode() : 0);
                 // A missing size contributes 0, the same as a size of 0. This keeps the hash in
                 // line with Equals for the null-versus-zero case.
                 hashCode = (hashCode * 397) ^ (Width ?? 0);
@@ -518,13 +519,11 @@ namespace Zensania.SOLVETRA.PCS
                 hashCode = (hashCode * 397) ^ (ItemType != null ? ItemType.GetHashCode() : 0);
                 hashCode = (hashCode * 397) ^ HasGraphics.GetHashCode();
                 hashCode = (hashCode * 397) ^ (BehaviorTaxon != null ? BehaviorTaxon.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (SmallImageURL != null ? SmallImageURL.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (MediumImageURL != null ? MediumImageURL.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (LargeImageURL != null ? LargeImageURL.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (Pos != null ? Pos.GetHashCode() : 0);
-                hashCode = (hashCode * 397) ^ (Ori != null ? Ori.GetHashCode() : 0);
-                // This uses the dictionary's own hash code, not its contents.
-                hashCode = (hashCode * 397) ^ (Attributes != null ? Attributes.GetHashCode() : 0);
+                // The image links are left out, as plain Equals leaves them out.
+                hashCode = (hashCode * 397) ^ (!string.IsNullOrEmpty(Pos) ? Pos.GetHashCode() : 0);
+                hashCode = (hashCode * 397) ^ (!string.IsNullOrEmpty(Ori) ? Ori.GetHashCode() : 0);
+                // The entry count, which equal dictionaries share whatever their order.
+                hashCode = (hashCode * 397) ^ (Attributes != null ? Attributes.Count : 0);
                 return hashCode;
             }
         }
@@ -578,8 +577,9 @@ namespace Zensania.SOLVETRA.PCS
                 return Name + " - " + SessionId;
             }
             // This branch is reached only when both Name and SessionId are null or empty. It reads
-            // Catalog and Catalog.Company to build "company : catalog : code".
-            return Catalog.Company.Code + " : " + Catalog.Code + " : " + Code;
+            // Catalog and Catalog.Company to build "company : catalog : code"; a missing one
+            // prints as empty.
+            return Catalog?.Company?.Code + " : " + Catalog?.Code + " : " + Code;
         }
     }
     #endregion

@@ -174,6 +174,11 @@ namespace Zensania.SOLVETRA.PCS
                         string subString = jsonReport.Substring(index);
                         int separatorStartIndex = subString.IndexOf(":", StringComparison.Ordinal);
                         int lastSeparatorStartIndex = subString.IndexOf(",", StringComparison.Ordinal);
+                        // With no comma after it, the last item's itemType ends at its closing brace.
+                        if (lastSeparatorStartIndex == -1)
+                        {
+                            lastSeparatorStartIndex = subString.IndexOf("}", StringComparison.Ordinal) + 1;
+                        }
                         // For scene hierarchical case. There the itemType is the last key value. char at this index will '}'.
                         int itemtypeLen = subString[lastSeparatorStartIndex - 1] == '}' ? 1 : 0;
                         // Only take substring upto itemType

@@ -22,8 +22,8 @@ namespace Zensania.SOLVETRA.PCS {
         /// <summary>
         /// Gets a value whether telemetry is enabled.
         /// </summary>
-        /// <remarks>Telemetry is true by default, and it is disabled in the event of any errors.</remarks>
-        internal static bool Enabled { get; set; } = true;
+        /// <remarks>Telemetry is true once its client is made, and it is disabled in the event of any errors.</remarks>
+        internal static bool Enabled { get; set; } = _telemetry != null;
 
         /// <summary>
         /// Set or remove the telemetry key for the client tracking instance.
@@ -37,9 +37,10 @@ namespace Zensania.SOLVETRA.PCS {
             set {
                 // Reinitialize client when a new key is set.
                 _telemetryKey = value;
-                // The old client is replaced without being flushed; events still buffered in it
-                // may be lost.
+                // The old client's configuration and channel are disposed once it is replaced.
+                TelemetryClient old = _telemetry;
                 _telemetry = GetAppInsightsClient();
+                old?.TelemetryConfiguration.Dispose();
             }
         }
 

@@ -36,6 +36,8 @@ namespace PCS.Tests
             System.Threading.Tasks.Task.Run(() => Page.Call(f.Ctrl.ContentView, "browseContent"));
             Assert.True(Page.WaitFor(() => !f.Ctrl.ContentView.PanelWait.Visible));
             Assert.True(f.Ctrl.ContentView.Loaded);
+            Page.Call(f.Ctrl.ContentView, "notifyJSPCSLoaded", "9.1", null);
+            Assert.Equal("9.1", f.Ctrl.WebAppVersion);
 
             Page.Call(f.Ctrl.ContentView, "notifyForAddProduct", PcsFixture.ProductJson, "{\"result\":1}");
             Page.Call(f.Ctrl.ContentView, "notifyForReplaceProduct", PcsFixture.ProductJson, "{\"result\":1}");
@@ -45,6 +47,21 @@ namespace PCS.Tests
 
             Assert.Equal(new[] { "add P1 False", "replace P1", "select P1", "add P1 True", "add  True" }, events);
             Assert.NotNull(f.Page.Last("publishDragDropAnalytics"));
+        }
+
+        [Fact]
+        public void ProductsThatAreEqualHashAlike()
+        {
+            Product a = PcsFixture.Product(), b = PcsFixture.Product();
+            a.Attributes["finish"] = "oak";
+            b.Attributes["finish"] = "oak";
+            b.Description = "";
+            a.SmallImageURL = "small.png";
+            Assert.Equal(a, b);
+            Assert.Equal(a.GetHashCode(), b.GetHashCode());
+            b.Attributes["finish"] = "ash";
+            Assert.NotEqual(a, b);
+            Assert.Equal(" :  : ", new Product().ToString());
         }
 
         [Fact]

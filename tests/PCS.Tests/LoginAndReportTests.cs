@@ -53,6 +53,18 @@ namespace PCS.Tests
             Assert.Equal(new[] {
                 "logged Manual {\"FirstName\":\"Ann\",\"LastName\":\"Lee\",\"LoginName\":\"ann@example.com\",\"Email\":\"ann@example.com\"}",
                 "token t2", "renewal Manual", "profiles v", "unlogged Manual" }, events);
+
+            // A logout while the switch page still loads drops the login push waiting for it.
+            events.Clear();
+            f.Ctrl.BrowseSwitchItem();
+            Page.Call(f.Ctrl.LoginView, "notifyForUserLogged", UserJson);
+            Assert.True(Page.WaitFor(() => events.Count == 1));
+            Page.Call(f.Ctrl.LoginView, "notifyUserUnlogged", UserJson);
+            Assert.True(Page.WaitFor(() => events.Count == 2));
+            Page.Call(f.Ctrl.SwitchItemView, "notifyJSViewLoaded", "switchitem");
+            Assert.True(Page.WaitFor(() => f.Ctrl.SwitchItemView.Loaded));
+            Page.WaitFor(() => false, 500);
+            Assert.DoesNotContain(f.Page.Calls, c => c.Item1.Parent == f.Ctrl.SwitchItemView && c.Item2 == "updateLoginState");
         }
 
         [Fact]
@@ -112,7 +124,11 @@ namespace PCS.Tests
                 if (fn == "isBehaviorTaxonomyCurrentVersionAsync")
                     f.Page.Reply(fn, args[0], "false", args[1]);
                 if (fn == "getPOSBehaviorTaxonomyAsync")
-                    f.Page.Reply(fn, args[0], "{\"TaxonomyVersion\":\"7\",\"Taxa\":[{\"Key\":\"UNIT\",\"Value\":\"blob\"}]}", args[1]);
+                {
+                    // A reply to another string call comes first and leaves the fetch waiting.
+                    f.Page.Reply(fn, args[0], "{}", "{\"request\":\"Other\"}");
+                    System.Threading.Tasks.Task.Delay(200).ContinueWith(t => f.Page.Reply(fn, args[0], "{\"TaxonomyVersion\":\"7\",\"Taxa\":[{\"Key\":\"UNIT\",\"Value\":\"blob\"}]}", args[1]));
+                }
                 return null;
             };
             Page.Call(f.Ctrl.ContentView, "notifyViewReady", "pos", true);
@@ -123,6 +139,9 @@ namespace PCS.Tests
             f.Ctrl.GetReport(ReportType.Flat);
             f.Page.Reply("getReport", "notifyGetReport", "doc1", "[{\"itemType\":\"UNIT\",\"code\":\"P1\"}]", f.Answered("getReport", 1));
             Assert.Equal("[{\"itemType\":\"UNIT\",\"behaviorTaxon\":\"blob\",\"code\":\"P1\"}]", report);
+            f.Ctrl.GetReport(ReportType.Flat);
+            f.Page.Reply("getReport", "notifyGetReport", "doc1", "[{\"code\":\"P1\",\"itemType\":\"UNIT\"}]", f.Answered("getReport", 1));
+            Assert.Equal("[{\"code\":\"P1\",\"itemType\":\"UNIT\",\"behaviorTaxon\":\"blob\"}]", report);
         }
     }
 }

@@ -78,10 +78,18 @@ namespace PCS.Tests
             var info = new MetricsInformation("AddProduct", "All", "tx1", null);
             f.Ctrl.SetMetrics(MetricsAction.Start, info);
             f.Ctrl.SetMetrics(MetricsAction.End, info);
+            // A sub-action that ends after its top action is written as a group of its own.
+            var top = new MetricsInformation("AddProduct", "All", "tx2", null);
+            var sub = new MetricsInformation("AddProduct", "Load", "tx2", null);
+            f.Ctrl.SetMetrics(MetricsAction.Start, top);
+            f.Ctrl.SetMetrics(MetricsAction.Start, sub);
+            f.Ctrl.SetMetrics(MetricsAction.End, top);
+            f.Ctrl.SetMetrics(MetricsAction.End, sub, "{\"context\":{\"product\":{\"code\":\"A1\"}}}");
             f.Ctrl.CloseMetrics();
             var file = Directory.GetFiles(Path.Combine(f.LogDir, "metrics"), "*_metrics.json").Single();
             var json = Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
-            Assert.Equal("tx1", (string)json["transactions"][0]["transactionId"]);
+            Assert.Equal(new[] { "tx1", "tx2", "tx2" }, json["transactions"].Select(t => (string)t["transactionId"]));
+            Assert.Equal("A1", (string)json["transactions"][2]["productCode"]);
         }
     }
 }

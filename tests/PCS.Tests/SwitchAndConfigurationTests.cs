@@ -50,7 +50,7 @@ namespace PCS.Tests
             var events = new List<string>();
             f.Ctrl.ConfigurationInformationCompleted += (s, e) => events.Add("info " + e.Result);
             f.Ctrl.SynchronizationCompleted += (s, e) => events.Add("sync " + e.Type + " " + e.Products?.Single().Code);
-            f.Ctrl.GraphicalAssetsCompleted += (s, e) => events.Add("assets " + e.Assets.Count + " " + e.SourceProduct.Code);
+            f.Ctrl.GraphicalAssetsCompleted += (s, e) => events.Add("assets " + string.Join(" ", e.Assets.Select(a => a.State)) + " " + e.SourceProduct.Code);
             f.Ctrl.UndoRedoCompleted += (s, e) => events.Add("undo " + Encryption.Decrypt(e.DocumentState));
             var product = PcsFixture.Product();
 
@@ -76,12 +76,12 @@ namespace PCS.Tests
 
             f.Ctrl.GetGraphicalAssets(product, new ShapeSettings());
             f.Page.Reply("getGraphicalAssetsAsync", "notifyGetGraphicalAssets",
-                "{\"geometries\":{\"2DTop\":[{\"id\":1,\"jsonData\":\"x\",\"pos\":{\"x\":1,\"y\":2,\"z\":3}}]}}", PcsFixture.ProductJson, f.Answered("getGraphicalAssetsAsync", 1));
+                "{\"geometries\":{\"2DTop\":[{\"id\":1,\"jsonData\":\"x\",\"pos\":{\"x\":1,\"y\":2,\"z\":3}},{\"id\":2}]}}", PcsFixture.ProductJson, f.Answered("getGraphicalAssetsAsync", 1));
 
             f.Ctrl.Undo("u1");
             f.Page.Reply("undo", "notifyUndoRedoCompleted", "state", f.Answered("undo", 1));
 
-            Assert.Equal(new[] { "info Success", "sync Product P1", "sync Document P1", "assets 1 P1", "undo state" }, events);
+            Assert.Equal(new[] { "info Success", "sync Product P1", "sync Document P1", "assets Valid DownloadError P1", "undo state" }, events);
         }
 
         [Fact]
