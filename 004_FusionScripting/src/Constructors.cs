@@ -153,13 +153,13 @@ namespace Fusion.Scripting
 
     public unsafe partial class LLBlockItemDef
     {
-        protected LLBlockItemDef(CcgSSLLBlockCategory* scriptObj) : base((CcgSSLLBase*)scriptObj)
+        protected LLBlockItemDef(CcgSSLLBlockItemDef* scriptObj) : base((CcgSSLLBase*)scriptObj)
         {
             fScriptObj = scriptObj;
             CssObject.AddReference((CssObject*)scriptObj);
         }
 
-        internal LLBlockItemDef(ISubscribable subscriber, CcgSSLLBlockCategory* scriptObj) : base(subscriber, (CcgSSLLBase*)scriptObj)
+        internal LLBlockItemDef(ISubscribable subscriber, CcgSSLLBlockItemDef* scriptObj) : base(subscriber, (CcgSSLLBase*)scriptObj)
         {
             fScriptObj = scriptObj;
             fDependencies = new Dictionary<int, IDisposable>();

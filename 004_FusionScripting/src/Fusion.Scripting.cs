@@ -978,7 +978,7 @@ namespace Fusion.Scripting
             {
                 if (memory != null)
                 {
-                    scriptObj = NativeMethods.CopyAutoFeatureUnit((ZennotiaAutoFeatureUnit*)memory, autoFeatureUnit.fScriptObj);
+                    scriptObj = NativeMethods.CopyAutoFeatureUnit((ZennotiaAutoFeatureUnit*)memory, autoFeatureUnit != null ? autoFeatureUnit.fScriptObj : null);
                     flag = true;
                 }
                 else

@@ -7,10 +7,10 @@ namespace Fusion.Scripting {
 		#region Attributes(Private Data)
 
 		/// <summary>
-		/// Hides the base field. Its type is CcgSSLLBlockCategory, and this level keeps its own
+		/// Hides the base field. Its type is CcgSSLLBlockItemDef, and this level keeps its own
 		/// map.
 		/// </summary>
-		private CcgSSLLBlockCategory* fScriptObj;
+		private CcgSSLLBlockItemDef* fScriptObj;
 		private Dictionary<int, IDisposable> fDependencies;
 		private ISubscribable fSubscriber;
 
@@ -43,7 +43,7 @@ namespace Fusion.Scripting {
 
 		#region Accessors
 
-		internal CcgSSLLBlockCategory* GetScriptObj() {
+		internal CcgSSLLBlockItemDef* GetScriptObj() {
 			return fScriptObj;
 		}
 
@@ -83,7 +83,7 @@ namespace Fusion.Scripting {
 		/// <summary>
 		/// The base pointer is set first. Then one reference is taken for this typed pointer.
 		/// </summary>
-		protected void SetScriptObj(CcgSSLLBlockCategory* scriptObj) {
+		protected void SetScriptObj(CcgSSLLBlockItemDef* scriptObj) {
 			base.SetScriptObj((CcgSSLLBase*)scriptObj); 
 			scriptObj->Incref();
 			fScriptObj = scriptObj;

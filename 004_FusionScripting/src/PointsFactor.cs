@@ -28,7 +28,7 @@ namespace Fusion.Scripting
                 // stored.
                 CcgFMFPointsFactor* scriptObj = (CcgFMFPointsFactor*)Module1.utBaseAllocPtr(152);
                 if (scriptObj != (CcgFMFPointsFactor*)null)
-                    scriptObj = Module1.ConstructPointsFactor(scriptObj, ((CcgFMFPointsFactor*)TPointsFactor.fScriptObj));
+                    scriptObj = Module1.ConstructPointsFactor(scriptObj, TPointsFactor != null ? TPointsFactor.fScriptObj : null);
                 else
                     scriptObj = (CcgFMFPointsFactor*)0;
                 this.fScriptObj = scriptObj;

@@ -196,7 +196,10 @@ namespace Fusion.Scripting
 
                 ParameterInfo[] parameters = method.GetParameters();
                 if (parameters.Length != methodTypes.Length)
+                {
+                    *err = 62;
                     continue;
+                }
 
                 bool matches = true;
                 for (int i = 0; i < parameters.Length; i++)

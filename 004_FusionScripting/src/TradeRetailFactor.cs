@@ -29,7 +29,7 @@ namespace Fusion.Scripting
                 // stored.
                 CcgFMFTradeRetailFactor* scriptObj = (CcgFMFTradeRetailFactor*)Module1.utBaseAllocPtr(328);
                 if (scriptObj != (CcgFMFTradeRetailFactor*)null)
-                    scriptObj = Module1.ConstructTradeRetailFactor(scriptObj, copy.fScriptObj);
+                    scriptObj = Module1.ConstructTradeRetailFactor(scriptObj, copy != null ? copy.fScriptObj : null);
                 else
                     scriptObj = (CcgFMFTradeRetailFactor*)0;
                 this.fScriptObj = scriptObj;

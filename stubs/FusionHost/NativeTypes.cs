@@ -21,7 +21,7 @@ namespace Fusion.Scripting
     [StructLayout(LayoutKind.Sequential)] public unsafe struct CcgSSDrawing { public CssObject Header; }
     [StructLayout(LayoutKind.Sequential)] public unsafe struct CcgSSLLBase { public CssObject Header; public void Incref() { fixed (CcgSSLLBase* p = &this) CssObject.AddReference((CssObject*)p); } }
     [StructLayout(LayoutKind.Sequential)] public unsafe struct CcgSSLLBlock { public CcgSSLLBase Base; public void Incref() { fixed (CcgSSLLBlock* p = &this) CssObject.AddReference((CssObject*)p); } }
-    [StructLayout(LayoutKind.Sequential)] public unsafe struct CcgSSLLBlockCategory { public CcgSSLLBase Base; public void Incref() { fixed (CcgSSLLBlockCategory* p = &this) CssObject.AddReference((CssObject*)p); } }
+    [StructLayout(LayoutKind.Sequential)] public unsafe struct CcgSSLLBlockItemDef { public CcgSSLLBase Base; public void Incref() { fixed (CcgSSLLBlockItemDef* p = &this) CssObject.AddReference((CssObject*)p); } }
     [StructLayout(LayoutKind.Sequential)] public unsafe struct CcgSSLLByType { public CcgSSLLBase Base; public void Incref() { fixed (CcgSSLLByType* p = &this) CssObject.AddReference((CssObject*)p); } }
     [StructLayout(LayoutKind.Sequential)] public unsafe struct CcgSSLLComponent { public CcgSSLLBase Base; public void Incref() { fixed (CcgSSLLComponent* p = &this) CssObject.AddReference((CssObject*)p); } }
     [StructLayout(LayoutKind.Sequential)] public unsafe struct CcgSSLLSidePanel { public CcgSSLLBase Base; public void Incref() { fixed (CcgSSLLSidePanel* p = &this) CssObject.AddReference((CssObject*)p); } }
