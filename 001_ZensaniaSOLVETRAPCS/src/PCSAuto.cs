@@ -291,7 +291,9 @@ namespace Zensania.SOLVETRA.PCS {
       ((IContentBrowsable)fControl).ContentView.Width = r.Right - r.Left;
       ((IContentBrowsable)fControl).ContentView.Height = r.Bottom - r.Top;
       try {
-        EnumChildWindows(((IContentBrowsable)fControl).ContentView.Handle, Marshal.GetFunctionPointerForDelegate(new EnumProc(FixCefWindow)), container);
+        EnumProc proc = new EnumProc(FixCefWindow);
+        EnumChildWindows(((IContentBrowsable)fControl).ContentView.Handle, Marshal.GetFunctionPointerForDelegate(proc), container);
+        GC.KeepAlive(proc);
       } catch(NullReferenceException) {
       }
     }
@@ -344,7 +346,11 @@ internal class PCSAuto {
     //
     if(error == ermSolveTraErrors.None) {
       int pid = int.Parse(args[kArgHProcess], System.Globalization.NumberStyles.HexNumber);
-      Process proc = Process.GetProcessById(pid);
+      Process proc = null;
+      try {
+        proc = Process.GetProcessById(pid);
+      } catch(ArgumentException) {
+      }
       if(null == proc)
         error = ermSolveTraErrors.NoProcess;
       else {
@@ -507,6 +513,9 @@ internal class StreamedGraphicalAsset {
   }
 
   private byte[] ReadFullStream(Stream stream, long length) {
+    // An unknown (-1) or zero length starts with a 32 KB buffer that grows as it fills.
+    if(length < 1)
+      length = 32768;
     byte[] buffer = new byte[length];
     int read = 0;
     int chunk;

@@ -146,14 +146,16 @@ namespace PCSAuto.Tests
                 server.Start();
                 var serving = new Thread(() =>
                 {
-                    for (int i = 0; i < 2; i++)
+                    for (int i = 0; i < 3; i++)
                     {
                         HttpListenerContext context;
                         try { context = server.GetContext(); } catch (HttpListenerException) { return; }
                         var found = context.Request.Url.AbsolutePath == "/shape.dat";
-                        context.Response.StatusCode = found ? 200 : 404;
-                        var body = found ? new byte[] { 1, 2, 3 } : new byte[0];
-                        context.Response.ContentLength64 = body.Length;
+                        var unsized = context.Request.Url.AbsolutePath == "/unsized.dat";
+                        context.Response.StatusCode = found || unsized ? 200 : 404;
+                        var body = found ? new byte[] { 1, 2, 3 } : unsized ? new byte[] { 4, 5 } : new byte[0];
+                        if (!unsized)
+                            context.Response.ContentLength64 = body.Length;
                         context.Response.OutputStream.Write(body, 0, body.Length);
                         context.Response.Close();
                     }
@@ -167,12 +169,14 @@ namespace PCSAuto.Tests
                 Page.Call(fHost.Pcs.ContentView, "notifyGetGraphicalAssets",
                     "{\"geometries\":{\"3D\":[{\"id\":1,\"jsonData\":\"x\",\"itemType\":\"UNIT\",\"shapeUrl\":\"" + url + "shape.dat\"},"
                     + "{\"id\":2,\"jsonData\":\"x\",\"shapeUrl\":\"" + url + "missing.dat\"},"
+                    + "{\"id\":4,\"jsonData\":\"x\",\"shapeUrl\":\"" + url + "unsized.dat\"},"
                     + "{\"id\":3,\"jsonData\":\"x\",\"shapeUrl\":\"inline.dat\",\"shape64\":\"" + Convert.ToBase64String(new byte[] { 9 }) + "\"}]}}",
                     "{\"Code\":\"SHAPED\",\"SessionId\":\"g1\"}",
                     "{\"transactionId\":" + Newtonsoft.Json.Linq.JObject.Parse(request[1])["transactionId"] + ",\"result\":1}");
                 var posted = Host.WaitPosted(GotGraphicalAsset);
                 Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Host.Dir + "shape.dat"));
                 Assert.Equal(new byte[] { 9 }, File.ReadAllBytes(Host.Dir + "inline.dat"));
+                Assert.Equal(new byte[] { 4, 5 }, File.ReadAllBytes(Host.Dir + "unsized.dat"));
                 Assert.Contains("\"ErrorCode\":404", posted);
                 Assert.Contains("\"ItemType\":\"UNIT\"", posted);
             }
