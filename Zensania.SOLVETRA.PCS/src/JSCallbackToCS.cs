@@ -1008,7 +1008,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				new be { callbackData = callbackData, documentState = documentState, yq = this }.yr();
+				new UndoRedoCompletedCallback { callbackData = callbackData, documentState = documentState, owner = this }.Run();
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -1057,7 +1057,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				ProcessCallback(docUID, jsonReport, callbackData);
+				ProcessReport(docUID, jsonReport, callbackData);
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)
@@ -1147,7 +1147,7 @@ namespace Zensania.SOLVETRA.PCS
 		{
 			void FctAction()
 			{
-				new PreferenceUpdateCallback { callbackData = callbackData, owner = this }._query();
+				new PreferenceUpdateCallback { callbackData = callbackData, owner = this }.Run();
 			}
 
 			if (_mOwnerPCSUserControl.InvokeRequired)

@@ -10,7 +10,7 @@ namespace Zensania.SOLVETRA.PCS
         /// Turns the page's completion message into one report-manager notification; the manager is
         /// called even when parsing fails, so the caller is never left waiting.
         /// </summary>
-        private void ProcessCallback(string docUID, string jsonReport, string callbackData)
+        private void ProcessReport(string docUID, string jsonReport, string callbackData)
         {
             // Stays Failed unless the message parses and supplies a result, so any error reports
             // failure.

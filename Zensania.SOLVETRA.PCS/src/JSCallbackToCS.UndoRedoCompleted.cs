@@ -5,14 +5,14 @@ namespace Zensania.SOLVETRA.PCS
 {
 	internal partial class JSCallbackToCS
 	{
-		private sealed partial class be
+		private sealed partial class UndoRedoCompletedCallback
 		{
-			internal string callbackData, documentState; internal JSCallbackToCS yq;
+			internal string callbackData, documentState; internal JSCallbackToCS owner;
 			/// <summary>
 			/// Parses the page's undo/redo completion payload and always reports to the
 			/// configuration manager from the finally block, even when parsing fails.
 			/// </summary>
-			internal void yr()
+			internal void Run()
 			{
 				ApiCallResult apiCallResult = ApiCallResult.Failed;
 				// Defaults to "0" so the finally block can still convert an id when the payload is
@@ -53,13 +53,13 @@ namespace Zensania.SOLVETRA.PCS
 					}
 					else
 					{
-						yq._mPCSCtrl.Logger.WriteLine(LogStatus.Error, "The undo-redo unique ID cannot be retrieved from callback data!", true);
+						owner._mPCSCtrl.Logger.WriteLine(LogStatus.Error, "The undo-redo unique ID cannot be retrieved from callback data!", true);
 					}
 				}
 				catch (Exception ex)
 				{
 					apiCallResult = ApiCallResult.Failed;
-					yq._mPCSCtrl.Logger.WriteLine(LogStatus.InternalError, "notifyUndoRedoCompleted execution failed : " + ex.Message, true);
+					owner._mPCSCtrl.Logger.WriteLine(LogStatus.InternalError, "notifyUndoRedoCompleted execution failed : " + ex.Message, true);
 				}
 				finally
 				{
@@ -69,15 +69,15 @@ namespace Zensania.SOLVETRA.PCS
 						// present; the group id may stay null.
 						if (metricsMainAction != null && metricsAction != null && metricsEventId != null)
 						{
-							metricsInfo = yq._mPCSCtrl.MetricsEnabled ? new MetricsInformation(metricsMainAction, metricsAction, metricsEventId, metricsGroupID) : null;
+							metricsInfo = owner._mPCSCtrl.MetricsEnabled ? new MetricsInformation(metricsMainAction, metricsAction, metricsEventId, metricsGroupID) : null;
 						}
 						// Convert.ToUInt32 throws on a negative or non-numeric id, which the inner
 						// catch logs instead of propagating.
-						yq._mPCSCtrl.ConfigurationManager.OnJSUndoRedoCompleted(Convert.ToUInt32(id), metricsMainDataScreenItem, documentState, apiCallResult, metricsInfo);
+						owner._mPCSCtrl.ConfigurationManager.OnJSUndoRedoCompleted(Convert.ToUInt32(id), metricsMainDataScreenItem, documentState, apiCallResult, metricsInfo);
 					}
 					catch (Exception ex2)
 					{
-						yq._mPCSCtrl.Logger.WriteLine(LogStatus.InternalError, "Error notifying configuration manager - " + ex2.Message, true);
+						owner._mPCSCtrl.Logger.WriteLine(LogStatus.InternalError, "Error notifying configuration manager - " + ex2.Message, true);
 					}
 				}
 			}

@@ -8,7 +8,7 @@ namespace Zensania.SOLVETRA.PCS
         private sealed partial class PreferenceUpdateCallback
         {
             internal string callbackData; internal JSCallbackToCS owner;
-            internal void _query()
+            internal void Run()
             {
                 // Failed is the default so an empty or "null" payload, where json is null, reports
                 // failure.
