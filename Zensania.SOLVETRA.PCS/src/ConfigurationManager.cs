@@ -1016,12 +1016,10 @@ namespace Zensania.SOLVETRA.PCS
             else
                 DocumentStateChanged?.Invoke(Controller, args);
             
-            string dUid = docUID ?? string.Empty;
-            string dSt = documentState ?? string.Empty;
-            Controller.Logger.WriteLine(LogStatus.Debug, $"[API EVENT] DocumentStateChanged: docUID={dUid} {dSt} {changeSource} {undoTransactionId} {result}", true);
+            Controller.Logger.WriteLine(LogStatus.Debug, $"[API EVENT] DocumentStateChanged: docUID={docUID} {documentState} {changeSource} {undoTransactionId} {result}", true);
             if (result == ApiCallResult.Failed)
             {
-                Controller.Logger.WriteLine(LogStatus.Error, $"[API EVENT] DocumentStateChanged failed! docUID={dUid}", true);
+                Controller.Logger.WriteLine(LogStatus.Error, $"[API EVENT] DocumentStateChanged failed! docUID={docUID}", true);
             }
         }
 
@@ -1053,8 +1051,7 @@ namespace Zensania.SOLVETRA.PCS
             MetricsInformation cmi = Controller.MetricsMgr?.GetTopMetricsInformation(mi?.TransactionId);
             UndoRedoCompleted?.Invoke(Controller, new UndoRedoEventArgs(transactionId, Encryption.Encrypt(documentState), type, result, cmi));
 
-            string canCode = documentState ?? string.Empty;
-            Controller.Logger.WriteLine(LogStatus.Debug, $"[API EVENT] UndoRedo: {transactionId} {type} {canCode} {result}", true);
+            Controller.Logger.WriteLine(LogStatus.Debug, $"[API EVENT] UndoRedo: {transactionId} {type} {documentState} {result}", true);
             if (result == ApiCallResult.Failed)
             {                
                 Controller.Logger.WriteLine(LogStatus.Error, $"[API EVENT] UndoRedo failed! RequestId={transactionId} Type={type}", true);

@@ -18,12 +18,12 @@ namespace Zensania.SOLVETRA.PCS
         private void ProcessConfigurationInformation(string docUID, string jsonProd, string callbackData, string jsonLstInfo)
         {
             ApiCallResult callResult = ApiCallResult.Failed;
-            ConfigurationInformationType syncMachType = ConfigurationInformationType.Undefined;
+            ConfigurationInformationType informationType = ConfigurationInformationType.Undefined;
             Product prod = null;
-            String sycUID = null;
-            String ts = null;
+            String transactionId = null;
+            String transactionIdMetrics = null;
             String groupId = null;
-            String mainaction = null;
+            String mainAction = null;
             String action = null;
             MetricsInformation metricsInfo = null;
 
@@ -43,14 +43,14 @@ namespace Zensania.SOLVETRA.PCS
                 {
                     // transactionId is required: if it is absent, ToString throws, and the catch
                     // reports the call as Failed.
-                    sycUID = cbObject.transactionId.ToString();
-                    ts = cbObject.transactionIdMetrics != null ? cbObject.transactionIdMetrics.ToString() : null;
+                    transactionId = cbObject.transactionId.ToString();
+                    transactionIdMetrics = cbObject.transactionIdMetrics != null ? cbObject.transactionIdMetrics.ToString() : null;
                     groupId = cbObject.groupId != null ? cbObject.groupId.ToString() : null;
-                    mainaction = cbObject.mainAction != null ? cbObject.mainAction.ToString() : null;
+                    mainAction = cbObject.mainAction != null ? cbObject.mainAction.ToString() : null;
                     action = cbObject.action != null ? cbObject.action.ToString() : null;
                     // type is required in the same way; its text must parse as an integer, e.g.
                     // "3" gives enum value 3.
-                    syncMachType = (ConfigurationInformationType)Convert.ToInt32(cbObject.type.ToString());
+                    informationType = (ConfigurationInformationType)Convert.ToInt32(cbObject.type.ToString());
                     // A missing result defaults to 1, so a callback without a result field still
                     // converts to the ApiCallResult with value 1.
                     dynamic commandResult = cbObject.result ?? 1.ToString();
@@ -71,12 +71,12 @@ namespace Zensania.SOLVETRA.PCS
                 {
                     // Metrics are built only when mainAction, action and transactionIdMetrics are
                     // all present and metrics are enabled; groupId may stay null.
-                    if (mainaction != null && action != null && ts != null)
-                        metricsInfo = _mPCSCtrl.MetricsEnabled ? new MetricsInformation(mainaction, action, ts, groupId) : null;
+                    if (mainAction != null && action != null && transactionIdMetrics != null)
+                        metricsInfo = _mPCSCtrl.MetricsEnabled ? new MetricsInformation(mainAction, action, transactionIdMetrics, groupId) : null;
                     // Runs in finally, so the manager is notified exactly once, even after a parse
                     // failure; fields parsed before the failure are still passed. A missing
                     // transaction id becomes 0.
-                    _mPCSCtrl.ConfigurationManager.OnJSConfigurationInformation((uint)(sycUID != null ? Convert.ToUInt32(sycUID) : 0), syncMachType, docUID, prod, jsonLstInfo, callResult, metricsInfo);
+                    _mPCSCtrl.ConfigurationManager.OnJSConfigurationInformation(transactionId != null ? Convert.ToUInt32(transactionId) : 0, informationType, docUID, prod, jsonLstInfo, callResult, metricsInfo);
                 }
                 catch (Exception ex)
                 {

@@ -36,8 +36,8 @@ namespace Zensania.SOLVETRA.PCS
                     // A missing "result" falls back to the string "1", so the code reads as 1
                     // whenever the page sends no result. A non-numeric value throws in
                     // Convert.ToInt32 and lands in the catch block as Failed.
-                    dynamic productCode = jsonProd.result ?? 1.ToString();
-                    result = (ApiCallResult)Convert.ToInt32(productCode.ToString());
+                    dynamic resultValue = jsonProd.result ?? 1.ToString();
+                    result = (ApiCallResult)Convert.ToInt32(resultValue.ToString());
                 }
 
                 // The product is built even when callbackData is null or has no result, so a valid
@@ -81,7 +81,7 @@ namespace Zensania.SOLVETRA.PCS
             // The same pattern as notifyContentSelection: the result defaults to Failed and is
             // always handed to the manager from finally.
             ApiCallResult result = ApiCallResult.Failed;
-            string resultAvailability = null;
+            string transactionIdMetrics = null;
             Product prod = null;
             try
             {
@@ -92,7 +92,7 @@ namespace Zensania.SOLVETRA.PCS
                     // transactionIdMetrics stays null when it is absent, and when callbackData
                     // itself is null. A value that cannot convert to string throws and turns the
                     // result into Failed.
-                    resultAvailability = jsonProd.transactionIdMetrics ?? null;
+                    transactionIdMetrics = jsonProd.transactionIdMetrics;
                 }
 
                 prod = ProductMgr.CreateProduct(jsonObj, false);
@@ -110,7 +110,7 @@ namespace Zensania.SOLVETRA.PCS
             {
                 try
                 {
-                    _mPCSCtrl.BrowseContentManager.OnJSAddProduct(prod, result, resultAvailability);
+                    _mPCSCtrl.BrowseContentManager.OnJSAddProduct(prod, result, transactionIdMetrics);
                 }
                 catch (Exception ex)
                 {
@@ -129,7 +129,7 @@ namespace Zensania.SOLVETRA.PCS
             // This mirrors notifyForAddProduct step for step. It differs only in which manager
             // method is notified and in the log text.
             ApiCallResult result = ApiCallResult.Failed;
-            string resultAvailability = null;
+            string transactionIdMetrics = null;
             Product prod = null;
             try
             {
@@ -137,7 +137,7 @@ namespace Zensania.SOLVETRA.PCS
                 if (jsonProd != null)
                 {
                     result = (ApiCallResult)Convert.ToInt32((jsonProd.result ?? 1.ToString()).ToString());
-                    resultAvailability = jsonProd.transactionIdMetrics ?? null;
+                    transactionIdMetrics = jsonProd.transactionIdMetrics;
                 }
 
                 prod = ProductMgr.CreateProduct(jsonObj, false);
@@ -155,7 +155,7 @@ namespace Zensania.SOLVETRA.PCS
                 {
                     // The product may be null here, either because creation returned null or
                     // because an exception occurred before it was assigned.
-                    _mPCSCtrl.BrowseContentManager.OnJSReplaceProduct(prod, result, resultAvailability);
+                    _mPCSCtrl.BrowseContentManager.OnJSReplaceProduct(prod, result, transactionIdMetrics);
                 }
                 catch (Exception ex)
                 {

@@ -15,10 +15,10 @@ namespace Zensania.SOLVETRA.PCS
         {
             var apiResult = ApiCallResult.Failed;
             Dictionary<string, string> profilesDictionary = null;
-            string profileCode = null;
-            string groupIdCode = null;
-            string mainActionCode = null;
-            string actionCode = null;
+            string transactionIdMetrics = null;
+            string groupId = null;
+            string mainAction = null;
+            string action = null;
             MetricsInformation metrics = null;
             try
             {
@@ -31,19 +31,15 @@ namespace Zensania.SOLVETRA.PCS
                     apiResult = (ApiCallResult)Convert.ToInt32((jsonObject?.result ?? 1.ToString()).ToString());
 
                     //telemetry Begin
-                    var successful = jsonObject?.transactionIdMetrics != null;
                     // Each telemetry field stays null when absent, so a partial callback still
                     // yields a result.
-                    profileCode = successful ? jsonObject?.transactionIdMetrics.ToString() : null ;
+                    transactionIdMetrics = jsonObject?.transactionIdMetrics != null ? jsonObject?.transactionIdMetrics.ToString() : null;
 
-                    successful = jsonObject?.mainAction != null;
-                    mainActionCode = successful ? jsonObject?.mainAction.ToString() : null;
+                    mainAction = jsonObject?.mainAction != null ? jsonObject?.mainAction.ToString() : null;
 
-                    successful = jsonObject?.groupId != null;
-                    groupIdCode = successful ? jsonObject?.groupId.ToString() : null;
+                    groupId = jsonObject?.groupId != null ? jsonObject?.groupId.ToString() : null;
 
-                    successful = jsonObject?.action != null;
-                    actionCode = successful ? jsonObject?.action.ToString() : null;
+                    action = jsonObject?.action != null ? jsonObject?.action.ToString() : null;
                     //telemetry end
                 }
 
@@ -64,8 +60,8 @@ namespace Zensania.SOLVETRA.PCS
                 {
                     // Metrics are built only when mainAction, action and transactionIdMetrics are
                     // all present; groupId may be null.
-                    if (mainActionCode != null && actionCode != null && profileCode != null)
-                        metrics = _mPCSCtrl.MetricsEnabled ? new MetricsInformation(mainActionCode, actionCode, profileCode, groupIdCode) : null;
+                    if (mainAction != null && action != null && transactionIdMetrics != null)
+                        metrics = _mPCSCtrl.MetricsEnabled ? new MetricsInformation(mainAction, action, transactionIdMetrics, groupId) : null;
 
                     _mPCSCtrl.LoginManager.OnDynamicProfilesReceived(profilesDictionary, apiResult, metrics);
                 }

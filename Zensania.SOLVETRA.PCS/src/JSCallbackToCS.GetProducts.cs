@@ -20,7 +20,7 @@ namespace Zensania.SOLVETRA.PCS
         {
 
             // Info to be returned : Metrics Info
-            String incomingTransactionIdMetrics = "0";
+            String transactionId = "0";
             String metricsTransactionId = null;
             String metricsGroupId = null;
             String metricsMainAction = null;
@@ -46,7 +46,7 @@ namespace Zensania.SOLVETRA.PCS
                 {
                     // Kept as a string and converted only in the finally block, so a non-numeric
                     // id throws there and the manager is never called.
-                    incomingTransactionIdMetrics = (json.transactionId != null) ? json.transactionId.ToString() : incomingTransactionIdMetrics;
+                    transactionId = (json.transactionId != null) ? json.transactionId.ToString() : transactionId;
                     metricsTransactionId = (json.transactionIdMetrics != null) ? json.transactionIdMetrics.ToString() : null;
                     metricsGroupId = (json.groupId != null) ? json.groupId.ToString() : null;
                     metricsMainAction = (json.mainAction != null) ? json.mainAction.ToString() : null;
@@ -93,8 +93,8 @@ namespace Zensania.SOLVETRA.PCS
                         metricsInfo = (_mPCSCtrl.MetricsEnabled) ? new MetricsInformation(metricsMainAction, metricsAction, metricsTransactionId, metricsGroupId) : null;
                     }
 
-                    _mPCSCtrl.BrowseContentManager.OnJSSearchProducts(Convert.ToUInt32(incomingTransactionIdMetrics), actionType, subType,
-                                                                      (apiProdResults != null) ? apiProdResults : null,
+                    _mPCSCtrl.BrowseContentManager.OnJSSearchProducts(Convert.ToUInt32(transactionId), actionType, subType,
+                                                                      apiProdResults,
                                                                       apiResult, metricsInfo);
                 }
                 catch (Exception ex)

@@ -24,8 +24,8 @@ namespace Zensania.SOLVETRA.PCS
             uint transactionId = 0;
             string transactionIdMetrics = null;
             string groupId = null;
+            string mainAction = null;
             string action = null;
-            string result = null;
             MetricsInformation metrics = null;                
             Product product = null;
             List<GraphicalAsset> shapes = new List<GraphicalAsset>();
@@ -48,48 +48,48 @@ namespace Zensania.SOLVETRA.PCS
                     transactionId = Convert.ToUInt32(data.transactionId.ToString());
                     transactionIdMetrics = data.transactionIdMetrics != null ? data.transactionIdMetrics.ToString() : null;
                     groupId = data.groupId != null ? data.groupId.ToString() : null;
-                    action = data.mainAction != null ? data.mainAction.ToString() : null;
-                    result = data.action != null ? data.action.ToString() : null;
+                    mainAction = data.mainAction != null ? data.mainAction.ToString() : null;
+                    action = data.action != null ? data.action.ToString() : null;
                     // A missing result defaults to "1". It is cast straight to ApiCallResult, so
                     // the page's numbers must match the enum values.
                     returnCode = (ApiCallResult)Convert.ToInt32((data.result ?? "1").ToString());
                 }
 
-                dynamic epmData = Newtonsoft.Json.JsonConvert.DeserializeObject(jsonGA);
-                if (epmData != null)
+                dynamic assetsData = Newtonsoft.Json.JsonConvert.DeserializeObject(jsonGA);
+                if (assetsData != null)
                 {
                     // Each view is optional. A missing key is skipped, and shapes are appended in
                     // the fixed order 3D, top, front, left side, right side.
-                    if (epmData.geometries[ShapeSettings.Shape3D] != null)
+                    if (assetsData.geometries[ShapeSettings.Shape3D] != null)
                     {
-                        foreach(var el in epmData.geometries[ShapeSettings.Shape3D])
+                        foreach(var el in assetsData.geometries[ShapeSettings.Shape3D])
                         {
                             GraphicalAsset ga = new GraphicalAsset(el, ShapeType._3D);
                             shapes.Add(ga);
                         }
                     }
 
-                    if (epmData.geometries[ShapeSettings.Shape2DTop] != null)
+                    if (assetsData.geometries[ShapeSettings.Shape2DTop] != null)
                     {
-                        foreach (var el in epmData.geometries[ShapeSettings.Shape2DTop])
+                        foreach (var el in assetsData.geometries[ShapeSettings.Shape2DTop])
                         {
                             GraphicalAsset ga = new GraphicalAsset(el, ShapeType._2DTop);
                             shapes.Add(ga);
                         }
                     }
 
-                    if (epmData.geometries[ShapeSettings.Shape2DFront] != null)
+                    if (assetsData.geometries[ShapeSettings.Shape2DFront] != null)
                     {
-                        foreach (var el in epmData.geometries[ShapeSettings.Shape2DFront])
+                        foreach (var el in assetsData.geometries[ShapeSettings.Shape2DFront])
                         {
                             GraphicalAsset ga = new GraphicalAsset(el, ShapeType._2DFront);
                             shapes.Add(ga);
                         }
                     }
 
-                    if (epmData.geometries[ShapeSettings.Shape2DSideLeft] != null)
+                    if (assetsData.geometries[ShapeSettings.Shape2DSideLeft] != null)
                     {
-                        foreach (var el in epmData.geometries[ShapeSettings.Shape2DSideLeft])
+                        foreach (var el in assetsData.geometries[ShapeSettings.Shape2DSideLeft])
                         {
                             GraphicalAsset ga = new GraphicalAsset(el, ShapeType._2DSideLeft);
                             shapes.Add
@@ -97,9 +97,9 @@ namespace Zensania.SOLVETRA.PCS
                         }
                     }
 
-                    if (epmData.geometries[ShapeSettings.Shape2DSideRight] != null)
+                    if (assetsData.geometries[ShapeSettings.Shape2DSideRight] != null)
                     {
-                        foreach (var el in epmData.geometries[ShapeSettings.Shape2DSideRight])
+                        foreach (var el in assetsData.geometries[ShapeSettings.Shape2DSideRight])
                         {
                             GraphicalAsset ga = new GraphicalAsset(el, ShapeType._2DSideRight);
                             shapes.Add(ga);
@@ -120,11 +120,11 @@ namespace Zensania.SOLVETRA.PCS
                 // block. Escaping there would replace any earlier outcome.
                 try
                 {
-                    // Metrics need all three of action, result and transactionIdMetrics. A missing
+                    // Metrics need all three of mainAction, action and transactionIdMetrics. A missing
                     // groupId alone does not block them.
-                    if (action != null && result != null && transactionIdMetrics != null)
+                    if (mainAction != null && action != null && transactionIdMetrics != null)
                     {
-                        metrics = (_mPCSCtrl.MetricsEnabled) ? new MetricsInformation(action, result, transactionIdMetrics, groupId) : null;
+                        metrics = (_mPCSCtrl.MetricsEnabled) ? new MetricsInformation(mainAction, action, transactionIdMetrics, groupId) : null;
                     }
 
                     _mPCSCtrl.OnJSGetGraphicalAssets(transactionId, shapes, product, returnCode, metrics);

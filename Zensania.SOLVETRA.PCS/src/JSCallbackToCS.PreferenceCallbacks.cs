@@ -23,8 +23,8 @@ namespace Zensania.SOLVETRA.PCS
             IList<string> tags = null;
             string mainAction = null;
             string action = null;
-            string userMetricsContextHash = null; string userContextId = null;
-            MetricsInformation newPropDataMetricsInfo = null;
+            string transactionIdMetrics = null; string groupId = null;
+            MetricsInformation metricsInfo = null;
 
             try
             {
@@ -40,9 +40,9 @@ namespace Zensania.SOLVETRA.PCS
                     // These fields are optional, so each is read only when present and stays null
                     // otherwise.
                     if (changeData.transactionIdMetrics != null)
-                        userMetricsContextHash = changeData.transactionIdMetrics.ToString();
+                        transactionIdMetrics = changeData.transactionIdMetrics.ToString();
                     if (changeData.groupId != null)
-                        userContextId = changeData.groupId.ToString();
+                        groupId = changeData.groupId.ToString();
                     if (changeData.mainAction != null)
                         mainAction = changeData.mainAction.ToString();
                     if(changeData.action != null)
@@ -66,10 +66,10 @@ namespace Zensania.SOLVETRA.PCS
                 {
                     // Metrics info is built only when mainAction, action and transactionIdMetrics
                     // were all present and metrics are enabled; otherwise null is passed.
-                    if (mainAction != null && action != null && userMetricsContextHash != null)
+                    if (mainAction != null && action != null && transactionIdMetrics != null)
                     {
-                        newPropDataMetricsInfo = _mPCSCtrl.MetricsEnabled
-                            ? new MetricsInformation(mainAction, action, userMetricsContextHash, userContextId)
+                        metricsInfo = _mPCSCtrl.MetricsEnabled
+                            ? new MetricsInformation(mainAction, action, transactionIdMetrics, groupId)
                             : null;
                     }
 
@@ -78,7 +78,7 @@ namespace Zensania.SOLVETRA.PCS
                     // result set to Failed.
                     _mPCSCtrl.PreferencesMgr.OnJSPreferenceCreated(transactionId,
                                                                     preferenceId,
-                                                                    propType, tags, result, newPropDataMetricsInfo);
+                                                                    propType, tags, result, metricsInfo);
                 }
                 catch(Exception e)
                 {

@@ -13,12 +13,12 @@ namespace Zensania.SOLVETRA.PCS
                 // Failed is the default so an empty or "null" payload, where json is null, reports
                 // failure.
                 ApiCallResult apiCallResult = ApiCallResult.Failed;
-                uint prefUpdateIdForCB = 0u;
-                string slotId = "";
+                uint transactionId = 0u;
+                string preferenceId = "";
                 string type = "";
                 IList<string> tags = null;
-                string transactionRawValue = null;
-                string groupRawValue = null;
+                string transactionIdMetrics = null;
+                string groupId = null;
                 string mainAction = null;
                 string action = null;
                 MetricsInformation metricsInformation = null;
@@ -27,19 +27,19 @@ namespace Zensania.SOLVETRA.PCS
                     dynamic json = JsonConvert.DeserializeObject(callbackData);
                     if (json != null)
                     {
-                        prefUpdateIdForCB = Convert.ToUInt32(json.transactionId.ToString());
-                        slotId = json.preferenceId.ToString();
+                        transactionId = Convert.ToUInt32(json.transactionId.ToString());
+                        preferenceId = json.preferenceId.ToString();
                         type = json.type.ToString();
                         // "tags" is re-serialized to text and parsed as a string list; a missing
                         // field throws here and the whole update becomes Failed.
                         tags = JsonConvert.DeserializeObject<List<string>>(json.tags.ToString());
                         if (json.transactionIdMetrics != null)
                         {
-                            transactionRawValue = json.transactionIdMetrics.ToString();
+                            transactionIdMetrics = json.transactionIdMetrics.ToString();
                         }
                         if (json.groupId != null)
                         {
-                            groupRawValue = json.groupId.ToString();
+                            groupId = json.groupId.ToString();
                         }
                         if (json.mainAction != null)
                         {
@@ -49,12 +49,11 @@ namespace Zensania.SOLVETRA.PCS
                         {
                             action = json.action.ToString();
                         }
-                        object text = json.result;
+                        var result = json.result ?? 1.ToString();
                         // A missing "result" field is treated as the string "1", then cast to
                         // ApiCallResult; any non-numeric value throws and falls to the catch,
                         // which reports Failed.
-                        text = (text ?? ((1).ToString()));
-                        apiCallResult = (ApiCallResult)Convert.ToInt32(text.ToString());
+                        apiCallResult = (ApiCallResult)Convert.ToInt32(result.ToString());
                     }
                 }
                 catch (Exception ex)
@@ -71,14 +70,14 @@ namespace Zensania.SOLVETRA.PCS
                         // Metrics are built only when mainAction, action and transactionIdMetrics
                         // were all present and metrics are enabled; groupId may stay null.
                         // Otherwise null is passed.
-                        if (mainAction != null && action != null && transactionRawValue != null)
+                        if (mainAction != null && action != null && transactionIdMetrics != null)
                         {
-                            metricsInformation = (owner._mPCSCtrl.MetricsEnabled ? new MetricsInformation(mainAction, action, transactionRawValue, groupRawValue) : null);
+                            metricsInformation = (owner._mPCSCtrl.MetricsEnabled ? new MetricsInformation(mainAction, action, transactionIdMetrics, groupId) : null);
                         }
                         // The manager is notified on every path, including parse failure, so the
                         // page's pending update for this transaction id is always answered; on
                         // failure the id may still be 0u and the strings empty.
-                        owner._mPCSCtrl.PreferencesMgr.OnJSPreferenceUpdated(prefUpdateIdForCB, slotId, type, tags, apiCallResult, metricsInformation);
+                        owner._mPCSCtrl.PreferencesMgr.OnJSPreferenceUpdated(transactionId, preferenceId, type, tags, apiCallResult, metricsInformation);
                     }
                     catch (Exception ex2)
                     {

@@ -15,7 +15,7 @@ namespace Zensania.SOLVETRA.PCS
             // These start at their failure defaults so that the finally block always has values to
             // pass on, even if deserialization throws before any is assigned.
             ApiCallResult callResult = ApiCallResult.Failed;
-            string productConstraintMetricID = null;
+            string transactionIdMetrics = null;
             IList<Product> prodList = null;
 
             try
@@ -29,7 +29,7 @@ namespace Zensania.SOLVETRA.PCS
                     // A missing "result" becomes the string "1" before Convert.ToInt32, so the call
                     // result comes from the payload and not from the Failed initial value.
                     callResult = (ApiCallResult)Convert.ToInt32((jsonObj.result ?? 1.ToString()).ToString());
-                    productConstraintMetricID = jsonObj.transactionIdMetrics ?? null;
+                    transactionIdMetrics = jsonObj.transactionIdMetrics;
                 }
 
                 // Process the product list
@@ -59,7 +59,7 @@ namespace Zensania.SOLVETRA.PCS
                     // Runs on every path, so prodList may be null here and callResult is Failed
                     // whenever an exception was caught; changeType is cast without a range check.
                     _mPCSCtrl.ConfigurationManager.OnJSProductConfigured(prodList, documentState, (ConfigurationChangeType)changeType,
-                        undoTransactionId, documentId, callResult, productConstraintMetricID);
+                        undoTransactionId, documentId, callResult, transactionIdMetrics);
                 }
                 catch (System.Exception ex)
                 {

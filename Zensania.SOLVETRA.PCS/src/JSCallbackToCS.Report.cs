@@ -47,17 +47,17 @@ namespace Zensania.SOLVETRA.PCS
                 // Inside finally so notification always runs, even after a parse exception.
                 try
                 {
-                    MetricsInformation mtrx = null;
+                    MetricsInformation metricsInfo = null;
 
                     // Metrics go out only when all three identifiers arrived; groupId may be null.
                     if (mainAction != null &&
                         action != null &&
                         transactionIdMetrics != null)
                     {
-                        mtrx = _mPCSCtrl.MetricsEnabled ?
+                        metricsInfo = _mPCSCtrl.MetricsEnabled ?
                             new MetricsInformation(mainAction, action, transactionIdMetrics, groupId) : null;
                     }
-                    _mPCSCtrl.ReportMgr.OnJSReportCompleted(transactionId, docUID, jsonReport, apiCallResult, mtrx);
+                    _mPCSCtrl.ReportMgr.OnJSReportCompleted(transactionId, docUID, jsonReport, apiCallResult, metricsInfo);
                 }
                 catch (Exception ex)
                 {

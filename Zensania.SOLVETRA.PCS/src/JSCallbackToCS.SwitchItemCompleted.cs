@@ -17,11 +17,11 @@ namespace Zensania.SOLVETRA.PCS
             var state = ApiCallResult.Failed;
             // Defaults to "0" so Convert.ToUInt32 in the finally block still has a number when
             // parsing fails early.
-            string stId = "0";
-            string version = null;
-            string resultReport = null;
-            string browserVersion = null;
-            string platformVersion = null;
+            string transactionId = "0";
+            string transactionIdMetrics = null;
+            string groupId = null;
+            string mainAction = null;
+            string action = null;
             MetricsInformation metrics = null;
             string size = "0"; //size param : if no size found, we set it to "0" to avoid exception
 
@@ -31,26 +31,26 @@ namespace Zensania.SOLVETRA.PCS
 
                 if (sw != null)
                 {
-                    stId = sw.transactionId.ToString();
+                    transactionId = sw.transactionId.ToString();
 
                     if (sw.transactionIdMetrics != null)
                     {
-                        version = sw.transactionIdMetrics.ToString();
+                        transactionIdMetrics = sw.transactionIdMetrics.ToString();
                     }
 
                     if (sw.groupId != null)
                     {
-                        resultReport = sw.groupId.ToString();
+                        groupId = sw.groupId.ToString();
                     }
 
                     if (sw.mainAction != null)
                     {
-                        browserVersion = sw.mainAction.ToString();
+                        mainAction = sw.mainAction.ToString();
                     }
 
                     if (sw.action != null)
                     {
-                        platformVersion = sw.action.ToString();
+                        action = sw.action.ToString();
                     }
 
                     size = sw.nbItems.ToString();
@@ -79,12 +79,12 @@ namespace Zensania.SOLVETRA.PCS
                 {
                     // Metrics are built only when mainAction, action and transactionIdMetrics are
                     // all present; groupId may be null.
-                    if (browserVersion != null && platformVersion != null && version != null)
+                    if (mainAction != null && action != null && transactionIdMetrics != null)
                     {
-                        metrics = _mPCSCtrl.MetricsEnabled ? new MetricsInformation(browserVersion, platformVersion, version, resultReport) : null;
+                        metrics = _mPCSCtrl.MetricsEnabled ? new MetricsInformation(mainAction, action, transactionIdMetrics, groupId) : null;
                     }
 
-                    _mPCSCtrl.SwitchItemManager.OnJSApplyCompleted(Convert.ToUInt32(stId), Convert.ToUInt32(size), jsonResultReport, state, metrics);
+                    _mPCSCtrl.SwitchItemManager.OnJSApplyCompleted(Convert.ToUInt32(transactionId), Convert.ToUInt32(size), jsonResultReport, state, metrics);
                 }
                 catch (Exception e)
                 {

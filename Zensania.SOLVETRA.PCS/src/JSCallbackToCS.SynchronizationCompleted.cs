@@ -19,12 +19,12 @@ namespace Zensania.SOLVETRA.PCS
         private void NotifySynchronizationCompleted(string callbackData, string undoTransactionId, string jsonData)
         {
             ApiCallResult callResult = ApiCallResult.Failed;
-            // The string "0" is converted to group ID 0 when the callback carries no transactionId
+            // The string "0" is converted to transaction id 0 when the callback carries no transactionId
             // or cannot be parsed.
-            string groupId = "0";
+            string transactionId = "0";
             string transactionIdMetrics = null;
             string metricsGroupId = null;
-            string main_action = null;
+            string mainAction = null;
             string action = null;
             MetricsInformation metricsInformation = null;
             SynchronizationType synchronizationType = SynchronizationType.Undefined;
@@ -32,23 +32,23 @@ namespace Zensania.SOLVETRA.PCS
 
             try
             {
-                dynamic myObject = JsonConvert.DeserializeObject<dynamic>(callbackData);
+                dynamic callbackObject = JsonConvert.DeserializeObject<dynamic>(callbackData);
 
-                if (myObject != null)
+                if (callbackObject != null)
                 {
-                    groupId = myObject.transactionId != null ? myObject.transactionId.ToString() : groupId;
-                    transactionIdMetrics = myObject.transactionIdMetrics != null ? myObject.transactionIdMetrics.ToString() : null;
-                    metricsGroupId = myObject.groupId != null ? myObject.groupId.ToString() : null;
-                    main_action = myObject.mainAction != null ? myObject.mainAction.ToString() : null;
-                    action = myObject.action != null ? myObject.action.ToString() : null;
+                    transactionId = callbackObject.transactionId != null ? callbackObject.transactionId.ToString() : transactionId;
+                    transactionIdMetrics = callbackObject.transactionIdMetrics != null ? callbackObject.transactionIdMetrics.ToString() : null;
+                    metricsGroupId = callbackObject.groupId != null ? callbackObject.groupId.ToString() : null;
+                    mainAction = callbackObject.mainAction != null ? callbackObject.mainAction.ToString() : null;
+                    action = callbackObject.action != null ? callbackObject.action.ToString() : null;
                     // type and subtype are required: if either is missing, the call throws, the
                     // catch marks the result Failed, and the fields read before it keep their
                     // values.
-                    synchronizationType = (SynchronizationType)Convert.ToInt32(myObject.type.ToString());
-                    subtype = Convert.ToUInt32(myObject.subtype.ToString());
+                    synchronizationType = (SynchronizationType)Convert.ToInt32(callbackObject.type.ToString());
+                    subtype = Convert.ToUInt32(callbackObject.subtype.ToString());
                     // A missing result counts as the string "1"; an explicit result value is used
                     // as sent.
-                    var result = myObject.result ?? 1.ToString();
+                    var result = callbackObject.result ?? 1.ToString();
                     callResult = (ApiCallResult)Convert.ToInt32(result.ToString());
                 }
                 else
@@ -69,13 +69,13 @@ namespace Zensania.SOLVETRA.PCS
                 {
                     // Metrics are attached only when all three identifiers arrived and metrics are
                     // enabled; groupId is optional.
-                    if (main_action != null && action != null && transactionIdMetrics != null)
+                    if (mainAction != null && action != null && transactionIdMetrics != null)
                     {
-                        metricsInformation = _mPCSCtrl.MetricsEnabled ? new MetricsInformation(main_action, action, transactionIdMetrics, metricsGroupId) : null;
+                        metricsInformation = _mPCSCtrl.MetricsEnabled ? new MetricsInformation(mainAction, action, transactionIdMetrics, metricsGroupId) : null;
                     }
-                    // A non-numeric groupId throws here, is only logged, and then nothing is
+                    // A non-numeric transaction id throws here, is only logged, and then nothing is
                     // reported.
-                    _mPCSCtrl.ConfigurationManager.OnJSSynchronizationCompleted(Convert.ToUInt32(groupId), synchronizationType, subtype, jsonData, undoTransactionId, callResult,metricsInformation);
+                    _mPCSCtrl.ConfigurationManager.OnJSSynchronizationCompleted(Convert.ToUInt32(transactionId), synchronizationType, subtype, jsonData, undoTransactionId, callResult,metricsInformation);
                 }
                 catch (Exception ex)
                 {

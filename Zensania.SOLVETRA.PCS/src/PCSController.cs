@@ -201,9 +201,9 @@ namespace Zensania.SOLVETRA.PCS
             else if (pcsCtrl is LoginView) { srcView = (((LoginView)pcsCtrl).Mode == LoginViewMode.AccountInformation) ?  "account" : "login"; }
             else if (pcsCtrl is PCSPlayerView) { srcView = "viewer"; }
 
-            string erroPage = (PCS.ConfigAppSettings["ErrorHtmlFile"] != null) ? PCS.ConfigAppSettings["ErrorHtmlFile"].Value : "pcsError.html";
+            string errorPage = (PCS.ConfigAppSettings["ErrorHtmlFile"] != null) ? PCS.ConfigAppSettings["ErrorHtmlFile"].Value : "pcsError.html";
 
-            var url = $"file://{Path.Combine(_mRunningPath, erroPage)}?srcview={srcView}&locale={CultureCode.ToLower()}&postype={POSType}&posversion={POSVersion}&companycode={CompanyCode ?? ""}";
+            var url = $"file://{Path.Combine(_mRunningPath, errorPage)}?srcview={srcView}&locale={CultureCode.ToLower()}&postype={POSType}&posversion={POSVersion}&companycode={CompanyCode ?? ""}";
 
             pcsCtrl.BrowseURL(url, false);
         }

@@ -168,7 +168,7 @@ namespace Zensania.SOLVETRA.PCS
                 {
                     List<int> indexes = AllIndexesOf(jsonReport, "\"itemType\":");
                     var fixedJson = new Dictionary<string, string>();
-                    const string seprator = ",\"behaviorTaxon\":\"";
+                    const string separator = ",\"behaviorTaxon\":\"";
                     foreach (int index in indexes)
                     {
                         string subString = jsonReport.Substring(index);
@@ -190,7 +190,7 @@ namespace Zensania.SOLVETRA.PCS
                         string tmpString = itemTypeStr.Trim(":".ToCharArray()).Trim("\"".ToCharArray());
                         string taxonObject = BehaviorTaxonomyMgr.GetPOSBlob(tmpString);
 
-                        var entryStrValue = entryStr + seprator + taxonObject + "\"";
+                        var entryStrValue = entryStr + separator + taxonObject + "\"";
                         
                         // Items sharing the same entry text map to the same key, so each distinct
                         // entry is patched only once; a second Add of an existing key would throw.
@@ -210,8 +210,7 @@ namespace Zensania.SOLVETRA.PCS
             }
             catch (Exception err)
             {
-                var tempVar = docUID ?? string.Empty;
-                Controller.Logger.WriteLine(LogStatus.Error, $"[API EVENT] GetReport failed! RequestId={transactionId} DocumentUID={tempVar} Exception={err.Message}", true);
+                Controller.Logger.WriteLine(LogStatus.Error, $"[API EVENT] GetReport failed! RequestId={transactionId} DocumentUID={docUID} Exception={err.Message}", true);
             }
 
             //Complete (End) Metrics request, in top frame
@@ -220,13 +219,11 @@ namespace Zensania.SOLVETRA.PCS
             // Subscribers receive the patched report, not the raw one.
             ReportCompleted?.Invoke(Controller, new ReportEventArgs(transactionId, docUID, jsonReport, result, outMi));
 
-            var log = jsonReport ?? string.Empty;
-            Controller.Logger.WriteLine(LogStatus.Debug, $"[API EVENT] GetReport: {log} Result: {result}", true);
+            Controller.Logger.WriteLine(LogStatus.Debug, $"[API EVENT] GetReport: {jsonReport} Result: {result}", true);
 
             if (result == ApiCallResult.Failed)
             {
-                var tempVar = docUID ?? string.Empty;
-                Controller.Logger.WriteLine(LogStatus.Error, $"[API EVENT] GetReport failed! RequestId={transactionId} DocumentUID={tempVar}", true);
+                Controller.Logger.WriteLine(LogStatus.Error, $"[API EVENT] GetReport failed! RequestId={transactionId} DocumentUID={docUID}", true);
             }
         }
     }

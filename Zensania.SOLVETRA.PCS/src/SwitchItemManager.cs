@@ -76,8 +76,8 @@ namespace Zensania.SOLVETRA.PCS
                     && PCS.ConfigAppSettings["DevConsoleDebugURLParam"] != null)
                     devConsoleParam = string.Format("{0}", PCS.ConfigAppSettings["DevConsoleDebugURLParam"].Value);
 
-                var UriBuilder = new UriBuilder(PCS.ConfigAppSettings["BaseURL"].Value + PCS.ConfigAppSettings["SwitchItemURLParams"].Value + devConsoleParam);
-                var nameValues = HttpUtility.ParseQueryString(UriBuilder.Query);
+                var uriBuilder = new UriBuilder(PCS.ConfigAppSettings["BaseURL"].Value + PCS.ConfigAppSettings["SwitchItemURLParams"].Value + devConsoleParam);
+                var nameValues = HttpUtility.ParseQueryString(uriBuilder.Query);
 
                 nameValues["locale"] = Controller.CultureCode.ToLower();
                 nameValues["pcsdesktopversion"] = Controller.DesktopVersion;
@@ -91,9 +91,9 @@ namespace Zensania.SOLVETRA.PCS
 
                 // Parameters already present in the configured URL are kept, and the ones set
                 // above overwrite any of the same name.
-                UriBuilder.Query = nameValues.ToString();
+                uriBuilder.Query = nameValues.ToString();
 
-                View.BrowseURL(UriBuilder.ToString(), true);
+                View.BrowseURL(uriBuilder.ToString(), true);
 
                 Controller.Logger.WriteLine(LogStatus.Debug, "[API] BrowseSwitchItem", true);
             }
