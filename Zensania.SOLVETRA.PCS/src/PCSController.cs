@@ -493,7 +493,6 @@ namespace Zensania.SOLVETRA.PCS
             
             try
             {
-                var _ = ((TimerCallbackInfo<PCSUserControl, ErrorInfo>)obj).Source;
                 ErrorInfo info = ((TimerCallbackInfo<PCSUserControl, ErrorInfo>)obj).Info;
 
                 if (info.Code == -3) { return; }
