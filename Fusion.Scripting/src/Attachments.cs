@@ -78,13 +78,13 @@ namespace Fusion.Scripting
 			{
 				// Keys are the native pointer cast to int, so one wrapper per native object is
 				// kept.
-				int ptr = (int)scriptObj;
+				int key = (int)scriptObj;
 
 				// Duplicate subscriptions for the same pointer are ignored; the first wrapper
 				// stays.
-				if (!fDependencies.ContainsKey(ptr))
+				if (!fDependencies.ContainsKey(key))
 				{
-					fDependencies.Add(ptr, dependency);
+					fDependencies.Add(key, dependency);
 				}
 			}
 		}
@@ -93,12 +93,12 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				int ptr = (int)scriptObj;
+				int key = (int)scriptObj;
 				
 				// Removing a pointer that was never added does nothing.
-				if (fDependencies.ContainsKey(ptr))
+				if (fDependencies.ContainsKey(key))
 				{
-					fDependencies.Remove(ptr);
+					fDependencies.Remove(key);
 				}
 			}
 		}

@@ -73,17 +73,15 @@ namespace Fusion.Scripting
     /// </summary>
     public unsafe virtual void Subscribe( IDisposable dependency, CssObject* scriptObj )
     {
-      var temp = fDependencies;
-
-      if ( temp != null )
+      if ( fDependencies != null )
       {
         // Dependencies are keyed by native address as an Int32.
-        var temp2 = ( Int32 ) ( Int32 ) scriptObj;
+        var key = ( Int32 ) scriptObj;
 
         // A second subscription for an address is ignored and the first one wins.
-        if ( !temp.ContainsKey( temp2 ) )
+        if ( !fDependencies.ContainsKey( key ) )
         {
-          fDependencies.Add( temp2, dependency );
+          fDependencies.Add( key, dependency );
         }
       }
     }
@@ -94,15 +92,13 @@ namespace Fusion.Scripting
     public unsafe virtual void Unsubscribe( IDisposable dependency, CssObject* scriptObj )
     {
       // This is a no-op on a null map. Removal looks at the address only.
-      var temp = fDependencies;
-
-      if ( temp != null )
+      if ( fDependencies != null )
       {
-        var temp2 = ( Int32 ) ( Int32 ) scriptObj;
+        var key = ( Int32 ) scriptObj;
 
-        if ( temp.ContainsKey( temp2 ) )
+        if ( fDependencies.ContainsKey( key ) )
         {
-          fDependencies.Remove( temp2 );
+          fDependencies.Remove( key );
         }
       }
     }

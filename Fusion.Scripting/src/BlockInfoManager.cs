@@ -61,10 +61,10 @@ namespace Fusion.Scripting
             if (fDependencies != null)
             {
                 // The key is the pointer cast to int. Duplicates keep the first registration.
-                int objId = (int)scriptObj;
-                if (!fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(objId, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -75,10 +75,10 @@ namespace Fusion.Scripting
             {
                 // Removal goes by key alone. The dependency argument is not compared, and an
                 // absent key does nothing.
-                int objId = (int)scriptObj;
-                if (fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(objId);
+                    fDependencies.Remove(key);
                 }
             }
         }

@@ -25,21 +25,21 @@ namespace Fusion.Scripting
         {
             try
             {
-                CcgBlockPreRequisites* ptr = (CcgBlockPreRequisites*)(Module1.utBaseAllocPtr(72uL));
-                CcgBlockPreRequisites* ptr2;
+                CcgBlockPreRequisites* memory = (CcgBlockPreRequisites*)(Module1.utBaseAllocPtr(72uL));
+                CcgBlockPreRequisites* scriptObj;
                 // When the allocation returns null, the native constructor is skipped and null is
                 // stored in both places.
-                if (ptr == (CcgBlockPreRequisites*)null)
+                if (memory == null)
                 {
-                    ptr2 = (CcgBlockPreRequisites*)null;
+                    scriptObj = null;
                 }
                 else
                 {
-                    ptr2 = Module1.ConstructBlockPreRequisites(ptr);
+                    scriptObj = Module1.ConstructBlockPreRequisites(memory);
                 }
-                fScriptObj = ptr2;
+                fScriptObj = scriptObj;
                 // Passes the native object to the base as its series-dependent type.
-                SetScriptObj((CcgSeriesDependentForRefactoring*)ptr2);
+                SetScriptObj((CcgSeriesDependentForRefactoring*)scriptObj);
             }
             catch
             {

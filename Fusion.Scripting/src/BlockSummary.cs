@@ -61,10 +61,10 @@ namespace Fusion.Scripting
             {
                 // Int key derived from the pointer. A duplicate key leaves the earlier entry in
                 // place.
-                int objId = (int)scriptObj;
-                if (!fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(objId, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -74,10 +74,10 @@ namespace Fusion.Scripting
             if (fDependencies != null)
             {
                 // Uses only the key. Removing an unknown key does nothing.
-                int objId = (int)scriptObj;
-                if (fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(objId);
+                    fDependencies.Remove(key);
                 }
             }
         }

@@ -61,10 +61,10 @@ namespace Fusion.Scripting
             {
                 // Int key from the pointer. The first wrapper registered for a native object is
                 // the one kept.
-                int objId = (int)scriptObj;
-                if (!fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(objId, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -74,10 +74,10 @@ namespace Fusion.Scripting
             if (fDependencies != null)
             {
                 // Looks up the key only. A missing key does nothing.
-                int objId = (int)scriptObj;
-                if (fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(objId);
+                    fDependencies.Remove(key);
                 }
             }
         }

@@ -76,18 +76,16 @@ namespace Fusion.Scripting
     public unsafe virtual void Subscribe( IDisposable dependency, CssObject* scriptObj )
     {
       // The map is null for wrappers built without a parent, and the call is then a no-op.
-      var temp = fDependencies;
-
-      if ( temp != null )
+      if ( fDependencies != null )
       {
         // Dependencies are keyed by the native object's address taken as an Int32, so two wrappers
         // of the same native object share one key.
-        var temp2 = ( Int32 ) ( Int32 ) scriptObj;
+        var key = ( Int32 ) scriptObj;
 
         // A duplicate key is ignored, so the first wrapper registered for an address stays.
-        if ( !temp.ContainsKey( temp2 ) )
+        if ( !fDependencies.ContainsKey( key ) )
         {
-          fDependencies.Add( temp2, dependency );
+          fDependencies.Add( key, dependency );
         }
       }
     }
@@ -99,15 +97,13 @@ namespace Fusion.Scripting
     {
       // Removal goes by address only. The dependency argument is not compared, so whichever
       // wrapper holds that key is dropped.
-      var temp = fDependencies;
-
-      if ( temp != null )
+      if ( fDependencies != null )
       {
-        var temp2 = ( Int32 ) ( Int32 ) scriptObj;
+        var key = ( Int32 ) scriptObj;
 
-        if ( temp.ContainsKey( temp2 ) )
+        if ( fDependencies.ContainsKey( key ) )
         {
-          fDependencies.Remove( temp2 );
+          fDependencies.Remove( key );
         }
       }
     }

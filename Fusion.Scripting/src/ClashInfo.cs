@@ -83,10 +83,10 @@ namespace Fusion.Scripting
             if (fDependencies != null)
             {
                 // The pointer cast to int is the key. A duplicate subscription is ignored.
-                int objId = (int)scriptObj;
-                if (!fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(objId, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -96,10 +96,10 @@ namespace Fusion.Scripting
             if (fDependencies != null)
             {
                 // Removal by key only. An absent entry is a no-op.
-                int objId = (int)scriptObj;
-                if (fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(objId);
+                    fDependencies.Remove(key);
                 }
             }
         }

@@ -74,17 +74,15 @@ namespace Fusion.Scripting
     /// </summary>
     public unsafe virtual void Subscribe( IDisposable dependency, CssObject* scriptObj )
     {
-      var temp = fDependencies;
-
-      if ( temp != null )
+      if ( fDependencies != null )
       {
         // The key is the native address as an Int32. One entry is kept per address.
-        var temp2 = ( Int32 ) ( Int32 ) scriptObj;
+        var key = ( Int32 ) scriptObj;
 
         // A second subscription for the same address is ignored.
-        if ( !temp.ContainsKey( temp2 ) )
+        if ( !fDependencies.ContainsKey( key ) )
         {
-          fDependencies.Add( temp2, dependency );
+          fDependencies.Add( key, dependency );
         }
       }
     }
@@ -95,15 +93,13 @@ namespace Fusion.Scripting
     public unsafe virtual void Unsubscribe( IDisposable dependency, CssObject* scriptObj )
     {
       // This is a no-op when the map is null. The dependency argument plays no part in removal.
-      var temp = fDependencies;
-
-      if ( temp != null )
+      if ( fDependencies != null )
       {
-        var temp2 = ( Int32 ) ( Int32 ) scriptObj;
+        var key = ( Int32 ) scriptObj;
 
-        if ( temp.ContainsKey( temp2 ) )
+        if ( fDependencies.ContainsKey( key ) )
         {
-          fDependencies.Remove( temp2 );
+          fDependencies.Remove( key );
         }
       }
     }

@@ -23,7 +23,7 @@ namespace Fusion.Scripting
     protected unsafe DLTBlock(CfnDLTTable* scriptObj)
     {
       fScriptObj = scriptObj;
-      if ((IntPtr)((void*)fScriptObj) != System.IntPtr.Zero)
+      if (fScriptObj != null)
       {
         UnmanagedLibrary.AddReference((CssObject*)fScriptObj);
       }

@@ -74,17 +74,15 @@ namespace Fusion.Scripting
     /// </summary>
     public unsafe virtual void Subscribe( IDisposable dependency, CssObject* scriptObj )
     {
-      var temp = fDependencies;
-
-      if ( temp != null )
+      if ( fDependencies != null )
       {
         // Dependencies are keyed by native address as an Int32, one per address.
-        var temp2 = ( Int32 ) ( Int32 ) scriptObj;
+        var key = ( Int32 ) scriptObj;
 
         // A repeated address is ignored and the first wrapper is kept.
-        if ( !temp.ContainsKey( temp2 ) )
+        if ( !fDependencies.ContainsKey( key ) )
         {
-          fDependencies.Add( temp2, dependency );
+          fDependencies.Add( key, dependency );
         }
       }
     }
@@ -95,15 +93,13 @@ namespace Fusion.Scripting
     public unsafe virtual void Unsubscribe( IDisposable dependency, CssObject* scriptObj )
     {
       // A null map makes this a no-op. Only the address decides what is removed.
-      var temp = fDependencies;
-
-      if ( temp != null )
+      if ( fDependencies != null )
       {
-        var temp2 = ( Int32 ) ( Int32 ) scriptObj;
+        var key = ( Int32 ) scriptObj;
 
-        if ( temp.ContainsKey( temp2 ) )
+        if ( fDependencies.ContainsKey( key ) )
         {
-          fDependencies.Remove( temp2 );
+          fDependencies.Remove( key );
         }
       }
     }

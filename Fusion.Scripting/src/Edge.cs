@@ -87,17 +87,15 @@ namespace Fusion.Scripting
     /// </summary>
     public unsafe virtual void Subscribe( IDisposable dependency, CssObject* scriptObj )
     {
-      var temp = fDependencies;
-
-      if ( temp != null )
+      if ( fDependencies != null )
       {
         // The key is the native address as an Int32, so one wrapper is kept per address.
-        var temp2 = ( Int32 ) ( Int32 ) scriptObj;
+        var key = ( Int32 ) scriptObj;
 
         // A duplicate address leaves the earlier entry in place.
-        if ( !temp.ContainsKey( temp2 ) )
+        if ( !fDependencies.ContainsKey( key ) )
         {
-          fDependencies.Add( temp2, dependency );
+          fDependencies.Add( key, dependency );
         }
       }
     }
@@ -108,15 +106,13 @@ namespace Fusion.Scripting
     public unsafe virtual void Unsubscribe( IDisposable dependency, CssObject* scriptObj )
     {
       // Removal is by address and ignores the dependency argument.
-      var temp = fDependencies;
-
-      if ( temp != null )
+      if ( fDependencies != null )
       {
-        var temp2 = ( Int32 ) ( Int32 ) scriptObj;
+        var key = ( Int32 ) scriptObj;
 
-        if ( temp.ContainsKey( temp2 ) )
+        if ( fDependencies.ContainsKey( key ) )
         {
-          fDependencies.Remove( temp2 );
+          fDependencies.Remove( key );
         }
       }
     }

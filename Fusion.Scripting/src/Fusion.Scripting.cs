@@ -598,29 +598,29 @@ namespace Fusion.Scripting
         {
             void* memory;
             ZennotiaSSUnitDLTEntryInfo* scriptObj;
-            bool flag;
+            bool constructed;
             memory = NativeMethods.utBaseAllocPtr(104ul);
-            // The flag is still false only if construction threw. The finally block then frees the
+            // constructed is still false only if construction threw. The finally block then frees the
             // raw block so it is not leaked.
-            flag = false;
+            constructed = false;
             try
             {
                 if (memory != null)
                 {
                     scriptObj = NativeMethods.ConstructUnitDLTEntryInfo((ZennotiaSSUnitDLTEntryInfo*)memory);
-                    flag = true;
+                    constructed = true;
                 }
                 else
                 {
-                    // The allocation gave null, so there is nothing to free; the flag is set so
+                    // The allocation gave null, so there is nothing to free; constructed is set so
                     // the finally block skips freeing.
                     scriptObj = default(ZennotiaSSUnitDLTEntryInfo*);
-                    flag = true;
+                    constructed = true;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     NativeMethods.FreeScriptMemory(memory);
                 }
@@ -969,28 +969,28 @@ namespace Fusion.Scripting
         {
             void* memory;
             ZennotiaAutoFeatureUnit* scriptObj;
-            bool flag;
+            bool constructed;
             memory = NativeMethods.utBaseAllocPtr(192ul);
-            // The flag stays false only if the copy threw. The finally block then frees the raw
+            // constructed stays false only if the copy threw. The finally block then frees the raw
             // block.
-            flag = false;
+            constructed = false;
             try
             {
                 if (memory != null)
                 {
                     scriptObj = NativeMethods.CopyAutoFeatureUnit((ZennotiaAutoFeatureUnit*)memory, autoFeatureUnit != null ? autoFeatureUnit.fScriptObj : null);
-                    flag = true;
+                    constructed = true;
                 }
                 else
                 {
                     // The allocation failed, so the copy is skipped and the pointer is left null.
                     scriptObj = default(ZennotiaAutoFeatureUnit*);
-                    flag = true;
+                    constructed = true;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     NativeMethods.FreeScriptMemory(memory);
                 }
@@ -1203,26 +1203,26 @@ namespace Fusion.Scripting
         {
             void* memory;
             ZennotiaAutoplanTheme* scriptObj;
-            bool flag;
+            bool constructed;
             memory = NativeMethods.utBaseAllocPtr(304ul);
-            // The flag is false only if construction threw, and then the block is freed.
-            flag = false;
+            // constructed is false only if construction threw, and then the block is freed.
+            constructed = false;
             try
             {
                 if (memory != null)
                 {
                     scriptObj = NativeMethods.ConstructAutoplanTheme((ZennotiaAutoplanTheme*)memory);
-                    flag = true;
+                    constructed = true;
                 }
                 else
                 {
                     scriptObj = default(ZennotiaAutoplanTheme*);
-                    flag = true;
+                    constructed = true;
                 }
             }
             finally
             {
-                if (!flag)
+                if (!constructed)
                 {
                     NativeMethods.FreeScriptMemory(memory);
                 }

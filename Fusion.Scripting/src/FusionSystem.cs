@@ -18,10 +18,10 @@ namespace Fusion.Scripting
             {
                 // The pointer is narrowed to int for use as the key, so two pointers with the same
                 // low 32 bits share one entry.
-                int scriptObj2 = (int)scriptObj;
-                if (!fDependencies.ContainsKey(scriptObj2))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(scriptObj2, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -34,10 +34,10 @@ namespace Fusion.Scripting
         {
             if (fDependencies != null)
             {
-                int scriptObj2 = (int)scriptObj;
-                if (fDependencies.ContainsKey(scriptObj2))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(scriptObj2);
+                    fDependencies.Remove(key);
                 }
             }
         }
@@ -58,27 +58,27 @@ namespace Fusion.Scripting
 		{
 			// Reserves 48 bytes of native memory, then builds the system object in place in that
 			// block.
-			CssSystem* temp = (CssSystem*)UnmanagedLibrary.utBaseAllocPtr(48ul);
-			bool isExceptionHandling = false;
-			CssSystem* object2;
+			CssSystem* memory = (CssSystem*)UnmanagedLibrary.utBaseAllocPtr(48ul);
+			bool constructed = false;
+			CssSystem* scriptObj;
 			// The flag is set only after construction returns, so the finally block frees the raw
 			// block only when creation threw.
 			try {
-				if ((IntPtr)((void*)temp) != System.IntPtr.Zero) {
-					object2 = UnmanagedLibrary.CreateCssSystem(temp);
-					isExceptionHandling = true;
+				if (memory != null) {
+					scriptObj = UnmanagedLibrary.CreateCssSystem(memory);
+					constructed = true;
 				} else {
 					// If the allocation failed the wrapper keeps a null native object and raises
 					// no error.
-					object2 = null;
-					isExceptionHandling = true;
+					scriptObj = null;
+					constructed = true;
 				}
 			} finally {
-				if (!isExceptionHandling) {
-					UnmanagedLibrary.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&UnmanagedLibrary.DeleteObject), (void*)temp);
+				if (!constructed) {
+					UnmanagedLibrary.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&UnmanagedLibrary.DeleteObject), memory);
 				}
 			}
-			fScriptObj = object2;
+			fScriptObj = scriptObj;
 		}
 
 		/// <summary>
@@ -88,7 +88,7 @@ namespace Fusion.Scripting
 		protected unsafe FusionSystem(CssSystem* scriptObj)
 		{
 			fScriptObj = scriptObj;
-			if ((IntPtr)((void*)fScriptObj) != System.IntPtr.Zero) {
+			if (fScriptObj != null) {
 				UnmanagedLibrary.AddReference((CssObject*)fScriptObj);
 			}
 		}

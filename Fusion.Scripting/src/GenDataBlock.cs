@@ -71,12 +71,12 @@ namespace Fusion.Scripting
 			if (fDependencies != null)
 			{
 				// Native pointer as int is the dictionary key.
-				int ptr = (int)scriptObj;
+				int key = (int)scriptObj;
 
 				// A repeat subscription for one pointer keeps the first entry.
-				if (!fDependencies.ContainsKey(ptr))
+				if (!fDependencies.ContainsKey(key))
 				{
-					fDependencies.Add(ptr, dependency);
+					fDependencies.Add(key, dependency);
 				}
 			}
 		}
@@ -85,12 +85,12 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				int ptr = (int)scriptObj;
+				int key = (int)scriptObj;
 				
 				// Unknown pointers are ignored.
-				if (fDependencies.ContainsKey(ptr))
+				if (fDependencies.ContainsKey(key))
 				{
-					fDependencies.Remove(ptr);
+					fDependencies.Remove(key);
 				}
 			}
 		}

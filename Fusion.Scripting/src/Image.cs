@@ -16,10 +16,10 @@ namespace Fusion.Scripting
             if (fDependencies != null)
             {
                 // The key is the pointer truncated to int, so different pointers can collide.
-                int scriptObj2 = (int)scriptObj;
-                if (!fDependencies.ContainsKey(scriptObj2))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(scriptObj2, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -31,10 +31,10 @@ namespace Fusion.Scripting
         {
             if (fDependencies != null)
             {
-                int scriptObj2 = (int)scriptObj;
-                if (fDependencies.ContainsKey(scriptObj2))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(scriptObj2);
+                    fDependencies.Remove(key);
                 }
             }
         }
@@ -53,25 +53,25 @@ namespace Fusion.Scripting
 		public unsafe Image()
 		{
 			// The image object takes a 104-byte native block.
-			CssImage* temp = (CssImage*)UnmanagedLibrary.utBaseAllocPtr(104ul);
-			bool isExceptionHandling = false;
-			CssImage* object2;
+			CssImage* memory = (CssImage*)UnmanagedLibrary.utBaseAllocPtr(104ul);
+			bool constructed = false;
+			CssImage* scriptObj;
 			// The block is freed only when construction throws before the flag is set.
 			try {
-				if ((IntPtr)((void*)temp) != System.IntPtr.Zero) {
-					object2 = UnmanagedLibrary.CreateCssImage(temp);
-					isExceptionHandling = true;
+				if (memory != null) {
+					scriptObj = UnmanagedLibrary.CreateCssImage(memory);
+					constructed = true;
 				} else {
 					// Allocation failure yields a null native object rather than an exception.
-					object2 = null;
-					isExceptionHandling = true;
+					scriptObj = null;
+					constructed = true;
 				}
 			} finally {
-				if (!isExceptionHandling) {
-					UnmanagedLibrary.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&UnmanagedLibrary.DeleteObject), (void*)temp);
+				if (!constructed) {
+					UnmanagedLibrary.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&UnmanagedLibrary.DeleteObject), memory);
 				}
 			}
-			fScriptObj = object2;
+			fScriptObj = scriptObj;
 		}
 
 		/// <summary>
@@ -80,7 +80,7 @@ namespace Fusion.Scripting
 		protected unsafe Image(CssImage* scriptObj)
 		{
 			fScriptObj = scriptObj;
-			if ((IntPtr)((void*)fScriptObj) != System.IntPtr.Zero) {
+			if (fScriptObj != null) {
 				UnmanagedLibrary.AddReference((CssObject*)fScriptObj);
 			}
 		}

@@ -17,10 +17,10 @@ namespace Fusion.Scripting
             {
                 // Narrowing the pointer to int means pointers that match in their low 32 bits
                 // collide.
-                int scriptObj2 = (int)scriptObj;
-                if (!fDependencies.ContainsKey(scriptObj2))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(scriptObj2, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -33,10 +33,10 @@ namespace Fusion.Scripting
         {
             if (fDependencies != null)
             {
-                int scriptObj2 = (int)scriptObj;
-                if (fDependencies.ContainsKey(scriptObj2))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(scriptObj2);
+                    fDependencies.Remove(key);
                 }
             }
         }
@@ -55,25 +55,25 @@ namespace Fusion.Scripting
 		public unsafe ImageConversion()
 		{
 			// Reserves a 48-byte native block for the converter object.
-			CssImageConversion* temp = (CssImageConversion*)UnmanagedLibrary.utBaseAllocPtr(48ul);
-			bool isExceptionHandling = false;
-			CssImageConversion* object2;
+			CssImageConversion* memory = (CssImageConversion*)UnmanagedLibrary.utBaseAllocPtr(48ul);
+			bool constructed = false;
+			CssImageConversion* scriptObj;
 			// The finally block frees the block only if creation threw before the flag was set.
 			try {
-				if ((IntPtr)((void*)temp) != System.IntPtr.Zero) {
-					object2 = UnmanagedLibrary.CreateCssImageConversion(temp);
-					isExceptionHandling = true;
+				if (memory != null) {
+					scriptObj = UnmanagedLibrary.CreateCssImageConversion(memory);
+					constructed = true;
 				} else {
 					// A failed allocation leaves a null native object.
-					object2 = null;
-					isExceptionHandling = true;
+					scriptObj = null;
+					constructed = true;
 				}
 			} finally {
-				if (!isExceptionHandling) {
-					UnmanagedLibrary.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&UnmanagedLibrary.DeleteObject), (void*)temp);
+				if (!constructed) {
+					UnmanagedLibrary.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&UnmanagedLibrary.DeleteObject), memory);
 				}
 			}
-			fScriptObj = object2;
+			fScriptObj = scriptObj;
 		}
 
 		/// <summary>
@@ -82,7 +82,7 @@ namespace Fusion.Scripting
 		protected unsafe ImageConversion(CssImageConversion* scriptObj)
 		{
 			fScriptObj = scriptObj;
-			if ((IntPtr)((void*)fScriptObj) != System.IntPtr.Zero) {
+			if (fScriptObj != null) {
 				UnmanagedLibrary.AddReference((CssObject*)fScriptObj);
 			}
 		}

@@ -65,12 +65,12 @@ namespace Fusion.Scripting
 			if (fDependencies != null)
 			{
 				// Pointer as int is the key.
-				int ptr = (int)scriptObj;
+				int key = (int)scriptObj;
 
 				// Duplicate subscriptions are ignored.
-				if (!fDependencies.ContainsKey(ptr))
+				if (!fDependencies.ContainsKey(key))
 				{
-					fDependencies.Add(ptr, dependency);
+					fDependencies.Add(key, dependency);
 				}
 			}
 		}
@@ -79,12 +79,12 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				int ptr = (int)scriptObj;
+				int key = (int)scriptObj;
 				
 				// Removing an absent pointer does nothing.
-				if (fDependencies.ContainsKey(ptr))
+				if (fDependencies.ContainsKey(key))
 				{
-					fDependencies.Remove(ptr);
+					fDependencies.Remove(key);
 				}
 			}
 		}

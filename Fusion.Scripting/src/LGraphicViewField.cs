@@ -38,11 +38,11 @@ namespace Fusion.Scripting
             {
                 // The key is the native pointer truncated to int, so at most one dependency is
                 // held per native object and a second subscribe for the same pointer is ignored.
-                int hash = (int)scriptObj;
+                int key = (int)scriptObj;
 
-                if (!fDependencies.ContainsKey(hash))
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(hash, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -52,13 +52,13 @@ namespace Fusion.Scripting
         {
             if (null != fDependencies)
             {
-                int hash = (int)scriptObj;
+                int key = (int)scriptObj;
 
                 // Removal goes by pointer key only; the dependency argument is not compared, so
                 // any caller holding the same pointer removes the entry.
-                if (fDependencies.ContainsKey(hash))
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(hash);
+                    fDependencies.Remove(key);
                 }
             }
         }

@@ -66,12 +66,12 @@ namespace Fusion.Scripting
 			if (fDependencies != null)
 			{
 				// Native pointer as int keys the map.
-				int ptr = (int)scriptObj;
+				int key = (int)scriptObj;
 
 				// First registration for a pointer wins.
-				if (!fDependencies.ContainsKey(ptr))
+				if (!fDependencies.ContainsKey(key))
 				{
-					fDependencies.Add(ptr, dependency);
+					fDependencies.Add(key, dependency);
 				}
 			}
 		}
@@ -80,12 +80,12 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				int ptr = (int)scriptObj;
+				int key = (int)scriptObj;
 				
 				// Unknown pointers are ignored.
-				if (fDependencies.ContainsKey(ptr))
+				if (fDependencies.ContainsKey(key))
 				{
-					fDependencies.Remove(ptr);
+					fDependencies.Remove(key);
 				}
 			}
 		}

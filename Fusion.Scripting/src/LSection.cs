@@ -93,12 +93,12 @@ namespace Fusion.Scripting
 			if (fDependencies != null)
 			{
 				// Pointer as int is the key, so each native object maps to one wrapper.
-				int ptr = (int)scriptObj;
+				int key = (int)scriptObj;
 
 				// Duplicates are skipped rather than replacing the earlier wrapper.
-				if (!fDependencies.ContainsKey(ptr))
+				if (!fDependencies.ContainsKey(key))
 				{
-					fDependencies.Add(ptr, dependency);
+					fDependencies.Add(key, dependency);
 				}
 			}
 		}
@@ -107,12 +107,12 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				int ptr = (int)scriptObj;
+				int key = (int)scriptObj;
 				
 				// Missing keys are ignored.
-				if (fDependencies.ContainsKey(ptr))
+				if (fDependencies.ContainsKey(key))
 				{
-					fDependencies.Remove(ptr);
+					fDependencies.Remove(key);
 				}
 			}
 		}

@@ -53,11 +53,11 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				int ptr = (int)scriptObj;
+				int key = (int)scriptObj;
 
-				if (!fDependencies.ContainsKey(ptr))
+				if (!fDependencies.ContainsKey(key))
 				{
-					fDependencies.Add(ptr, dependency);
+					fDependencies.Add(key, dependency);
 				}
 			}
 		}
@@ -66,11 +66,11 @@ namespace Fusion.Scripting
 		{
 			if (fDependencies != null)
 			{
-				int ptr = (int)scriptObj;
+				int key = (int)scriptObj;
 				
-				if (fDependencies.ContainsKey(ptr))
+				if (fDependencies.ContainsKey(key))
 				{
-					fDependencies.Remove(ptr);
+					fDependencies.Remove(key);
 				}
 			}
 		}

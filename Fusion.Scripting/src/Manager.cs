@@ -65,9 +65,9 @@ namespace Fusion.Scripting
             {
 				// Keyed by the native pointer cast to int; a duplicate pointer keeps the first
 				// dependency.
-				int hash = (int)scriptObj;
-				if ( !fDependencies.ContainsKey( hash ) )
-				fDependencies.Add( hash, @object);
+				int key = (int)scriptObj;
+				if ( !fDependencies.ContainsKey( key ) )
+				fDependencies.Add( key, @object);
             }
         }
 
@@ -75,9 +75,9 @@ namespace Fusion.Scripting
         {
             if (null != fDependencies)
             {
-				int hash = (int)scriptObj;
-				if ( fDependencies.ContainsKey( hash ) )
-				fDependencies.Remove(hash);
+				int key = (int)scriptObj;
+				if ( fDependencies.ContainsKey( key ) )
+				fDependencies.Remove(key);
             }
         }
 

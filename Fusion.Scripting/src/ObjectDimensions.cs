@@ -64,10 +64,10 @@ namespace Fusion.Scripting
             {
                 // Dependencies are keyed by the native pointer cast to int. A second wrapper for
                 // the same native object is ignored, and the first one stays registered.
-                int objId = (int)scriptObj;
-                if (!fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(objId, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -76,10 +76,10 @@ namespace Fusion.Scripting
         {
             if (fDependencies != null)
             {
-                int objId = (int)scriptObj;
-                if (fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(objId);
+                    fDependencies.Remove(key);
                 }
             }
         }

@@ -71,10 +71,10 @@ namespace Fusion.Scripting
             if (fDependencies != null)
             {
                 // Pointer cast to int is the key. Duplicate keys keep the first entry.
-                int objId = (int)scriptObj;
-                if (!fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(objId, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -85,10 +85,10 @@ namespace Fusion.Scripting
             {
                 // Removal is by key only. The dependency argument is unused, and a missing key is
                 // ignored.
-                int objId = (int)scriptObj;
-                if (fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(objId);
+                    fDependencies.Remove(key);
                 }
             }
         }

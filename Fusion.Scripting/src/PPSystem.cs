@@ -74,17 +74,15 @@ namespace Fusion.Scripting
     /// </summary>
     public unsafe virtual void Subscribe( IDisposable dependency, CssObject* scriptObj )
     {
-      var temp = fDependencies;
-
-      if ( temp != null )
+      if ( fDependencies != null )
       {
         // Dependencies are keyed by native address as an Int32.
-        var temp2 = ( Int32 ) ( Int32 ) scriptObj;
+        var key = ( Int32 ) scriptObj;
 
         // The first registration for an address is kept and later ones are ignored.
-        if ( !temp.ContainsKey( temp2 ) )
+        if ( !fDependencies.ContainsKey( key ) )
         {
-          fDependencies.Add( temp2, dependency );
+          fDependencies.Add( key, dependency );
         }
       }
     }
@@ -95,15 +93,13 @@ namespace Fusion.Scripting
     public unsafe virtual void Unsubscribe( IDisposable dependency, CssObject* scriptObj )
     {
       // Removal ignores the dependency argument. This is a no-op when the map is null.
-      var temp = fDependencies;
-
-      if ( temp != null )
+      if ( fDependencies != null )
       {
-        var temp2 = ( Int32 ) ( Int32 ) scriptObj;
+        var key = ( Int32 ) scriptObj;
 
-        if ( temp.ContainsKey( temp2 ) )
+        if ( fDependencies.ContainsKey( key ) )
         {
-          fDependencies.Remove( temp2 );
+          fDependencies.Remove( key );
         }
       }
     }

@@ -16,10 +16,10 @@ namespace Fusion.Scripting
             if (fDependencies != null)
             {
                 // Truncating the pointer to int can make different objects share a key.
-                int scriptObj2 = (int)scriptObj;
-                if (!fDependencies.ContainsKey(scriptObj2))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(scriptObj2, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -31,10 +31,10 @@ namespace Fusion.Scripting
         {
             if (fDependencies != null)
             {
-                int scriptObj2 = (int)scriptObj;
-                if (fDependencies.ContainsKey(scriptObj2))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(scriptObj2);
+                    fDependencies.Remove(key);
                 }
             }
         }
@@ -53,25 +53,25 @@ namespace Fusion.Scripting
 		public unsafe PrefList()
 		{
 			// The preference list takes a 64-byte native block, constructed in place.
-			CssPrefList* temp = (CssPrefList*)UnmanagedLibrary.utBaseAllocPtr(64ul);
-			bool isExceptionHandling = false;
-			CssPrefList* object2;
+			CssPrefList* memory = (CssPrefList*)UnmanagedLibrary.utBaseAllocPtr(64ul);
+			bool constructed = false;
+			CssPrefList* scriptObj;
 			// The raw block is released only if construction throws.
 			try {
-				if ((IntPtr)((void*)temp) != System.IntPtr.Zero) {
-					object2 = UnmanagedLibrary.CreateCssPrefList(temp);
-					isExceptionHandling = true;
+				if (memory != null) {
+					scriptObj = UnmanagedLibrary.CreateCssPrefList(memory);
+					constructed = true;
 				} else {
 					// A null allocation leaves the wrapper holding null.
-					object2 = null;
-					isExceptionHandling = true;
+					scriptObj = null;
+					constructed = true;
 				}
 			} finally {
-				if (!isExceptionHandling) {
-					UnmanagedLibrary.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&UnmanagedLibrary.DeleteObject), (void*)temp);
+				if (!constructed) {
+					UnmanagedLibrary.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&UnmanagedLibrary.DeleteObject), memory);
 				}
 			}
-			fScriptObj = object2;
+			fScriptObj = scriptObj;
 		}
 
 		/// <summary>
@@ -80,7 +80,7 @@ namespace Fusion.Scripting
 		protected unsafe PrefList(CssPrefList* scriptObj)
 		{
 			fScriptObj = scriptObj;
-			if ((IntPtr)((void*)fScriptObj) != System.IntPtr.Zero) {
+			if (fScriptObj != null) {
 				UnmanagedLibrary.AddReference((CssObject*)fScriptObj);
 			}
 		}

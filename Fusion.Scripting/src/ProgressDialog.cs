@@ -85,11 +85,11 @@ namespace Fusion.Scripting
 		{
 			if (null != fDependencies)
 			{
-				int hash = (int)scriptObj;
+				int key = (int)scriptObj;
 
-				if (!fDependencies.ContainsKey(hash))
+				if (!fDependencies.ContainsKey(key))
 				{
-					fDependencies.Add(hash, dependency);
+					fDependencies.Add(key, dependency);
 				}
 			}
 		}
@@ -99,11 +99,11 @@ namespace Fusion.Scripting
 		{
 			if (null != fDependencies)
 			{
-				int hash = (int)scriptObj;
+				int key = (int)scriptObj;
 
-				if (fDependencies.ContainsKey(hash))
+				if (fDependencies.ContainsKey(key))
 				{
-					fDependencies.Remove(hash);
+					fDependencies.Remove(key);
 				}
 			}
 		}

@@ -60,10 +60,10 @@ namespace Fusion.Scripting
             if (fDependencies != null)
             {
                 // Int key made from the pointer. A repeated native object keeps its first wrapper.
-                int objId = (int)scriptObj;
-                if (!fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(objId, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -73,10 +73,10 @@ namespace Fusion.Scripting
             if (fDependencies != null)
             {
                 // Only the key is used. Removing a key that is not present has no effect.
-                int objId = (int)scriptObj;
-                if (fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(objId);
+                    fDependencies.Remove(key);
                 }
             }
         }

@@ -84,10 +84,10 @@ namespace Fusion.Scripting
             if (fDependencies != null)
             {
                 // Pointer cast to int is the key. Duplicates are dropped and the first entry kept.
-                int objId = (int)scriptObj;
-                if (!fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(objId, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -98,10 +98,10 @@ namespace Fusion.Scripting
             {
                 // Key-only removal. The passed dependency is not compared, and a missing key is
                 // ignored.
-                int objId = (int)scriptObj;
-                if (fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(objId);
+                    fDependencies.Remove(key);
                 }
             }
         }

@@ -16,10 +16,10 @@ namespace Fusion.Scripting
             if (fDependencies != null)
             {
                 // The pointer-to-int cast keeps only 32 bits, so keys can collide.
-                int scriptObj2 = (int)scriptObj;
-                if (!fDependencies.ContainsKey(scriptObj2))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(scriptObj2, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -32,10 +32,10 @@ namespace Fusion.Scripting
         {
             if (fDependencies != null)
             {
-                int scriptObj2 = (int)scriptObj;
-                if (fDependencies.ContainsKey(scriptObj2))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(scriptObj2);
+                    fDependencies.Remove(key);
                 }
             }
         }
@@ -54,26 +54,26 @@ namespace Fusion.Scripting
 		public unsafe ResourceStrings()
 		{
 			// The translation file object takes a 384-byte native block.
-			CssTranslationFile* temp = (CssTranslationFile*)UnmanagedLibrary.utBaseAllocPtr(384ul);
-			bool isExceptionHandling = false;
-			CssTranslationFile* object2;
+			CssTranslationFile* memory = (CssTranslationFile*)UnmanagedLibrary.utBaseAllocPtr(384ul);
+			bool constructed = false;
+			CssTranslationFile* scriptObj;
 			// The finally block frees the block only when construction threw before the flag was
 			// set.
 			try {
-				if ((IntPtr)((void*)temp) != System.IntPtr.Zero) {
-					object2 = UnmanagedLibrary.CreateCssTranslationFile(temp);
-					isExceptionHandling = true;
+				if (memory != null) {
+					scriptObj = UnmanagedLibrary.CreateCssTranslationFile(memory);
+					constructed = true;
 				} else {
 					// Allocation failure leaves a null native object and raises no error.
-					object2 = null;
-					isExceptionHandling = true;
+					scriptObj = null;
+					constructed = true;
 				}
 			} finally {
-				if (!isExceptionHandling) {
-					UnmanagedLibrary.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&UnmanagedLibrary.DeleteObject), (void*)temp);
+				if (!constructed) {
+					UnmanagedLibrary.___CxxCallUnwindDelDtor((delegate*<void*, void>)(&UnmanagedLibrary.DeleteObject), memory);
 				}
 			}
-			fScriptObj = object2;
+			fScriptObj = scriptObj;
 		}
 
 		/// <summary>
@@ -82,7 +82,7 @@ namespace Fusion.Scripting
 		protected unsafe ResourceStrings(CssTranslationFile* scriptObj)
 		{
 			fScriptObj = scriptObj;
-			if ((IntPtr)((void*)fScriptObj) != System.IntPtr.Zero) {
+			if (fScriptObj != null) {
 				UnmanagedLibrary.AddReference((CssObject*)fScriptObj);
 			}
 		}

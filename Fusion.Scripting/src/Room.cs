@@ -25,7 +25,7 @@ namespace Fusion.Scripting
     protected unsafe Room(CfnRoom* scriptObj)
     {
       fScriptObj = scriptObj;
-      if ((IntPtr)((void*)fScriptObj) != System.IntPtr.Zero)
+      if (fScriptObj != null)
       {
         UnmanagedLibrary.AddReference((CssObject*)fScriptObj);
       }

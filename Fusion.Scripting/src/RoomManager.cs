@@ -19,9 +19,9 @@ namespace Fusion.Scripting
         {
             if (null != fDependencies)
             {
-                int hash = (int)scriptObj;
+                int key = (int)scriptObj;
                 // As in CatalogueManager, the close path runs only for a room registered here.
-                if (fDependencies.ContainsKey(hash))
+                if (fDependencies.ContainsKey(key))
                 {
                     Room room = @object as Room;
                     if (null != room)
@@ -38,7 +38,7 @@ namespace Fusion.Scripting
                         fLastError = result;
                     }
 
-                    fDependencies.Remove(hash);
+                    fDependencies.Remove(key);
                 }
             }
         }

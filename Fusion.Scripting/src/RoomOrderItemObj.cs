@@ -61,10 +61,10 @@ namespace Fusion.Scripting
             {
                 // The pointer cast to int forms the key. Re-subscribing the same native object
                 // changes nothing.
-                int objId = (int)scriptObj;
-                if (!fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(objId, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -75,10 +75,10 @@ namespace Fusion.Scripting
             {
                 // Removal is by key only. The dependency passed in plays no part, and a missing
                 // key is ignored.
-                int objId = (int)scriptObj;
-                if (fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(objId);
+                    fDependencies.Remove(key);
                 }
             }
         }

@@ -70,10 +70,10 @@ namespace Fusion.Scripting
             if (fDependencies != null)
             {
                 // Pointer cast to int as key. A duplicate key keeps the first wrapper.
-                int objId = (int)scriptObj;
-                if (!fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(objId, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -84,10 +84,10 @@ namespace Fusion.Scripting
             {
                 // Looked up by key only. The passed dependency is not checked, and an absent key
                 // is a no-op.
-                int objId = (int)scriptObj;
-                if (fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(objId);
+                    fDependencies.Remove(key);
                 }
             }
         }

@@ -62,10 +62,10 @@ namespace Fusion.Scripting
             {
                 // Int key from the pointer. A repeat subscription for the same native object is
                 // dropped silently.
-                int objId = (int)scriptObj;
-                if (!fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(objId, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -75,10 +75,10 @@ namespace Fusion.Scripting
             if (fDependencies != null)
             {
                 // Only the key matters. A missing entry is not an error.
-                int objId = (int)scriptObj;
-                if (fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(objId);
+                    fDependencies.Remove(key);
                 }
             }
         }

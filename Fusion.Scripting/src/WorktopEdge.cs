@@ -61,10 +61,10 @@ namespace Fusion.Scripting
             {
                 // The key is the pointer cast to int. The first registration for a native object
                 // wins.
-                int objId = (int)scriptObj;
-                if (!fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (!fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Add(objId, dependency);
+                    fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -75,10 +75,10 @@ namespace Fusion.Scripting
             {
                 // Removal by key alone. The dependency argument is unused, and an absent key is a
                 // no-op.
-                int objId = (int)scriptObj;
-                if (fDependencies.ContainsKey(objId))
+                int key = (int)scriptObj;
+                if (fDependencies.ContainsKey(key))
                 {
-                    fDependencies.Remove(objId);
+                    fDependencies.Remove(key);
                 }
             }
         }

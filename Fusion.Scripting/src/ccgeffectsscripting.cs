@@ -25,50 +25,50 @@ namespace Fusion.Scripting
         /// </summary>
         public BlockClearingSystem() : base((CssObject*)null)
         {
-            var b_0 = false;
+            var constructed = false;
             try
             {
                 // The 72-byte native block is allocated here and initialised in place; if
                 // InitBlockClearingSystem throws, the inner finally frees the block so it is not
                 // leaked.
-                var r_0 = (ZennotiaBlockClearingSystem*)Program.utBaseAllocPtr(72UL);
-                var c_0 = false;
+                var scriptObj = (ZennotiaBlockClearingSystem*)Program.utBaseAllocPtr(72UL);
+                var initialised = false;
                 try
                 {
                     // A null allocation skips initialisation and is stored as null, so fScriptObj
                     // can be null after construction.
-                    if (r_0 != null)
+                    if (scriptObj != null)
                     {
                         // The init routine may return a pointer other than the one passed in, so
-                        // the returned value replaces r_0.
-                        r_0 = Program.InitBlockClearingSystem(r_0);
+                        // the returned value replaces scriptObj.
+                        scriptObj = Program.InitBlockClearingSystem(scriptObj);
                     }
-                    // c_0 is set only after initialisation returns, so the inner finally can tell
+                    // initialised is set only after initialisation returns, so the inner finally can tell
                     // a thrown init from a completed one.
-                    c_0 = true;
+                    initialised = true;
                 }
                 finally
                 {
                     // Runs only when initialisation threw. The exception still propagates after
                     // the block is freed.
-                    if (!c_0)
+                    if (!initialised)
                     {
-                        Program.FreeScriptObj(r_0);
+                        Program.FreeScriptObj(scriptObj);
                     }
                 }
-                this.fScriptObj = r_0;
+                this.fScriptObj = scriptObj;
                 // The pointer is handed to the SeriesDependent base only after it is stored
                 // locally. Keep this order so GetScriptObj and the base never disagree.
                 this.SetScriptObj(this.fScriptObj);
-                // b_0 marks full success. Any exception before this point makes the outer finally
+                // constructed marks full success. Any exception before this point makes the outer finally
                 // release what the base already set up.
-                b_0 = true;
+                constructed = true;
             }
             finally
             {
                 // A failed constructor leaves no object for the caller to dispose, so the base is
                 // disposed here instead.
-                if (!b_0)
+                if (!constructed)
                 {
                     base.Dispose(true);
                 }
@@ -121,12 +121,12 @@ namespace Fusion.Scripting
             {
                 // Dependencies are keyed by the native address cast to int, so two wrappers over
                 // the same native object share one entry.
-                var k_0 = (int)scriptObj;
+                var key = (int)scriptObj;
                 // A repeat subscription for the same native object is ignored, and the first
                 // wrapper registered stays.
-                if (!this.fDependencies.ContainsKey(k_0))
+                if (!this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Add(k_0, dependency);
+                    this.fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -138,12 +138,12 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
+                var key = (int)scriptObj;
                 // Removal is by native address alone. The dependency argument is not compared, so
                 // any wrapper of the same object removes the entry.
-                if (this.fDependencies.ContainsKey(k_0))
+                if (this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Remove(k_0);
+                    this.fDependencies.Remove(key);
                 }
             }
         }
@@ -188,10 +188,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (!this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (!this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Add(k_0, dependency);
+                    this.fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -199,10 +199,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Remove(k_0);
+                    this.fDependencies.Remove(key);
                 }
             }
         }
@@ -216,26 +216,26 @@ namespace Fusion.Scripting
         {
             // Allocates 64 bytes natively and initialises them in place. On an init exception the
             // finally frees the block before the exception escapes.
-            var r_0 = (ZennotiaUnitParameterMap*)Program.utBaseAllocPtr(64UL);
-            var c_0 = false;
+            var scriptObj = (ZennotiaUnitParameterMap*)Program.utBaseAllocPtr(64UL);
+            var initialised = false;
             try
             {
-                if (r_0 != null)
+                if (scriptObj != null)
                 {
-                    // The returned pointer replaces r_0 because init may hand back a different
+                    // The returned pointer replaces scriptObj because init may hand back a different
                     // address.
-                    r_0 = Program.InitUnitParameterMap(r_0);
+                    scriptObj = Program.InitUnitParameterMap(scriptObj);
                 }
-                c_0 = true;
+                initialised = true;
             }
             finally
             {
-                if (!c_0)
+                if (!initialised)
                 {
-                    Program.FreeScriptObj(r_0);
+                    Program.FreeScriptObj(scriptObj);
                 }
             }
-            this.fScriptObj = r_0;
+            this.fScriptObj = scriptObj;
         }
         /// <summary>
         /// Wrapping an existing native object adds a reference so that this wrapper's cleanup can
@@ -244,10 +244,9 @@ namespace Fusion.Scripting
         protected ParameterOverrideList(ZennotiaUnitParameterMap* scriptObj)
         {
             this.fScriptObj = scriptObj;
-            var t_0 = this.fScriptObj;
-            if (t_0 != null)
+            if (this.fScriptObj != null)
             {
-                Program.CrAddReference((CssObject*)t_0);
+                Program.CrAddReference((CssObject*)this.fScriptObj);
             }
         }
         /// <summary>
@@ -286,10 +285,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (!this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (!this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Add(k_0, dependency);
+                    this.fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -297,10 +296,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Remove(k_0);
+                    this.fDependencies.Remove(key);
                 }
             }
         }
@@ -362,10 +361,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (!this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (!this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Add(k_0, dependency);
+                    this.fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -373,10 +372,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Remove(k_0);
+                    this.fDependencies.Remove(key);
                 }
             }
         }
@@ -419,10 +418,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (!this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (!this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Add(k_0, dependency);
+                    this.fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -430,10 +429,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Remove(k_0);
+                    this.fDependencies.Remove(key);
                 }
             }
         }
@@ -473,10 +472,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (!this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (!this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Add(k_0, dependency);
+                    this.fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -484,10 +483,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Remove(k_0);
+                    this.fDependencies.Remove(key);
                 }
             }
         }
@@ -527,10 +526,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (!this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (!this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Add(k_0, dependency);
+                    this.fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -538,10 +537,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Remove(k_0);
+                    this.fDependencies.Remove(key);
                 }
             }
         }
@@ -581,10 +580,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (!this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (!this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Add(k_0, dependency);
+                    this.fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -592,10 +591,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Remove(k_0);
+                    this.fDependencies.Remove(key);
                 }
             }
         }
@@ -621,10 +620,9 @@ namespace Fusion.Scripting
         protected BasicTradeRetailPrice(ZennotiaSSBasicTradeRetailPrice* scriptObj)
         {
             this.fScriptObj = scriptObj;
-            var t_0 = this.fScriptObj;
-            if (t_0 != null)
+            if (this.fScriptObj != null)
             {
-                Program.CrAddReference((CssObject*)t_0);
+                Program.CrAddReference((CssObject*)this.fScriptObj);
             }
         }
         /// <summary>
@@ -659,10 +657,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (!this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (!this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Add(k_0, dependency);
+                    this.fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -670,10 +668,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Remove(k_0);
+                    this.fDependencies.Remove(key);
                 }
             }
         }
@@ -734,10 +732,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (!this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (!this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Add(k_0, dependency);
+                    this.fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -745,10 +743,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Remove(k_0);
+                    this.fDependencies.Remove(key);
                 }
             }
         }
@@ -775,10 +773,9 @@ namespace Fusion.Scripting
         protected EnhancedPreviewList(ZennotiaSSEnhancedPreviewList* scriptObj)
         {
             this.fScriptObj = scriptObj;
-            var t_0 = this.fScriptObj;
-            if (t_0 != null)
+            if (this.fScriptObj != null)
             {
-                Program.CrAddReference((CssObject*)t_0);
+                Program.CrAddReference((CssObject*)this.fScriptObj);
             }
         }
         internal EnhancedPreviewList(ISubscribable subscriber, ZennotiaSSEnhancedPreviewList* scriptObj)
@@ -810,10 +807,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (!this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (!this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Add(k_0, dependency);
+                    this.fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -821,10 +818,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Remove(k_0);
+                    this.fDependencies.Remove(key);
                 }
             }
         }
@@ -849,10 +846,9 @@ namespace Fusion.Scripting
         protected LightingTheme(ZennotiaSSLightingTheme* scriptObj)
         {
             this.fScriptObj = scriptObj;
-            var t_0 = this.fScriptObj;
-            if (t_0 != null)
+            if (this.fScriptObj != null)
             {
-                Program.CrAddReference((CssObject*)t_0);
+                Program.CrAddReference((CssObject*)this.fScriptObj);
             }
         }
         /// <summary>
@@ -886,10 +882,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (!this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (!this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Add(k_0, dependency);
+                    this.fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -897,10 +893,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Remove(k_0);
+                    this.fDependencies.Remove(key);
                 }
             }
         }
@@ -925,10 +921,9 @@ namespace Fusion.Scripting
         protected PanoramicBackgroundManager(ZennotiaSSPanormaicBackgroundManager* scriptObj)
         {
             this.fScriptObj = scriptObj;
-            var t_0 = this.fScriptObj;
-            if (t_0 != null)
+            if (this.fScriptObj != null)
             {
-                Program.CrAddReference((CssObject*)t_0);
+                Program.CrAddReference((CssObject*)this.fScriptObj);
             }
         }
         /// <summary>
@@ -962,10 +957,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (!this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (!this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Add(k_0, dependency);
+                    this.fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -973,10 +968,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Remove(k_0);
+                    this.fDependencies.Remove(key);
                 }
             }
         }
@@ -999,26 +994,26 @@ namespace Fusion.Scripting
         {
             // Allocates 120 bytes for the image and initialises them in place. The finally frees
             // the block only if initialisation threw.
-            var r_0 = (ZennotiaSSPanormaicImage*)Program.utBaseAllocPtr(120UL);
-            var c_0 = false;
+            var scriptObj = (ZennotiaSSPanormaicImage*)Program.utBaseAllocPtr(120UL);
+            var initialised = false;
             try
             {
-                if (r_0 != null)
+                if (scriptObj != null)
                 {
-                    // The init result replaces r_0, since it may differ from the allocated
+                    // The init result replaces scriptObj, since it may differ from the allocated
                     // address.
-                    r_0 = Program.InitPanoramicImage(r_0);
+                    scriptObj = Program.InitPanoramicImage(scriptObj);
                 }
-                c_0 = true;
+                initialised = true;
             }
             finally
             {
-                if (!c_0)
+                if (!initialised)
                 {
-                    Program.FreeScriptObj(r_0);
+                    Program.FreeScriptObj(scriptObj);
                 }
             }
-            this.fScriptObj = r_0;
+            this.fScriptObj = scriptObj;
         }
         /// <summary>
         /// Adds a reference when wrapping a non-null existing image.
@@ -1026,10 +1021,9 @@ namespace Fusion.Scripting
         protected PanoramicBackground(ZennotiaSSPanormaicImage* scriptObj)
         {
             this.fScriptObj = scriptObj;
-            var t_0 = this.fScriptObj;
-            if (t_0 != null)
+            if (this.fScriptObj != null)
             {
-                Program.CrAddReference((CssObject*)t_0);
+                Program.CrAddReference((CssObject*)this.fScriptObj);
             }
         }
         /// <summary>
@@ -1064,10 +1058,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (!this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (!this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Add(k_0, dependency);
+                    this.fDependencies.Add(key, dependency);
                 }
             }
         }
@@ -1075,10 +1069,10 @@ namespace Fusion.Scripting
         {
             if (this.fDependencies != null)
             {
-                var k_0 = (int)scriptObj;
-                if (this.fDependencies.ContainsKey(k_0))
+                var key = (int)scriptObj;
+                if (this.fDependencies.ContainsKey(key))
                 {
-                    this.fDependencies.Remove(k_0);
+                    this.fDependencies.Remove(key);
                 }
             }
         }
