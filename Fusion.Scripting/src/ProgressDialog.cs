@@ -31,14 +31,10 @@ namespace Fusion.Scripting
 			// nothing on such an instance.
 			fScriptObj = scriptObj;
 
+			// dxg is only called for a non-null pointer.
+			if (null != fScriptObj)
 			{
-				CffSSProgressBar* scriptObject = fScriptObj;
-
-				// dxg is only called for a non-null pointer.
-				if (null != scriptObject)
-				{
-					Module1.dxg((CssObject*)scriptObject);
-				}
+				Module1.dxg((CssObject*)fScriptObj);
 			}
 		}
 
