@@ -375,16 +375,16 @@ internal class PCSAuto {
       {
           sLogPath = sLogPath.TrimStart('\\');
       }
-      string temPath = args[kArgTempPath];
-      if (temPath.StartsWith("\\"))
+      string tempPath = args[kArgTempPath];
+      if (tempPath.StartsWith("\\"))
       {
-          temPath = temPath.TrimStart('\\');
+          tempPath = tempPath.TrimStart('\\');
       }
       string configFile = args[kArgConfigFile];
       IntPtr parent = (IntPtr)int.Parse(args[kArgHwndParent], System.Globalization.NumberStyles.HexNumber);
       Version posVersion = Assembly.GetExecutingAssembly().GetName().Version;
       try {
-        container = new Container(parent, posType, posVersion, languageCode, sLogPath, temPath, configFile);
+        container = new Container(parent, posType, posVersion, languageCode, sLogPath, tempPath, configFile);
         if(null == container)
           error = ermSolveTraErrors.NoControl;
       } catch(Exception) {
