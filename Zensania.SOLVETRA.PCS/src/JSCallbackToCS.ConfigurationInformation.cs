@@ -53,7 +53,7 @@ namespace Zensania.SOLVETRA.PCS
                     informationType = (ConfigurationInformationType)Convert.ToInt32(cbObject.type.ToString());
                     // A missing result defaults to 1, so a callback without a result field still
                     // converts to the ApiCallResult with value 1.
-                    dynamic commandResult = cbObject.result ?? 1.ToString();
+                    dynamic commandResult = cbObject.result ?? "1";
                     callResult = (ApiCallResult)Convert.ToInt32(commandResult.ToString());
                 }
                 else { _mPCSCtrl.Logger.WriteLine(LogStatus.Error, $"The synchronization unique ID cannot be retrieved from callback data!"); }

@@ -36,7 +36,7 @@ namespace Zensania.SOLVETRA.PCS
                     // A missing "result" falls back to the string "1", so the code reads as 1
                     // whenever the page sends no result. A non-numeric value throws in
                     // Convert.ToInt32 and lands in the catch block as Failed.
-                    dynamic resultValue = jsonProd.result ?? 1.ToString();
+                    dynamic resultValue = jsonProd.result ?? "1";
                     result = (ApiCallResult)Convert.ToInt32(resultValue.ToString());
                 }
 
@@ -88,7 +88,7 @@ namespace Zensania.SOLVETRA.PCS
                 dynamic jsonProd = JsonConvert.DeserializeObject(callbackData);
                 if (jsonProd != null)
                 {
-                    result = (ApiCallResult)Convert.ToInt32((jsonProd.result ?? 1.ToString()).ToString());
+                    result = (ApiCallResult)Convert.ToInt32((jsonProd.result ?? "1").ToString());
                     // transactionIdMetrics stays null when it is absent, and when callbackData
                     // itself is null. A value that cannot convert to string throws and turns the
                     // result into Failed.
@@ -136,7 +136,7 @@ namespace Zensania.SOLVETRA.PCS
                 dynamic jsonProd = JsonConvert.DeserializeObject(callbackData);
                 if (jsonProd != null)
                 {
-                    result = (ApiCallResult)Convert.ToInt32((jsonProd.result ?? 1.ToString()).ToString());
+                    result = (ApiCallResult)Convert.ToInt32((jsonProd.result ?? "1").ToString());
                     transactionIdMetrics = jsonProd.transactionIdMetrics;
                 }
 

@@ -39,7 +39,7 @@ namespace Zensania.SOLVETRA.PCS
                         actionMetrics = obj.action != null ? obj.action.ToString() : null;
                         // A missing result is read as 1; a result that is present is taken as its
                         // integer value, e.g. "0" becomes (ApiCallResult)0.
-                        result = (ApiCallResult)Convert.ToInt32((obj.result ?? 1.ToString()).ToString());
+                        result = (ApiCallResult)Convert.ToInt32((obj.result ?? "1").ToString());
 					}
                 }
 				catch (Exception ex)

@@ -28,7 +28,7 @@ namespace Zensania.SOLVETRA.PCS
                 {
                     // A missing result defaults to 1, and a non-numeric one throws, so the result
                     // falls back to Failed.
-                    apiResult = (ApiCallResult)Convert.ToInt32((jsonObject?.result ?? 1.ToString()).ToString());
+                    apiResult = (ApiCallResult)Convert.ToInt32((jsonObject?.result ?? "1").ToString());
 
                     //telemetry Begin
                     // Each telemetry field stays null when absent, so a partial callback still

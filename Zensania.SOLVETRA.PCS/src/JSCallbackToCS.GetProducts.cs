@@ -53,7 +53,7 @@ namespace Zensania.SOLVETRA.PCS
                     metricsAction = (json.action != null) ? json.action.ToString() : null;
 
                     // Result and Action Type
-                    apiResult = (ApiCallResult)Convert.ToInt32((json.result ?? 1.ToString()).ToString());
+                    apiResult = (ApiCallResult)Convert.ToInt32((json.result ?? "1").ToString());
                     // Unlike the other fields, type and subType are read without a null check; if
                     // either is missing, the exception skips the product list and the result stays
                     // Failed.

@@ -49,7 +49,7 @@ namespace Zensania.SOLVETRA.PCS
                         action = changeData.action.ToString();
 
                     // The result of creating the preference
-                    dynamic resultValue = changeData.result ?? (1.ToString());
+                    dynamic resultValue = changeData.result ?? "1";
                     result = (ApiCallResult)Convert.ToInt32(resultValue.ToString());
                 }
             }

@@ -49,7 +49,7 @@ namespace Zensania.SOLVETRA.PCS
                         {
                             action = json.action.ToString();
                         }
-                        var result = json.result ?? 1.ToString();
+                        var result = json.result ?? "1";
                         // A missing "result" field is treated as the string "1", then cast to
                         // ApiCallResult; any non-numeric value throws and falls to the catch,
                         // which reports Failed.

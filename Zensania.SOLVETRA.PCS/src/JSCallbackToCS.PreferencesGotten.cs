@@ -50,7 +50,7 @@ namespace Zensania.SOLVETRA.PCS
                         action = (json.action != null) ? json.action.ToString() : null;
 
                         // Get result from PCS response - if it doesn't exist, it means it's a success
-                        dynamic result = json.result ?? 1.ToString();
+                        dynamic result = json.result ?? "1";
                         eResult = (ApiCallResult)Convert.ToInt32(result.ToString());
                     }
                     else

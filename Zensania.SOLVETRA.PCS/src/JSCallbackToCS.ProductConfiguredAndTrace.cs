@@ -28,7 +28,7 @@ namespace Zensania.SOLVETRA.PCS
                 {
                     // A missing "result" becomes the string "1" before Convert.ToInt32, so the call
                     // result comes from the payload and not from the Failed initial value.
-                    callResult = (ApiCallResult)Convert.ToInt32((jsonObj.result ?? 1.ToString()).ToString());
+                    callResult = (ApiCallResult)Convert.ToInt32((jsonObj.result ?? "1").ToString());
                     transactionIdMetrics = jsonObj.transactionIdMetrics;
                 }
 

@@ -34,7 +34,7 @@ namespace Zensania.SOLVETRA.PCS
                     action = result.action != null ? result.action.ToString() : null;
                     // An absent result defaults to 1; the number is cast straight to the enum
                     // without a range check.
-                    apiCallResult = (ApiCallResult)System.Convert.ToInt32((result.result ?? 1.ToString()).ToString());
+                    apiCallResult = (ApiCallResult)System.Convert.ToInt32((result.result ?? "1").ToString());
                 }
             }
             catch (Exception ex)

@@ -44,7 +44,7 @@ namespace Zensania.SOLVETRA.PCS
                     action = (objMetricsData.action != null) ? objMetricsData.action.ToString() : null;
                     // A missing result is read as 1; a value that is not an integer throws and
                     // leaves the result Failed.
-                    searchCatalogsResult = (ApiCallResult) Convert.ToInt32((objMetricsData.result ?? 1.ToString()).ToString());
+                    searchCatalogsResult = (ApiCallResult) Convert.ToInt32((objMetricsData.result ?? "1").ToString());
                     // type and subType are read without null checks, so leaving either out throws
                     // and the remaining defaults are kept.
                     searchProductType = (SearchProductType) Convert.ToUInt32(objMetricsData.type.ToString());

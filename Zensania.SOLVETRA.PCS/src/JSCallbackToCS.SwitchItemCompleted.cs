@@ -57,7 +57,7 @@ namespace Zensania.SOLVETRA.PCS
 
                     // A missing result field counts as "1", which is then cast to ApiCallResult
                     // like any other value.
-                    dynamic result = sw.result ?? 1.ToString();
+                    dynamic result = sw.result ?? "1";
 
                     state = (ApiCallResult)Convert.ToInt32(result.ToString());
                 }

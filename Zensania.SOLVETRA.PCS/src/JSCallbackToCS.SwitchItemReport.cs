@@ -51,7 +51,7 @@ namespace Zensania.SOLVETRA.PCS
 
                     // A missing result falls back to "1" before conversion, so an absent field
                     // yields the ApiCallResult whose value is 1.
-                    dynamic apiResult = reportInfo.result ?? 1.ToString();
+                    dynamic apiResult = reportInfo.result ?? "1";
                     result = (ApiCallResult)Convert.ToInt32(apiResult.ToString());
                 }
                 else

@@ -48,7 +48,7 @@ namespace Zensania.SOLVETRA.PCS
                     subtype = Convert.ToUInt32(callbackObject.subtype.ToString());
                     // A missing result counts as the string "1"; an explicit result value is used
                     // as sent.
-                    var result = callbackObject.result ?? 1.ToString();
+                    var result = callbackObject.result ?? "1";
                     callResult = (ApiCallResult)Convert.ToInt32(result.ToString());
                 }
                 else

@@ -18,37 +18,37 @@ namespace Zensania.SOLVETRA.PCS
 				// Defaults to "0" so the finally block can still convert an id when the payload is
 				// null or parsing throws.
 				string id = "0";
-				string metricsEventId = null;
+				string metricsTransactionId = null;
 				string metricsGroupID = null;
 				string metricsMainAction = null;
 				string metricsAction = null;
 				MetricsInformation metricsInfo = null;
-                var metricsMainDataScreenItem = RollbackActionType.Undefined;
+                var rollbackType = RollbackActionType.Undefined;
 				try
 				{
 					dynamic obj = JsonConvert.DeserializeObject<object>(callbackData);
 					if (obj != null)
 					{
-						id = Convert.ToString(obj.transactionId.ToString());
+						id = obj.transactionId.ToString();
 						if (obj.transactionIdMetrics != null)
 						{
-							metricsEventId = Convert.ToString(obj.transactionIdMetrics.ToString());
+							metricsTransactionId = obj.transactionIdMetrics.ToString();
 						}
 						if (obj.groupId != null)
 						{
-							metricsGroupID = Convert.ToString(obj.groupId.ToString());
+							metricsGroupID = obj.groupId.ToString();
 						}
 						if (obj.mainAction != null)
 						{
-							metricsMainAction = Convert.ToString(obj.mainAction.ToString());
+							metricsMainAction = obj.mainAction.ToString();
 						}
 						if (obj.action != null)
 						{
-							metricsAction = Convert.ToString(obj.action.ToString());
+							metricsAction = obj.action.ToString();
 						}
-						metricsMainDataScreenItem = (RollbackActionType)Convert.ToInt32(obj.type.ToString());
+						rollbackType = (RollbackActionType)Convert.ToInt32(obj.type.ToString());
 						// A missing result is treated as 1 before casting to ApiCallResult.
-						var resultValue = obj.result ?? 1.ToString();
+						var resultValue = obj.result ?? "1";
 						apiCallResult = (ApiCallResult)Convert.ToInt32(resultValue.ToString());
 					}
 					else
@@ -67,13 +67,13 @@ namespace Zensania.SOLVETRA.PCS
 					{
 						// Metrics are attached only when main action, action and event id are all
 						// present; the group id may stay null.
-						if (metricsMainAction != null && metricsAction != null && metricsEventId != null)
+						if (metricsMainAction != null && metricsAction != null && metricsTransactionId != null)
 						{
-							metricsInfo = owner._mPCSCtrl.MetricsEnabled ? new MetricsInformation(metricsMainAction, metricsAction, metricsEventId, metricsGroupID) : null;
+							metricsInfo = owner._mPCSCtrl.MetricsEnabled ? new MetricsInformation(metricsMainAction, metricsAction, metricsTransactionId, metricsGroupID) : null;
 						}
 						// Convert.ToUInt32 throws on a negative or non-numeric id, which the inner
 						// catch logs instead of propagating.
-						owner._mPCSCtrl.ConfigurationManager.OnJSUndoRedoCompleted(Convert.ToUInt32(id), metricsMainDataScreenItem, documentState, apiCallResult, metricsInfo);
+						owner._mPCSCtrl.ConfigurationManager.OnJSUndoRedoCompleted(Convert.ToUInt32(id), rollbackType, documentState, apiCallResult, metricsInfo);
 					}
 					catch (Exception ex2)
 					{
