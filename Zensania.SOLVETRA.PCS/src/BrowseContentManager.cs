@@ -226,9 +226,9 @@ namespace Zensania.SOLVETRA.PCS
             if (result == ApiCallResult.Failed)
             {
                 var productCode = product != null ? product.Code : string.Empty;
-                var productName = product != null ? product.SessionId : string.Empty;
-                var productURL = product != null ? product.UUID : string.Empty;
-                Controller.Logger.WriteLine(LogStatus.Error, "[API EVENT] AddProduct failed! Product=C:" + productCode + " S:" + productName + " U:" + productURL + " T:" + transactionId, true);
+                var sessionId = product != null ? product.SessionId : string.Empty;
+                var uuid = product != null ? product.UUID : string.Empty;
+                Controller.Logger.WriteLine(LogStatus.Error, "[API EVENT] AddProduct failed! Product=C:" + productCode + " S:" + sessionId + " U:" + uuid + " T:" + transactionId, true);
             }
         }
 
@@ -257,9 +257,9 @@ namespace Zensania.SOLVETRA.PCS
             if (result == ApiCallResult.Failed)
             {
                 var productCode = product != null ? product.Code : string.Empty;
-                var productName = product != null ? product.SessionId : string.Empty;
-                var productURL = product != null ? product.UUID : string.Empty;
-                Controller.Logger.WriteLine(LogStatus.Error, "[API EVENT] ReplaceProduct failed! Product=C:" + productCode + " S:" + productName + " U:" + productURL + " T:" + transactionId, true);
+                var sessionId = product != null ? product.SessionId : string.Empty;
+                var uuid = product != null ? product.UUID : string.Empty;
+                Controller.Logger.WriteLine(LogStatus.Error, "[API EVENT] ReplaceProduct failed! Product=C:" + productCode + " S:" + sessionId + " U:" + uuid + " T:" + transactionId, true);
             }
         }
 
@@ -281,9 +281,9 @@ namespace Zensania.SOLVETRA.PCS
             if (result == ApiCallResult.Failed)
             {
                 var productCode = product != null ? product.Code : string.Empty;
-                var productName = product != null ? product.SessionId : string.Empty;
-                var productURL = product != null ? product.UUID : string.Empty;
-                Controller.Logger.WriteLine(LogStatus.Error, "[API EVENT] ContentSelection failed! Product=C:" + productCode + " S:" + productName + " U:" + productURL, true);
+                var sessionId = product != null ? product.SessionId : string.Empty;
+                var uuid = product != null ? product.UUID : string.Empty;
+                Controller.Logger.WriteLine(LogStatus.Error, "[API EVENT] ContentSelection failed! Product=C:" + productCode + " S:" + sessionId + " U:" + uuid, true);
             }
         }
 

@@ -324,8 +324,8 @@ namespace Zensania.SOLVETRA.PCS
                             MetricsManager.LogToAI = true; MetricsManager.LogToFile = false;
 
                             //Refreshing session ID
-                            var hostMachineInfo = MetricsJSONRemoteConfig.sessionIdentifier?.ToString();
-                            sessionIdentifier = string.IsNullOrEmpty(hostMachineInfo) ? Guid.NewGuid().ToString() : hostMachineInfo;
+                            var remoteSessionIdentifier = MetricsJSONRemoteConfig.sessionIdentifier?.ToString();
+                            sessionIdentifier = string.IsNullOrEmpty(remoteSessionIdentifier) ? Guid.NewGuid().ToString() : remoteSessionIdentifier;
 
                             //Refreshing Metrics level (for action filtering)
                             //JSON => ["User", ...]
