@@ -495,7 +495,7 @@ namespace Zensania.SOLVETRA.PCS
             {
                 ErrorInfo info = ((TimerCallbackInfo<PCSUserControl, ErrorInfo>)obj).Info;
 
-                if (info.Code == -3) { return; }
+                if (info.Code == (int)CefErrorCode.Aborted) { return; }
 
                 LanConnected?.Invoke(this, new LanConnectionEventArgs(false, info));
                 Logger.WriteLine(LogStatus.Error, String.Format(Resources.ConnectionError, info.Url, $"[{info.Code} - {info.Message}]"), true);
