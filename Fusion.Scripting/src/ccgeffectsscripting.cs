@@ -43,8 +43,8 @@ namespace Fusion.Scripting
                         // the returned value replaces scriptObj.
                         scriptObj = Program.InitBlockClearingSystem(scriptObj);
                     }
-                    // initialised is set only after initialisation returns, so the inner finally can tell
-                    // a thrown init from a completed one.
+                    // initialised is set only after initialisation returns, so the inner finally can
+                    // tell a thrown init from a completed one.
                     initialised = true;
                 }
                 finally
@@ -60,8 +60,8 @@ namespace Fusion.Scripting
                 // The pointer is handed to the SeriesDependent base only after it is stored
                 // locally. Keep this order so GetScriptObj and the base never disagree.
                 this.SetScriptObj(this.fScriptObj);
-                // constructed marks full success. Any exception before this point makes the outer finally
-                // release what the base already set up.
+                // constructed marks full success. Any exception before this point makes the outer
+                // finally release what the base already set up.
                 constructed = true;
             }
             finally

@@ -19,8 +19,8 @@ namespace Zensania.SOLVETRA.PCS
         private void NotifySynchronizationCompleted(string callbackData, string undoTransactionId, string jsonData)
         {
             ApiCallResult callResult = ApiCallResult.Failed;
-            // The string "0" is converted to transaction id 0 when the callback carries no transactionId
-            // or cannot be parsed.
+            // The string "0" is converted to transaction id 0 when the callback carries no
+            // transactionId or cannot be parsed.
             string transactionId = "0";
             string transactionIdMetrics = null;
             string metricsGroupId = null;
